@@ -1,0 +1,283 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.Controls;
+
+
+namespace FreeVideoToApp
+{
+  public sealed partial class Main : DvsMain
+  {
+    private class LayoutAdjuster : LayoutAdjusterBase
+    {
+      private object mainForm;
+      private int savedComboLeft;
+      private bool lastThemeState;
+
+      public override void Init(Form e)
+      {
+        base.Init(e);
+        mainForm = form as Main;
+        initialDimensions[(string)GetName(((Main)mainForm).v7EvMVLxTj)] = GetWidth(((Main)mainForm).v7EvMVLxTj);
+        initialDimensions[GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0).ToString()] = GetColumnWidth(GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0));
+        initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)] = GetLocation(((Main)mainForm).v7EvMVLxTj);
+        initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] = GetWidth(((Main)mainForm).GRibZUiuiV);
+      }
+      public void ShiftSettingsControl(bool e)
+      {
+        if (e)
+        {
+          SetLocation(((Main)mainForm).v7EvMVLxTj, new Point(initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].X + 5, initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].Y));
+          SetWidth(((Main)mainForm).v7EvMVLxTj, (initialDimensions[(string)GetName(((Main)mainForm).v7EvMVLxTj)] - 5));
+        }
+        else
+        {
+          SetLocation(((Main)mainForm).v7EvMVLxTj, new Point(initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].X, initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].Y - 4));
+          SetWidth(((Main)mainForm).v7EvMVLxTj, (initialDimensions[(string)GetName(((Main)mainForm).v7EvMVLxTj)] + 4));
+        }
+      }
+      protected override void AdjustOnThemeChange(bool e)
+      {
+        if (e == lastThemeState)
+        {
+          if (e)
+          {
+            ((Main)mainForm).ZGjvkjKp60.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).ZGjvkjKp60).X, GetLocation(((Main)mainForm).ZGjvkjKp60).Y, GetWidth(((Main)mainForm).ZGjvkjKp60), GetHeight(((Main)mainForm).ZGjvkjKp60)));
+          }
+          else
+          {
+            ((Main)mainForm).ZGjvkjKp60.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).ZGjvkjKp60).X - 2, GetLocation(((Main)mainForm).ZGjvkjKp60).Y, GetWidth(((Main)mainForm).ZGjvkjKp60), GetHeight(((Main)mainForm).ZGjvkjKp60)));
+            if (GetBackgroundImage(mainForm) == null)
+            {
+              RefreshControl(((Main)mainForm).ZGjvkjKp60);
+            }
+          }
+        }
+        lastThemeState = e;
+      }
+      public override void AdjustOnDpiChange()
+      {
+        if (((LocalizableForm)mainForm).dpiX > 96f)
+        {
+          SetHeight(((Main)mainForm).ZGNbdHvWat, GetTop(((Main)mainForm).f06brmXYrx) + GetHeight(((Main)mainForm).f06brmXYrx) - GetTop(((Main)mainForm).ZGNbdHvWat) + 1);
+          ((Main)mainForm).GRibZUiuiV.PreciseHeight = 34;
+        }
+      }
+      public override void Adjust(bool e, bool o)
+      {
+        if (o)
+        {
+          ((Main)mainForm).GRibZUiuiV.OnSystemThemeChanged(((DvsMain)mainForm).visualStylesEnabled);
+          AdjustOnThemeChange(e);
+        }
+        ShiftSettingsControl(e);
+        AdjustOnDpiChange();
+      }
+      public void UpdateListColumn()
+      {
+        if (GetItemCount(GetItems(((Main)mainForm).ZGjvkjKp60)) > 0)
+        {
+          Rectangle e = GetItemBounds(GetItem(GetItems(((Main)mainForm).ZGjvkjKp60), 0));
+          if (e.Height * GetItemCount(GetItems(((Main)mainForm).ZGjvkjKp60)) > GetHeight(((Main)mainForm).ZGjvkjKp60))
+          {
+            ((Main)mainForm).ZGjvkjKp60.DrawBackgroundImage = false;
+            SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0).ToString()] - 22);
+            return;
+          }
+        }
+        ((Main)mainForm).ZGjvkjKp60.DrawBackgroundImage = true;
+        SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0).ToString()]);
+      }
+      public void AdjustProfileCombo(bool e)
+      {
+        if (savedComboLeft == 0)
+        {
+          savedComboLeft = GetLocation(((Main)mainForm).GRibZUiuiV).X;
+        }
+        int o = (savedComboLeft - GetLocation(((Main)mainForm).GRibZUiuiV).X);
+        SetLocation(((Main)mainForm).GRibZUiuiV, new Point(savedComboLeft, GetLocation(((Main)mainForm).GRibZUiuiV).Y));
+        SetSize(((Main)mainForm).GRibZUiuiV, new Size(GetSize(((Main)mainForm).GRibZUiuiV).Width - o,
+            GetSize(((Main)mainForm).GRibZUiuiV).Height));
+        if (initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] == 0)
+        {
+          initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] = GetWidth(((Main)mainForm).GRibZUiuiV);
+        }
+        if (e)
+        {
+          SetVisible(((Main)mainForm).w, false);
+          SetVisible(((Main)mainForm).f06brmXYrx, false);
+          SetWidth(((Main)mainForm).GRibZUiuiV, initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] + (GetLocation(((Main)mainForm).GRibZUiuiV).X - GetLocation(((Main)mainForm).f06brmXYrx).X));
+          SetLocation(((Main)mainForm).GRibZUiuiV, new Point(GetLocation(((Main)mainForm).f06brmXYrx).X, GetLocation(((Main)mainForm).GRibZUiuiV).Y));
+        }
+      }
+
+      internal static object GetName(object e)
+      {
+        return ((Control)e).Name;
+      }
+      internal static int GetWidth(object e)
+      {
+        return ((Control)e).Width;
+      }
+      internal static object GetColumns(object e)
+      {
+        return ((ListView)e).Columns;
+      }
+      internal static object GetColumn(object e, int o)
+      {
+        return ((ListView.ColumnHeaderCollection)e)[o];
+      }
+      internal static int GetColumnWidth(object e)
+      {
+        return ((ColumnHeader)e).Width;
+      }
+      internal static Point GetLocation(object e)
+      {
+        return ((Control)e).Location;
+      }
+      internal static void SetLocation(object e, Point o)
+      {
+        ((Control)e).Location = o;
+      }
+      internal static void SetWidth(object e, int o)
+      {
+        ((Control)e).Width = o;
+      }
+      internal static object GetBackgroundImage(object e)
+      {
+        return ((Control)e).BackgroundImage;
+      }
+      internal static int GetHeight(object e)
+      {
+        return ((Control)e).Height;
+      }
+      internal static void RefreshControl(object e)
+      {
+        ((Control)e).Refresh();
+      }
+      internal static int GetTop(object e)
+      {
+        return ((Control)e).Top;
+      }
+      internal static void SetHeight(object e, int o)
+      {
+        ((Control)e).Height = o;
+      }
+      internal static object GetItems(object e)
+      {
+        return ((ListView)e).Items;
+      }
+      internal static int GetItemCount(object e)
+      {
+        return ((ListView.ListViewItemCollection)e).Count;
+      }
+      internal static object GetItem(object e, int o)
+      {
+        return ((ListView.ListViewItemCollection)e)[o];
+      }
+      internal static Rectangle GetItemBounds(object e)
+      {
+        return ((ListViewItem)e).Bounds;
+      }
+      internal static void SetColumnWidth(object e, int o)
+      {
+        ((ColumnHeader)e).Width = o;
+      }
+      internal static Size GetSize(object e)
+      {
+        return ((Control)e).Size;
+      }
+      internal static void SetSize(object e, Size o)
+      {
+        ((Control)e).Size = o;
+      }
+      internal static void SetVisible(object e, bool o)
+      {
+        ((Control)e).Visible = o;
+      }
+    }
+    internal static void AddSelectedIndexChangedHandler(object e, object o)
+    {
+      ((ListView)e).SelectedIndexChanged += (EventHandler)o;
+    }
+    internal static void AddDragDropHandler(object e, object o)
+    {
+      ((Control)e).DragDrop += (DragEventHandler)o;
+    }
+    internal static void AddDragEnterHandler(object e, object o)
+    {
+      ((Control)e).DragEnter += (DragEventHandler)o;
+    }
+    internal static void AddMouseUpHandler(object e, object o)
+    {
+      ((Control)e).MouseUp += (MouseEventHandler)o;
+    }
+    internal static Color GetControlColor()
+    {
+      return SystemColors.Control;
+    }
+    internal static Color GetWindowColor()
+    {
+      return SystemColors.Window;
+    }
+    internal static void AddKeyUpHandler(object e, object o)
+    {
+      ((Control)e).KeyUp += (KeyEventHandler)o;
+    }
+    internal static void AddLeaveHandler(object e, object o)
+    {
+      ((Control)e).Leave += (EventHandler)o;
+    }
+    internal static void SetAutoScaleMode(object e, AutoScaleMode o)
+    {
+      ((ContainerControl)e).AutoScaleMode = o;
+    }
+    internal static object GetControls(object e)
+    {
+      return ((Control)e).Controls;
+    }
+    internal static void AddControl(object e, object o)
+    {
+      ((Control.ControlCollection)e).Add((Control)o);
+    }
+    internal static void SetFormBorderStyle(object e, FormBorderStyle o)
+    {
+      ((Form)e).FormBorderStyle = o;
+    }
+    internal static void SetMaximizeBox(object e, bool o)
+    {
+      ((Form)e).MaximizeBox = o;
+    }
+    internal static void SetControlName(object e, object o)
+    {
+      ((Control)e).Name = (string)o;
+    }
+    internal static void AddActivatedHandler(object e, object o)
+    {
+      ((Form)e).Activated += (EventHandler)o;
+    }
+    internal static void AddLoadHandler(object e, object o)
+    {
+      ((Form)e).Load += (EventHandler)o;
+    }
+    internal static void AddShownHandler(object e, object o)
+    {
+      ((Form)e).Shown += (EventHandler)o;
+    }
+    internal static void ResumeChildLayout(object e, bool o)
+    {
+      ((Control)e).ResumeLayout(o);
+    }
+    internal static void ResumeFormLayout(object e, bool o)
+    {
+      ((Control)e).ResumeLayout(o);
+    }
+    internal static void PerformControlLayout(object e)
+    {
+      ((Control)e).PerformLayout();
+    }
+
+  }
+}

@@ -1,0 +1,229 @@
+namespace FreeVideoToApp
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Text;
+    using System.Windows.Forms;
+    using DVDVideoSoft.AppFx;
+    using DVDVideoSoft.AppFxApi;
+    using DVDVideoSoft.Controls;
+    using DVDVideoSoft.DialogForms;
+    using DVDVideoSoft.PresetEditor;
+    using DVDVideoSoft.Resources;
+    using DVDVideoSoft.Utils;
+    using DVDVideoSoft.VideoUtils;
+
+    public sealed partial class Main : DvsMain
+    {
+        private void bConvert_Click(object e, EventArgs o)
+        {
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("bConvert_Click()");
+            }
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("  AppExtender.DoAction(OnMainAction)");
+            }
+            object obj2 = Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItemsFromList(), null);
+            if ((obj2 != null) && (bool)obj2)
+            {
+                if (Log.IsInfoEnabled)
+                {
+                    Log.Info("  OnMainAction handled by AppExtender");
+                }
+                return;
+            }
+            BeforeConversion(GetMainForm());
+            if (ZGjvkjKp60.SelectedItems.Count <= 1)
+            {
+                ProgressForm.DisplayMode = ProgressDisplayMode.ProgressSimple;
+            }
+            else
+            {
+                ProgressForm.DisplayMode = ProgressDisplayMode.ProgressDetailed;
+            }
+            this.dCOv3pJxvm = GetConversionItemsFromList(false);
+            StringBuilder st = new StringBuilder();
+            if (Log.IsDebugEnabled)
+            {
+                Log.Debug("  Conversion items:");
+            }
+            foreach (ConversionItem info2 in this.dCOv3pJxvm)
+            {
+                st.Remove(0, st.Length);
+                st.AppendFormat("  infoOut.Filename: \"{0}\"", info2.OutFileName);
+                TrackSet ts = info2.TrackSet as TrackSet;
+                if ((ts != null) && ((ts.Tracks.Count > 1) || (ts.Tracks.Count == 0)))
+                {
+                    st.AppendFormat("  -> {0} output files", ts.Tracks.Count);
+                }
+                if (Log.IsDebugEnabled)
+                {
+                    Log.Debug(st.ToString());
+                }
+            }
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("  OnCreateConversionItems");
+            }
+            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnCreateConversionItems, this, dCOv3pJxvm, null);
+            ProgressForm.DisplayMode = (dCOv3pJxvm.Count > 1) ? ProgressDisplayMode.ProgressDetailed : ProgressDisplayMode.ProgressSimple;
+            PassItemsToProgressForm(dCOv3pJxvm);
+            ProgressForm.ShowProgressForm(GetMainForm());
+            dCOv3pJxvm = null;
+        }
+
+        private void AddList_Click(object e, EventArgs o)
+        {
+            gDDv95Xisl.RestoreDirectory = true;
+            gDDv95Xisl.Multiselect = true;
+            StringBuilder builder = new StringBuilder();
+            if (gDDv95Xisl.ShowDialog() == DialogResult.OK)
+            {
+                UseWaitCursor = true;
+                Update();
+                Cursor.Current = Cursors.WaitCursor;
+                if ((gDDv95Xisl.FileNames.Length > 10) || ((gDDv95Xisl.FileNames.Length + ZGjvkjKp60.Items.Count) > 10))
+                {
+                    ZGjvkjKp60.Visible = false;
+                }
+                string[] fileNames = gDDv95Xisl.FileNames;
+                for (int index = 0; index < fileNames.Length; index++)
+                {
+                    string fileName = fileNames[index];
+                    try
+                    {
+                        AddItemToList(fileName);
+                    }
+                    catch (FileAdditionException ex)
+                    {
+                        builder.AppendFormat("{0}", Path.GetFileName(fileName));
+                        if (ex.ErrorType == FileAdditionException.ErrorTypeEnum.AlreadyExist)
+                        {
+                            builder.AppendFormat("{0}", "next");
+                        }
+                        else if (Log.IsErrorEnabled)
+                        {
+                            Log.Error("Error while trying to add file to convert list: " + ex.Message);
+                        }
+                    }
+                    catch (Exception exception2)
+                    {
+                        builder.AppendFormat("{0}", Path.GetFileName(fileName));
+                        if (Log.IsErrorEnabled)
+                        {
+                            Log.Error("Error while trying to add \"" + fileName + "\": " + exception2.Message);
+                        }
+                    }
+                }
+            }
+            ZGjvkjKp60.Visible = true;
+            if (ZGjvkjKp60.Items.Count > 0)
+            {
+                ZGjvkjKp60.SelectedItems.Clear();
+                ZGjvkjKp60.Items[ZGjvkjKp60.Items.Count - 1].Selected = true;
+                ZGjvkjKp60.Focus();
+                ZGjvkjKp60.Items[ZGjvkjKp60.Items.Count - 1].Focused = true;
+                ZGjvkjKp60.EnsureVisible(ZGjvkjKp60.Items.Count - 1);
+                r.DoWork();
+            }
+            Cursor.Current = Cursors.Default;
+            UseWaitCursor = false;
+            if (builder.Length > 0)
+            {
+                MessageBox.Show(this, FreeVideoToApp.Utils.GetLocalizedString("Unable to add some source file(s) to convert list.") + "\r\n" + builder.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("AddList - Finish");
+            }
+            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
+        }
+
+        private void UpdateSelectedIndex()
+        {
+            uZ7vHk3r00 = -1;
+            if ((ZGjvkjKp60.Items.Count != 0) && (ZGjvkjKp60.SelectedItems.Count == 1))
+            {
+                uZ7vHk3r00 = ZGjvkjKp60.SelectedItems[0].Index;
+            }
+            UpdateButtons();
+        }
+
+        private void bDelSelect_Click(object e, EventArgs o)
+        {
+            ZGjvkjKp60.BeginUpdate();
+            int count = ZGjvkjKp60.SelectedItems.Count;
+            if (count < 1)
+            {
+                ZGjvkjKp60.EndUpdate();
+                return;
+            }
+            int recToSel = ZGjvkjKp60.SelectedItems[0].Index;
+            for (int i = 0; i < count; i++)
+            {
+                if (string.Equals(DGov4fslPt.FileName, ZGjvkjKp60.SelectedItems[0].Text))
+                {
+                    PlayMenuItem_Click(OqkbYN2ENm, new EventArgs());
+                }
+                ZGjvkjKp60.SelectedItems[0].Remove();
+            }
+            if (ZGjvkjKp60.Focused && (ZGjvkjKp60.FocusedItem != null))
+            {
+                ZGjvkjKp60.FocusedItem.Selected = true;
+                ZGjvkjKp60.FocusedItem.EnsureVisible();
+            }
+            else if (ZGjvkjKp60.Items.Count != 0)
+            {
+                if (recToSel >= ZGjvkjKp60.Items.Count)
+                {
+                    recToSel = ZGjvkjKp60.Items.Count - 1;
+                }
+                ZGjvkjKp60.Items[recToSel].Focused = true;
+                ZGjvkjKp60.Items[recToSel].Selected = true;
+            }
+            ZGjvkjKp60.Focus();
+            ZGjvkjKp60.EndUpdate();
+            r.DoWork();
+            UpdateSelectedIndex();
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("bDelSelect() - Finish");
+            }
+            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
+        }
+
+        private void FileList_SelectedIndexChanged(object e, EventArgs o)
+        {
+            Q34bXttU5a.Stop();
+            Q34bXttU5a.Start();
+            ZGjvkjKp60.Refresh(false);
+            if (DGov4fslPt.IsOpen)
+            {
+                DGov4fslPt.Close();
+                OqkbYN2ENm.Text = GetPlayMenuItemText();
+            }
+        }
+
+        private void AudioStreamsSel_Click(object e, EventArgs o)
+        {
+            ConversionItem tag = GetSelectedConversionItem();
+            if (tag != null)
+            {
+                int index = 0;
+                ConversionInfo info = (ConversionInfo)tag.Info;
+                info.SelectedAudioTrackIds[0] = index;
+                (e as ToolStripMenuItem).Checked = true;
+            }
+        }
+
+        private void bClearList_Click(object e, EventArgs o)
+        {
+            ZGjvkjKp60.Items.Clear();
+            r.DoWork();
+            UpdateSelectedIndex();
+        }
+    }
+}

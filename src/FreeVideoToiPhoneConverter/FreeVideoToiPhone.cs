@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Drawing;
+using System.Text;
+using System.Reflection;
+using System.Diagnostics;
+using System.Resources;
+using System.Runtime.CompilerServices;
+
+using DVDVideoSoft.PresetEditor;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.VideoUtils;
+
+namespace FreeVideoToApp
+{
+    public sealed partial class Main : DvsMain
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OnStartProcessingItem(object /*VideoConverter*/ sender, EventArgs<int> itemIndex)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new EventHandler<EventArgs<int>>(OnStartProcessingItem), new object[] { sender, itemIndex });
+                return;
+            }
+            dcivFAVUYP.RemoveLastProcessString();
+            dcivFAVUYP.SetProgress(1);
+            dcivFAVUYP.AddProcessString(new ProcessingString(dCOv3pJxvm[itemIndex.Value].FileName, dcivFAVUYP.GetColor(ProgressColorKind.Current)));
+            dcivFAVUYP.AddProcessString(new ProcessingString(ProcessingString.StringKind.InProgress));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ProcessVideoConvertFinished(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("Conversion finished");
+            }
+
+            dcivFAVUYP.RemoveLastProcessString();
+            this.Text = GetAppTitleWithVersion();
+            ChangeProgressState(UIProgressState.NoProgress);
+
+            if (e.Cancelled)
+            {
+                JYLSwtp4o().HideAndClear();
+                showOfferScreen = false;
+                return;
+            }
+
+            showOfferScreen = true;
+
+            #region Проверка результатов
+
+            int warningsCount = 0;
+
+            //Формируем отчет о результатах конвертации
+
+            foreach(BasicErrorInfo eti in ue7sxgT7Y().ErrorInfos)
+            {
+                if (eti == null)
+                    continue;
+                ++warningsCount;
+            }
+
+            StringBuilder completedSb = new StringBuilder();
+            Functions.FinishSound finishSound;
+
+            if (warningsCount > 0)
+            {
+                finishSound = Functions.FinishSound.Stopped;
+                completedSb.AppendFormat("Errors: {0}{1}", warningsCount.ToString(), IhUUsCwXMNcTma1xlr());
+
+                if (Log.IsErrorEnabled)
+                {
+                    Log.Error(completedSb.ToString());
+                }
+            }
+            else
+            {
+                finishSound = Functions.FinishSound.Success;
+                completedSb.Append(an());
+
+                if (Log.IsInfoEnabled)
+                {
+                    Log.Info(completedSb.ToString());
+                }
+            }
+
+            Functions.PlayFinishSound(finishSound);
+
+            #endregion
+
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("Raising OnAllItemsComplete");
+            }
+
+            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnAllItemsComplete, null, new Point(CJivrFG2dk().VideoWidth, CJivrFG2dk().VideoHeight), null);
+
+            if (Log.IsTraceEnabled)
+            {
+                Log.Trace("Raising PostConvert");
+            }
+
+            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.PostConvert, this, Pv7XhCW8R(), warningsCount);
+
+            object completed = Qx3vAG71o8.Get(DVDVideoSoft.AppFxApi.Defs.PN.Completed);
+            A9wvdEQyH9 = A9wvdEQyH9 & (completed != null && (bool)completed);
+
+            if (p.Get(DVDVideoSoft.AppFxApi.Defs.PN.ShutDown, DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.Off) != DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.On)
+            {
+                //Показываем отчет
+
+                if (warningsCount == 0)
+                {
+                    JYLSwtp4o().AddProcessString(new ProcessingString(ProcessingString.StringKind.Success));
+                }
+                else if (warningsCount < ZGjvkjKp60.Items.Count)
+                {
+                    JYLSwtp4o().AddProcessString((string)VmUkr4pemwlxaxekoi(), FormProgress.CommonIcons.Info, JYLSwtp4o().GetColor(ProgressColorKind.Current));
+                }
+                else
+                {
+                    JYLSwtp4o().AddProcessString((string)LgxtVvK5fhUWT8clYR(), FormProgress.CommonIcons.Error, JYLSwtp4o().GetColor(ProgressColorKind.Error));
+                }
+
+                JYLSwtp4o().DisplayMode = ProgressDisplayMode.Completed;
+
+                if (A9wvdEQyH9)
+                {
+                    JYLSwtp4o().HideAndClear();
+
+                    if (Log.IsTraceEnabled)
+                    {
+                        Log.Trace("Progress window closed");
+                    }
+
+                    StartProgressTimer(0);
+                }
+
+                if (Log.IsTraceEnabled)
+                {
+                    Log.Trace("Conversion report shown");
+                }
+            }
+            else
+            {
+                JYLSwtp4o().HideAndClear();
+
+                if (Log.IsTraceEnabled)
+                {
+                    Log.Trace("Shutting down");
+                }
+
+                Functions.Shutdown(false, true);
+                StartProgressTimer(50);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void StartProgressTimer(int progress)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new VoidIntDelegate(this.StartProgressTimer), progress);
+                return;
+            }
+            yUdvwku6ul = 0;
+            t9Mvp88eBT = progress;
+            ff3b5XH5lL.Enabled = true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void CategoryComboBoxSelectCategory()
+        {
+            int selIndex = f06brmXYrx.SelectedIndex;
+
+            f06brmXYrx.Items.Clear();
+
+            foreach(string categName in AovvGYH0M5.Categories)
+            {
+                string localizedCategName = (string)JBUvX97t2G.GetObject(categName);
+
+                f06brmXYrx.Items.Add(string.IsNullOrEmpty(localizedCategName) ? categName : localizedCategName);
+            }
+
+            if (selIndex == -1)
+            {
+                selIndex = GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.LastCategoryIndex, f06brmXYrx.SelectedIndex);
+            }
+
+            if (selIndex >= f06brmXYrx.Items.Count || selIndex == -1)
+            {
+                f06brmXYrx.SelectedIndex = DefaultCategoryIndex(AovvGYH0M5.DefaultCategory);
+                return;
+            }
+
+            f06brmXYrx.SelectedIndex = selIndex;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void FillPresetComboBox(int category)
+        {
+            if (category >= AovvGYH0M5.Categories.Count)
+            {
+                category = 0;
+            }
+
+            if (category == -1)
+            {
+                return;
+            }
+
+            int selIndex = GRibZUiuiV.SelectedIndex;
+
+            string categFilter = AovvGYH0M5.Categories[category];
+            IList<Preset> list = new List<Preset>();
+
+            foreach(Preset preset in AovvGYH0M5.Presets)
+            {
+                if (preset.Category == categFilter)
+                {
+                    list.Add(preset);
+                }
+            }
+
+            GRibZUiuiV.SetItems(GuiLib.CreateCustomItemsList(list));
+
+            if (selIndex >= GRibZUiuiV.Items.Count || selIndex == -1)
+            {
+                if (GRibZUiuiV.Items.Count > 0)
+                {
+                    int lastIndex = GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.LastPresetIndex, 0);
+
+                    if (lastIndex == -1 || GRibZUiuiV.Items.Count <= lastIndex)
+                    {
+                        GRibZUiuiV.SelectedIndex = 0;
+                    }
+                    else
+                    {
+                        GRibZUiuiV.SelectedIndex = lastIndex;
+                    }
+                }
+            }
+            else
+            {
+                GRibZUiuiV.SelectedIndex = selIndex;
+            }
+
+            GRibZUiuiV.Refresh();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private int DefaultCategoryIndex(string defCateg)
+        {
+            string localizedDefCateg = (string)JBUvX97t2G.GetObject(defCateg);
+
+            if (!string.IsNullOrEmpty(localizedDefCateg))
+            {
+                defCateg = localizedDefCateg;
+            }
+
+            return f06brmXYrx.Items.IndexOf(defCateg);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void CreateHoverButtonImages()
+        {
+            try
+            {
+                iVHbGHb6NG.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.btn_open.png")));
+                TU1bilkaIj.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.btn_edit_mp4.png")));
+                ZGNbdHvWat.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.advanced_settings.png")));
+                V2dbAOCP3N.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.icon_button.png")));
+            } 
+            catch
+            {
+            }
+
+            if (!FormattingFunctions.IsTrueValue(propman[App_TagsEditingEnabled_EN]))
+            {
+                Towvz66XH2.Visible = false;
+            }
+
+            gDDv95Xisl.Filter = GetInputFileFilter();
+
+            if (string.IsNullOrEmpty(gDDv95Xisl.Filter))
+            {
+                gDDv95Xisl.Filter = VideoDefs.AllVideoFormatsFileDialogFilter;
+            }
+        }
+    }
+}

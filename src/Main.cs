@@ -1,0 +1,214 @@
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.VideoUtils;
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+namespace FreeVideoToApp
+{
+  public sealed partial class Main : DvsMain
+  {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void FillCategories()
+    {
+      string cultureName;
+      EOZvlhxy13 = NativeMethods.IsThemeActive() == 0;
+      f06brmXYrx.DropDown -= new EventHandler(ah);
+      f06brmXYrx.Items.Clear();
+      foreach (string str in AovvGYH0M5.Categories)
+      {
+        cultureName = (string) JBUvX97t2G.GetString(str);
+        f06brmXYrx.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
+      }
+      f06brmXYrx.DropDown += new EventHandler(ah);
+      aa();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void UpdateThemeLayout(bool adjust)
+    {
+      string themeValue = (string) null;
+      if (adjust)
+        this.r.Adjust(this.themeLoader.IsBorderless, adjust);
+      if (this.themeLoader.Loaded)
+        themeValue = this.themeLoader.GetProperty(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1802));
+      this.p86buRSNKs.Visible = string.IsNullOrEmpty(themeValue) || !FormattingFunctions.IsFalseValue(themeValue);
+      this.TZsbthxsRM.Visible = this.p86buRSNKs.Visible;
+      if (adjust)
+        this.r.AdjustOnDpiChange();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    protected override bool LoadPresets()
+    {
+      this.AovvGYH0M5 = new PresetCollection();
+      string resFileName = this.GetProfileXmlFileName();
+      string profilesFileName = this.appRoamingPath + resFileName;
+      string appProfilesFileName = this.propman[Defs.PN.AppPath.ToString()] + resFileName;
+      string text;
+      if (!File.Exists(profilesFileName))
+      {
+        try
+        {
+          File.Copy(appProfilesFileName, profilesFileName);
+        }
+        catch
+        {
+          if (Main.Log.IsErrorEnabled)
+            Main.Log.Error(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1856) + appProfilesFileName + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1900) + profilesFileName + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1908));
+          return false;
+        }
+      }
+      try
+      {
+        this.AovvGYH0M5.Load(profilesFileName);
+      }
+      catch (Exception)
+      {
+        if (!this.HIOvfXIJZ4)
+        {
+          this.HIOvfXIJZ4 = true;
+          text = Path.GetDirectoryName(profilesFileName) + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1914) + Path.GetFileNameWithoutExtension(profilesFileName) + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1920) + Path.GetExtension(profilesFileName);
+          text = FileUtils.AppendIndexToFileName(text);
+          File.Move(profilesFileName, text);
+          return this.LoadPresets();
+        }
+        return false;
+      }
+      return true;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void UpdateButtonsState()
+    {
+      this.K1Iv6NVsFv.Enabled = this.ZGjvkjKp60.SelectedIndices.Count > 0;
+      if (this.Qx3vAG71o8 is DummyExtender)
+      {
+        this.Towvz66XH2.Enabled = this.K1Iv6NVsFv.Enabled;
+      }
+      else
+      {
+        if (Main.Log.IsTraceEnabled)
+          Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1952));
+        this.Qx3vAG71o8.DoAction(Defs.ACT.CheckButtonsState, (Form) null, (object) null, (object) null);
+      }
+      this.t.Enabled = this.ZGjvkjKp60.Items.Count > 0;
+      this.TU1bilkaIj.Enabled = this.ZGjvkjKp60.Items.Count > 1 && this.ZGjvkjKp60.SelectedItems.Count == 1;
+      this.iVHbGHb6NG.Enabled = this.TU1bilkaIj.Enabled;
+      this.TU1bilkaIj.Enabled = this.ZGjvkjKp60.SelectedIndices.Count != 0 && this.ZGjvkjKp60.Items.Count > 1;
+      foreach (int num in this.ZGjvkjKp60.SelectedIndices)
+      {
+        if (num == this.ZGjvkjKp60.Items.Count - 1)
+          this.TU1bilkaIj.Enabled = false;
+      }
+      this.iVHbGHb6NG.Enabled = this.ZGjvkjKp60.SelectedIndices.Count != 0 && this.ZGjvkjKp60.Items.Count > 1;
+      foreach (int num in this.ZGjvkjKp60.SelectedIndices)
+      {
+        if (num == 0)
+          this.iVHbGHb6NG.Enabled = false;
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private string GetOutputFolder()
+    {
+      if (this.GetProvider() == null || string.IsNullOrEmpty(this.GetProvider().GetString(Defs.PN.LastOutputFolder)))
+        return this.appPersonalProfileDir;
+      return this.GetProvider().GetString(Defs.PN.LastOutputFolder) + (this.v7EvMVLxTj.Text.EndsWith(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2024)) ? "" : FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2030));
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void ApplyCulture(string culture)
+    {
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2036) + culture);
+      this.locMgr.WriteCurrentCulture();
+      this.locMgr.ApplyCultureForAll(culture);
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2102));
+      this.Qx3vAG71o8.DoAction(Defs.ACT.OnFinalCultureChanged, (Form) this, (object) null, (object) null);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void ApplyTheme(string theme)
+    {
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2182) + theme);
+      this.themeLoader.Load(theme);
+      if (this.r.Initialized)
+        this.r.Adjust(this.themeLoader.IsBorderless, true);
+      this.SetTheme(true);
+      this.UpdateThemeLayout(true);
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2254));
+      this.Qx3vAG71o8.DoAction(Defs.ACT.OnAppThemeChanged, (Form) this, (object) this.themeLoader, (object) null);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnCheckForUpdatesClick(object sender, EventArgs e)
+    {
+      this.CheckForUpdates(false);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CancelProcessing()
+    {
+      this.ue7sxgT7Y().Cancel();
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2326));
+      this.Qx3vAG71o8.DoAction(Defs.ACT.OnProcessingCancelled, (Form) this, (object) null, (object) null);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    protected override bool CheckForPrerequisites()
+    {
+      bool flag = VideoFunctions.CheckForAVConverter();
+      if (!flag)
+        throw new ModuleMissingException(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2406));
+      return flag;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void BeforeSetCulture()
+    {
+      this.SuspendLayout();
+      foreach (Control control in this.yHIUlGr98())
+        control.Visible = false;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void AfterSetCulture()
+    {
+      foreach (Control control in this.yHIUlGr98())
+        control.Visible = true;
+      this.ResumeLayout();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void SetCulture(string culture)
+    {
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2432) + culture);
+      this.Text = GetAppTitleWithVersion();
+      if (this.r.Initialized)
+        this.r.SetSingleCategoryMode(this.AovvGYH0M5.Categories.Count == 1 && this.AovvGYH0M5.Categories[0] == FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2470));
+      this.JYLSwtp4o().SetCaptionBase(Application.ProductName, true);
+      this.f06brmXYrx.DropDown -= new EventHandler(ah);
+      this.aa();
+      this.f06brmXYrx.DropDown += new EventHandler(ah);
+      if (this.r.Initialized)
+      {
+        this.r.Adjust(this.themeLoader.IsBorderless);
+        this.r.AdjustOnDpiChange();
+      }
+      if (Main.Log.IsTraceEnabled)
+        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2476));
+      this.Qx3vAG71o8.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
+      if (this.ZGjvkjKp60.Items.Count > 0)
+        this.jUcHDMKYn((object) this.ZGjvkjKp60, new EventArgs());
+    }
+  }
+}

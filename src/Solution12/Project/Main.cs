@@ -1,0 +1,362 @@
+using System;
+using System.ComponentModel;
+using System.Collections;
+using System.Resources;
+using System.Windows.Forms;
+using System.IO;
+using System.Collections.Generic;
+using System.Text;
+
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.AVConverter;
+using Defs = DVDVideoSoft.AppFxApi.Defs;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.PresetEditor;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.VideoUtils;
+
+namespace FreeVideoToApp
+{
+   public sealed partial class Main : DvsMain
+   {
+      public  override void SetTheme(bool createBackgrounds)
+      {
+         if (themeLoader.Loaded)
+         {
+            ZGjvkjKp60.BorderStyle = themeLoader.IsBorderless ? BorderStyle.None : BorderStyle.FixedSingle;            
+            v7EvMVLxTj.BorderStyle = themeLoader.IsBorderless ? BorderStyle.None : BorderStyle.FixedSingle;            
+
+            base.SetTheme(createBackgrounds);
+         }
+      }
+
+      private void ConvertItems(IList<ConversionItem> items)
+      {
+         if (Log.IsDebugEnabled)
+            Log.Debug("> converting");
+
+         bool extMp3 = (PresetInfo.Extension.ToLower() == AudioFormat.GetFormatExt(AudioFormat.ID.MP3));
+
+         bool addMp4ForiTunes = false;
+
+         try
+         {
+            addMp4ForiTunes = this.IsiTunes4NetPresent() && Convert.ToInt32(this.p.GetInt(Defs.PN.CreateITunesPlaylist.ToString())) == 1;
+         }
+         catch
+         {
+            // suppress
+         }
+
+         bool chekced = false;
+
+         try
+         {
+            chekced = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
+         }
+         catch
+         {
+            // suppress
+         }
+
+         addMp4ForiTunes &= chekced;
+
+         addMp4ForiTunes &= extMp3 || PresetInfo.Extension.ToLower() == VideoDefs.GetFormatExt(VideoDefs.Format.M4V);
+
+         dcivFAVUYP = this.CreateProgressDlg();
+         dcivFAVUYP.SetProgress(1);
+         dcivFAVUYP.SetTotalProgress(1);
+
+
+         Preset preset = PresetInfo;
+
+         if (Log.IsInfoEnabled)
+            Log.Info(string.Format("Conversion preset: name = '{0}', description = '{1}'", preset.Name, preset.Description));
+
+         this.Converter.Convert(items, preset, addMp4ForiTunes);
+
+         if (Log.IsDebugEnabled)
+            Log.Debug("< converting");
+      }
+
+      private Preset PresetInfo
+      {
+         get
+         {
+            if (GRibZUiuiV.SelectedItem == null)
+               return null;
+
+            return ((GRibZUiuiV.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset);
+         }
+      }
+
+      private ConversionItem ProduceOutputName(ConversionItem e)
+      {
+         string outFile = FileUtils.MakeSafeName(this.NamingTemplate.MakeName(Path.GetFileName(e.FileName), true));
+
+         e.OutFileName = Path.Combine(this.DestFolder, outFile);
+
+         return e;
+      }
+
+      private ConversionItem CheckFileOutputName(int idx, string fileExt, bool isSelection, List<string> addedNames)
+      {
+         ConversionItem ci;
+
+         if (isSelection)
+         {
+            ci = ((ConversionItem) ZGjvkjKp60.SelectedItems[idx].Tag);
+         }
+         else
+         {
+            ci = ((ConversionItem) ZGjvkjKp60.Items[idx].Tag);
+         }
+
+         ProduceOutputName(ci);
+
+         if (File.Exists(ci.OutFileName))
+         {
+            ci.OutFileName = FileUtils.AppendIndexToFileName(ci.OutFileName);
+         }
+
+         string newFileName = Path.GetFileNameWithoutExtension(ci.OutFileName);
+
+         if (addedNames.Contains(newFileName))
+         {
+            ci.OutFileName = Path.GetDirectoryName(ci.OutFileName) + "\\" + FileUtils.AppendIndexToFileName(newFileName) + Path.GetExtension(ci.OutFileName);
+         }
+
+         if (Path.GetExtension(ci.OutFileName).ToLower() != fileExt.ToLower())
+         {
+            ci.OutFileName = Path.ChangeExtension(ci.OutFileName, fileExt);
+         }
+
+         return ci;
+      }
+
+      private void UpdateSelectedItems(IList<ConversionItem> items)
+      {
+         for (int i = 0; i < ZGjvkjKp60.SelectedItems.Count; i++)
+         {
+            ZGjvkjKp60.SelectedItems[i].Tag = items[i];
+         }
+      }
+
+      private IList<ConversionItem> GetConversionItems(bool isSelection)
+      {
+         List<ConversionItem> items = new List<ConversionItem>();
+
+         Preset presetInfo = this.PresetInfo;
+
+         List<string> addedNames = new List<string>();
+
+         if (isSelection)
+         {
+            for (int i = 0; i < ZGjvkjKp60.SelectedItems.Count; i++)
+            {
+               items.Add(CheckFileOutputName(i, presetInfo.Extension, isSelection, addedNames));
+               addedNames.Add(Path.GetFileNameWithoutExtension(items[i].OutFileName));
+            }
+         }
+         else
+         {
+            for (int i = 0; i < ZGjvkjKp60.Items.Count; i++)
+            {
+               items.Add(CheckFileOutputName(i, presetInfo.Extension, isSelection, addedNames));
+               addedNames.Add(Path.GetFileNameWithoutExtension(items[i].OutFileName));
+            }
+         }
+
+         return items;
+      }
+
+      public void AddItemToList(string fileName)
+      {
+         foreach (ListViewItem existing in ZGjvkjKp60.Items)
+         {
+            if (string.Compare(existing.Text, fileName, true) == 0)
+               throw new FileAdditionException("", FileAdditionException.ErrorTypeEnum.AlreadyExist);
+         }
+
+         this.Converter.Open(fileName);
+
+         double dur = -1;
+
+         ConversionInfo info = new ConversionInfo();
+
+         try
+         {
+            info.SelectedVideoTrackId = this.Converter.FirstVideoTrackIndex;
+         }
+         catch (Exception e)
+         {
+            if (Log.IsErrorEnabled)
+               Log.Error("AVC: Can't get video track info: " + e);
+         }
+
+         try
+         {
+            dur = vSoviqKOxw.Duration;
+
+            info.Duration = dur;
+
+            info.OriginalFrameRate = vSoviqKOxw.OriginalFrameRate;
+         }
+         catch (Exception e)
+         {
+            if (Log.IsErrorEnabled)
+               Log.Error("AVC: Can't get file related info: " + e);
+         }
+
+         string durationText;
+
+         if (dur == -1)
+         {
+            durationText = string.Empty;
+         }
+         else
+         {
+            TimeSpan duration = new TimeSpan((long)(dur * Math.Pow(10, 7)));
+
+            durationText = duration.ToString().Substring(0, 8);
+         }
+
+         if (Log.IsInfoEnabled)
+         {
+            StringBuilder log = new StringBuilder();
+
+            double sizeMb = new FileInfo(fileName).Length / 1024f / 1024f;
+
+            log.AppendFormat("Adding file: {0}, duration: {1}, size: {2:0.00} MB", fileName, dur.ToString(), sizeMb);
+
+            Log.Info(log.ToString());
+         }
+
+         ListViewItem item = ZGjvkjKp60.Items.Add(fileName);
+         item.SubItems.Add(durationText);
+
+         this.NamingTemplate.Extension = PresetExt();
+
+         TrackSet tracks = this.Converter.GetAudioTracks() as TrackSet;
+
+         this.Converter.Close();
+
+         if (tracks.Tracks.Length > 0)
+         {
+            info.SelectedAudioTrackIds[0] = 0;
+         }
+         else
+         {
+            info.SelectedAudioTrackIds.Clear();
+         }
+
+         try
+         {
+            if (this.MediaTagsReader != null && VideoDefs.IsTaggableFormat(fileName))
+            {
+               TagsInfo tags = (this.MediaTagsReader as IMediaTagsReader).Read(fileName);
+
+               if (tags != null)
+               {
+                  info.Artist  = tags.Artist;
+                  info.Title   = tags.Title;
+                  info.Genre   = tags.Genre;
+                  info.Album   = tags.Album;
+                  info.Year    = tags.Year;
+                  info.Comment = tags.Comment;
+                  info.Track   = tags.Track;
+                  info.ArtworkFileName = tags.ArtworkFileName;
+               }
+            }
+         }
+         catch (Exception e)
+         {
+            if (Log.IsErrorEnabled)
+               Log.Error("Media tags reading exception: " + e);
+         }
+
+         item.Tag = new ConversionItem(fileName, Path.GetFileNameWithoutExtension(fileName), info, tracks);
+
+         uZ7vHk3r00 = item.Index;
+
+         if (Log.IsTraceEnabled)
+            Log.Trace("File added to list");
+
+         Qx3vAG71o8.DoAction(Defs.ACT.AddItem, this, null, null);
+      }
+
+      private bool IsiTunes4NetPresent()
+      {
+         if (this.xWNvtX52UI == null)
+         {
+            this.xWNvtX52UI = false;
+
+            try
+            {
+               this.xWNvtX52UI = iTunesHelper.IsITtunesInstalled;
+            }
+            catch
+            {
+               // suppress
+            }
+         }
+
+         return (bool)this.xWNvtX52UI;
+      }
+
+      private string PresetExt()
+      {
+         Preset presetInfo = this.PresetInfo;
+         if (presetInfo != null)
+            return presetInfo.Extension;
+         else
+            return "";
+      }
+
+      private ConversionItem GetFirstConversionItem()
+      {
+         return ZGjvkjKp60.SelectedIndices.Count == 1 ? (ConversionItem)ZGjvkjKp60.Items[ZGjvkjKp60.SelectedIndices[0]].Tag : null;
+      }
+
+      private void SelectPreset(Preset val)
+      {
+         int idx = GRibZUiuiV.IndexOf(val);
+
+         if (idx == -1)
+         {
+            idx = AovvGYH0M5.Presets.IndexOf(val);
+
+            if (idx == -1)
+               return;
+
+            f06brmXYrx.SelectedIndex = GetCategoryIndex(val.Category);
+
+            idx = GRibZUiuiV.IndexOf(val);
+         }
+
+         GRibZUiuiV.SelectedIndex = idx;
+         GRibZUiuiV.Refresh();
+      }
+
+      private void btnBrowseOutFolder_Click(object sender, EventArgs e)
+      {
+         if (cNwvCmKTjJ.ShowDialog() == DialogResult.OK)
+         {
+            v7EvMVLxTj.Text = cNwvCmKTjJ.SelectedPath;
+            v7EvMVLxTj.Tag = true;
+            v7EvMVLxTj.Refresh();
+         }
+      }
+
+      private void OpenOutFolder(object o, EventArgs e)
+      {
+         string folder = this.DestFolder;
+
+         Directory.CreateDirectory(folder);
+
+         FileUtils.OpenDirectory(folder);
+      }
+   }
+}

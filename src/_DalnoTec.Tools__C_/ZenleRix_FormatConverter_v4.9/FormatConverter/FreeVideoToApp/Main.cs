@@ -1,0 +1,337 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Windows.Forms;
+
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.AVConverter;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.Resources;
+using DVDVideoSoft.PresetEditor;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.VideoUtils;
+
+namespace FreeVideoToApp
+{
+    public sealed partial class Main : DvsMain
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void EditPresetsButton_Click(object e, EventArgs o)
+        {
+            IPresetEditor presetEditor;
+            int formatIndex, presetIndex;
+            Preset currentPreset;
+            Preset selectedPreset;
+
+            presetEditor = MbVNvp75p();
+
+            if (presetEditor == null)
+            {
+                return;
+            }
+
+            formatIndex = f06brmXYrx.SelectedIndex;
+            presetIndex = GRibZUiuiV.SelectedIndex;
+
+            q.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), ue7sxgT7Y().GetCapability());
+
+            if (!(Qx3vAG71o8 is DummyExtender) && !q.ContainsKey((string)n24Nhxb1V6JZ8PTL3SX(presetEditor)))
+            {
+                q.Set((string)n24Nhxb1V6JZ8PTL3SX(presetEditor), Qx3vAG71o8);
+            }
+
+            bb(presetEditor, AovvGYH0M5);
+
+            if (GRibZUiuiV.SelectedItem != null)
+            {
+                currentPreset = (GRibZUiuiV.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
+            }
+            else
+            {
+                currentPreset = new Preset();
+            }
+
+            if (presetEditor.ShowModal(this, q, currentPreset, out selectedPreset))
+            {
+                AovvGYH0M5 = (PresetCollection)bc(presetEditor);
+                AovvGYH0M5.Save();
+
+                ab(f06brmXYrx.SelectedIndex);
+
+                f06brmXYrx.Items.Clear();
+
+                foreach (string category in AovvGYH0M5.Categories)
+                {
+                    f06brmXYrx.Items.Add(category);
+                }
+
+                if (formatIndex >= f06brmXYrx.Items.Count)
+                {
+                    formatIndex = 0;
+                }
+
+                aa();
+
+                f06brmXYrx.SelectedIndex = formatIndex;
+
+                if (presetIndex < GRibZUiuiV.Items.Count && presetIndex > 0)
+                {
+                    GRibZUiuiV.SelectedIndex = presetIndex;
+                }
+                else
+                {
+                    GRibZUiuiV.SelectedIndex = GRibZUiuiV.Items.Count > 0 ? 0 : -1;
+                }
+
+                ot2iQXvfGnSZXJD4RT6(GRibZUiuiV);
+                ot2iQXvfGnSZXJD4RT6(f06brmXYrx);
+            }
+
+            if (selectedPreset != null)
+            {
+                uyGKq6DbN(selectedPreset);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Timer_Tick(object e, EventArgs o)
+        {
+            yUdvwku6ul += (e as Timer).Interval;
+
+            if (yUdvwku6ul > t9Mvp88eBT)
+            {
+                hONnLlbIRWIXy1nKheQ(this);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OptionsMenuItem_Click(object e, EventArgs o)
+        {
+            string playlistEnabled;
+
+            if (DvsMain.Log.IsDebugEnabled)
+            {
+                DvsMain.Log.Debug("Setup::main::FormClosing::1");
+            }
+
+            playlistEnabled = propman[iTunesPlaylistEnabled_PN];
+
+            if (!string.IsNullOrEmpty(playlistEnabled) && bd(playlistEnabled, "PlaylistValueA") && bd(playlistEnabled, "PlaylistValueB"))
+            {
+                p.Set(OptionsForm.ITunesInstalled_PN, wXMnpZgfK());
+            }
+            else
+            {
+                p.Set(OptionsForm.ITunesInstalled_PN, false);
+            }
+
+            p.Set(Defs.PN.AvailableThemes.ToString(), availableThemes);
+            p.Set(Defs.PN.CurrentTheme.ToString(), themeLoader != null ? themeLoader.Name : "");
+            p.Set(Defs.PN.CurrentCulture.ToString(), locMgr.CurrentCulture);
+            p.Set(Defs.PN.VersionStr.ToString(), versionStr);
+
+            wBcEDbXkx();
+
+            if (DvsMain.Log.IsTraceEnabled)
+            {
+                DvsMain.Log.Trace("Setup::main::FormClosing::2");
+            }
+
+            Qx3vAG71o8.DoAction(Defs.ACT.BeforeConfigurationChanged, this, GetProvider(), null);
+
+            if (wBcEDbXkx().ShowModal(p) == DialogResult.OK)
+            {
+                ((IPropsSaveToHelper)p).SaveTo(new RegistryPropsWriter(appRegKey));
+            }
+
+            if (DvsMain.Log.IsTraceEnabled)
+            {
+                DvsMain.Log.Trace("Setup::main::FormClosing::3");
+            }
+
+            Qx3vAG71o8.DoAction(Defs.ACT.ConfigurationChanged, this, GetProvider(), null);
+
+            if (DvsMain.Log.IsDebugEnabled)
+            {
+                DvsMain.Log.Debug("Setup::main::FormClosing::4");
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OutputBrowseButton_Click(object e, EventArgs o)
+        {
+            jNMxVUO2C().Extension = ad();
+            jNMxVUO2C().ShowDialog(this);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void EditItemsMenuItem_Click(object e, EventArgs o)
+        {
+            IList<ConversionItem> items = FoROjwR4v(true);
+
+            if (mG8TjCL87().ShowModal(this, items))
+            {
+                cfVWgFZHQ(items);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void FilesContextMenu_Opening(object e, CancelEventArgs o)
+        {
+            bool singleSelection;
+            ConversionItem item;
+            TrackSet trackSet;
+            ToolStripItem trackMenuItem;
+            ConversionInfo info;
+            ToolStripMenuItem selectedTrackMenuItem;
+
+            u.Enabled = ZGjvkjKp60.SelectedItems.Count == 1;
+            U7DbUx8RpL.Enabled = u.Enabled && Towvz66XH2.Enabled;
+            v.Enabled = ZGjvkjKp60.Items.Count > 0;
+            T4PbRhPXfY.Enabled = v.Enabled;
+
+            singleSelection = ZGjvkjKp60.SelectedItems.Count == 1;
+
+            OqkbYN2ENm.Enabled = singleSelection && AudioFormat.IsPlayable(ZGjvkjKp60.SelectedItems[0].Text);
+            BkNbVIRAGK.Enabled = OqkbYN2ENm.Enabled;
+
+            bbqbe2sudd.DropDownItems.Clear();
+
+            if (!singleSelection)
+            {
+                return;
+            }
+
+            item = (ConversionItem)ZGjvkjKp60.SelectedItems[0].Tag;
+            trackSet = item.TrackSet as TrackSet;
+
+            foreach (TrackSet.BasicTrackInfo track in trackSet.Tracks)
+            {
+                trackMenuItem = bbqbe2sudd.DropDownItems.Add(track.Name, null, new EventHandler(iqyPPoCSF));
+                trackMenuItem.Tag = track.InternalIndex;
+            }
+
+            info = (ConversionInfo)item.Info;
+
+            if (info.SelectedAudioTrackIds.Length > 0)
+            {
+                selectedTrackMenuItem = bbqbe2sudd.DropDownItems[info.SelectedAudioTrackIds[0]] as ToolStripMenuItem;
+
+                selectedTrackMenuItem.Checked = true;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DvdVideoConverterMenuItem_Click(object e, EventArgs o)
+        {
+            Process process = new Process();
+            StringBuilder builder;
+            string langid;
+
+            process.StartInfo.FileName = Programs.GetAppPath(appAsmName);
+
+            if (File.Exists(process.StartInfo.FileName))
+            {
+                process.StartInfo.Arguments = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
+                process.Start();
+
+                return;
+            }
+
+            builder = new StringBuilder(Programs.CompanyRootUrl);
+            langid = LocaleUtils.GetDvsLocaleId(System.Threading.Thread.CurrentThread.CurrentUICulture.Name, false);
+
+            if (!string.IsNullOrEmpty(langid))
+            {
+                builder.AppendFormat("{0}", langid);
+            }
+
+            builder.Append(Programs.GetProgramPageUrlSubstring(Programs.ID.FreeDVDVideoConverter));
+
+            Process.Start(builder.ToString());
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SelectAllMenuItem_Click(object e, EventArgs o)
+        {
+            foreach (ListViewItem listItem in ZGjvkjKp60.Items)
+            {
+                listItem.Selected = true;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RefreshMenuItem_Click(object e, EventArgs o)
+        {
+            jZQhZ2bURUgeDqLmIjZ(Q34bXttU5a);
+            dwjfqswTr();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void FilesListView_MouseUp(object e, MouseEventArgs o)
+        {
+            if (ZGjvkjKp60.SelectedIndices.Count == 0 && ZGjvkjKp60.Items.Count > 0)
+            {
+                ZGjvkjKp60.SelectedIndices.Add(ZGjvkjKp60.Items.Count - 1);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void PlayMenuItem_Click(object e, EventArgs o)
+        {
+            string fileName;
+            bool isAudio;
+
+            fileName = ZGjvkjKp60.Items[ZGjvkjKp60.SelectedIndices[0]].Text;
+            isAudio = !VideoDefs.IsVideoFormat(fileName);
+
+            if (isAudio && DGov4fslPt.IsOpen)
+            {
+                DGov4fslPt.Close();
+
+                JIexlbbro9yIyWYvepc(OqkbYN2ENm, I3WbFjbl7JcYie9jRpf());
+
+                return;
+            }
+
+            if (DGov4fslPt.IsOpen)
+            {
+                DGov4fslPt.Close();
+            }
+
+            DGov4fslPt.Open(fileName);
+
+            if (!DGov4fslPt.IsOpen)
+            {
+                JIexlbbro9yIyWYvepc(OqkbYN2ENm, I3WbFjbl7JcYie9jRpf());
+
+                return;
+            }
+
+            DGov4fslPt.Play(false);
+
+            if (isAudio)
+            {
+                JIexlbbro9yIyWYvepc(OqkbYN2ENm, bf());
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RestartMenuItem_Click(object e, EventArgs o)
+        {
+            Restart(true);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void NoOp_Click(object e, EventArgs o)
+        {
+        }
+    }
+}
