@@ -212,7 +212,7 @@ namespace FreeVideoToApp
             ConversionItem tag = GetSelectedConversionItem();
             if (tag != null)
             {
-                int index = 0;
+                int index = (int)(e as ToolStripMenuItem).Tag;
                 ConversionInfo info = (ConversionInfo)tag.Info;
                 info.SelectedAudioTrackIds[0] = index;
                 (e as ToolStripMenuItem).Checked = true;

@@ -112,6 +112,18 @@ namespace FreeVideoToApp
           SetLocation(((Main)mainForm).GRibZUiuiV, new Point(GetLocation(((Main)mainForm).f06brmXYrx).X, GetLocation(((Main)mainForm).GRibZUiuiV).Y));
         }
       }
+      public void SetSingleCategoryMode(bool e)
+      {
+        AdjustProfileCombo(e);
+      }
+      public void DoWork()
+      {
+        UpdateListColumn();
+      }
+      public void Invoke()
+      {
+        UpdateListColumn();
+      }
 
       internal static object GetName(object e)
       {

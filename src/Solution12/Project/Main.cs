@@ -125,7 +125,7 @@ namespace FreeVideoToApp
 
          if (addedNames.Contains(newFileName))
          {
-            ci.OutFileName = Path.GetDirectoryName(ci.OutFileName) + "\\" + FileUtils.AppendIndexToFileName(newFileName) + Path.GetExtension(ci.OutFileName);
+            ci.OutFileName = Path.GetDirectoryName(ci.OutFileName) + Path.DirectorySeparatorChar + FileUtils.AppendIndexToFileName(newFileName) + Path.GetExtension(ci.OutFileName);
          }
 
          if (Path.GetExtension(ci.OutFileName).ToLower() != fileExt.ToLower())

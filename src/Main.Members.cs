@@ -1,0 +1,398 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Resources;
+using System.Text;
+using System.Windows.Forms;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.AVConverter;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.PresetEditor;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.VideoUtils;
+
+namespace FreeVideoToApp
+{
+  /// <summary>
+  /// The window's fields, constructor, designer handlers and the members the other parts call.
+  /// </summary>
+  public sealed partial class Main : DvsMain
+  {
+    private const string PresetEditor_PN = "PresetEditor";
+    private const string iTunesPlaylistEnabled_PN = "iTunesPlaylistEnabled";
+    private const string App_TagsEditingEnabled_EN = "TagsEditingEnabled";
+
+    #region Designer fields
+    private IContainer components;
+    private FolderBrowserDialog folderBrowserDialog;
+    private OpenFileDialog openFilesDialog;
+    private ContextMenuStrip contextMenu;
+    private ToolStripMenuItem menuConvert, menuHelpContents, menuHelpAbout, menuBrowseOutDir, menuInputOpenDir, menuOption1;
+    private ToolStripMenuItem menuEdit, menuInputOpenFile, menuOption2, menuTopMost, menuQuit;
+    private ToolStripSeparator menuSeparator1, menuSeparator2, menuSeparator3, menuSeparator4, menuSeparator5;
+    private SaveFileDialog saveFileDialog;
+    private OpenFileDialog openFileDialog;
+    private Timer timer1, timer2;
+    private ToolTip toolTip;
+    private Button btnTool1, btnTool2, btnTool3, btnTool4, btnTool5, btnSelect, btnAbout, btnConvert, btnAction1, btnOpenDir, btnAction2;
+    private Label lblTitle, lblPreset, lblOutputDir, lblInfo;
+    private DoubleCombo cmbProfile;
+    private ComboBox cmbFormat;
+    private SkinListView fileList;
+    private ColumnHeader columnHeader1, columnHeader2;
+    private TextBox txtOutputDir;
+    #endregion
+
+    #region The designer's controls under the names the other parts use
+    private IContainer kCuvqOM00q { get { return components; } }
+    private SkinListView ZGjvkjKp60 { get { return fileList; } }
+    private DoubleCombo GRibZUiuiV { get { return cmbProfile; } }
+    private ComboBox f06brmXYrx { get { return cmbFormat; } }
+    private TextBox v7EvMVLxTj { get { return txtOutputDir; } }
+    private FolderBrowserDialog cNwvCmKTjJ { get { return folderBrowserDialog; } }
+    private OpenFileDialog gDDv95Xisl { get { return openFilesDialog; } }
+    private SaveFileDialog u3lbNAetqq { get { return saveFileDialog; } }
+    private OpenFileDialog MjibTgdyky { get { return openFileDialog; } }
+    private Timer ff3b5XH5lL { get { return timer1; } }
+    private Timer Q34bXttU5a { get { return timer2; } }
+    private Button DCVbvdn3Mp { get { return btnSelect; } }
+    private Button K1Iv6NVsFv { get { return btnTool2; } }
+    private Button t { get { return btnTool3; } }
+    private Button iVHbGHb6NG { get { return btnTool4; } }
+    private Button TU1bilkaIj { get { return btnTool5; } }
+    private Button ZGNbdHvWat { get { return btnAction1; } }
+    private Button Towvz66XH2 { get { return btnAction2; } }
+    private Button V2dbAOCP3N { get { return btnAbout; } }
+    private ToolStripMenuItem OqkbYN2ENm { get { return menuOption2; } }
+    private Label w { get { return lblPreset; } }
+    private Label p86buRSNKs { get { return lblTitle; } }
+    private Label TZsbthxsRM { get { return lblInfo; } }
+    private FormProgress s { get { return dcivFAVUYP; } }
+    #endregion
+
+    private readonly LayoutAdjuster r = new LayoutAdjuster();
+    private readonly MediaPlayer DGov4fslPt = new MediaPlayer();
+    private readonly IMediaTagsReader MediaTagsReader = new DVDVideoSoft.AVConverter.MediaTagsReader();
+    private IAppExtender Qx3vAG71o8;
+    private PresetCollection AovvGYH0M5;
+    private ResourceManager JBUvX97t2G;
+    private PropsProvider q, WSkvnsSOoj;
+    private IList<Control> rWlvPvvuCD;
+    private DVDVideoSoft.AVConverter.AVConverter vSoviqKOxw;
+    private FormProgress dAWvYRm8eY, dcivFAVUYP;
+    private MediaTagsWriter JQPv59uBT8;
+    private IPresetEditor AUTvLOyYFW;
+    private ToolTip CTSvKjhIye;
+    private OptionsForm LT6v8moQNB;
+    private TagsForm n;
+    private NameFormatForm nB9vVxEskO;
+    private IList<ConversionItem> dCOv3pJxvm;
+    private ToolStripMenuItem u, v, U7DbUx8RpL, T4PbRhPXfY, BkNbVIRAGK, bbqbe2sudd;
+    private bool e9lvjwdiNV, A9wvdEQyH9, HIOvfXIJZ4, EOZvlhxy13;
+    private bool? xWNvtX52UI;
+    private string eWRvQyh8Dd;
+    private int uZ7vHk3r00 = -1, yUdvwku6ul, t9Mvp88eBT;
+
+    public Main()
+    {
+      InitializeComponent();
+      JBUvX97t2G = new ResourceManager(typeof(Main));
+      Qx3vAG71o8 = new DummyExtender();
+      e9lvjwdiNV = Directory.Exists(Pv7XhCW8R());
+      u = AddContextMenuItem("Refresh", RefreshMenuItem_Click);
+      v = AddContextMenuItem("Select all", SelectAllMenuItem_Click);
+      U7DbUx8RpL = AddContextMenuItem("Edit tags...", EditItemsMenuItem_Click);
+      bbqbe2sudd = AddContextMenuItem("Audio track", NoOp_Click);
+      T4PbRhPXfY = AddContextMenuItem("Export list...", OnMenuExportClickedImpl);
+      AddContextMenuItem("Import list...", OnMenuImportClickedImpl);
+      AddContextMenuItem("Output file names...", OutputBrowseButton_Click);
+      BkNbVIRAGK = AddContextMenuItem("Free DVD Video Converter", DvdVideoConverterMenuItem_Click);
+      AddContextMenuItem("Restart", RestartMenuItem_Click);
+    }
+
+    private ToolStripMenuItem AddContextMenuItem(string text, EventHandler handler)
+    {
+      ToolStripMenuItem item = new ToolStripMenuItem(Utils.GetLocalizedString(text), null, handler);
+      contextMenu.Items.Add(item);
+      return item;
+    }
+
+    #region Designer handlers
+    private void OnMainLoad(object sender, EventArgs e)
+    {
+      formMain_LoadImpl(sender, e);
+      FillCategories();
+      CreateHoverButtonImages();
+      v7EvMVLxTj.Text = string.IsNullOrEmpty(GetProvider().GetString(Defs.PN.LastOutputFolder)) ? appPersonalProfileDir : GetProvider().GetString(Defs.PN.LastOutputFolder);
+      r.Init(this);
+      Application.Idle += new EventHandler(OnApplicationIdleImpl);
+      AddSelectedIndexChangedHandler(ZGjvkjKp60, new EventHandler(jUcHDMKYn));
+      AddLeaveHandler(v7EvMVLxTj, new EventHandler(ag));
+    }
+
+    private void OnMainShown(object sender, EventArgs e)
+    {
+      UpdateSelectedIndex();
+    }
+
+    private void OnMainActivated(object sender, EventArgs e)
+    {
+    }
+
+    private void OnOutputDirTextChanged(object sender, EventArgs e)
+    {
+    }
+
+    private void OnContextMenuOpening(object sender, CancelEventArgs e) { FilesContextMenu_Opening(sender, e); }
+    private void OnConvertClick(object sender, EventArgs e) { bConvert_Click(sender, e); }
+    private void OnBrowseOutDirClick(object sender, EventArgs e) { OnSelectClick(sender, e); }
+    private void OnInputOpenDirClick(object sender, EventArgs e) { OpenOutFolder(sender, e); }
+    private void OnInputOpenFileClick(object sender, EventArgs e) { AddList_Click(sender, e); }
+    private void OnTool1Click(object sender, EventArgs e) { AddList_Click(sender, e); }
+    private void OnTool2Click(object sender, EventArgs e) { bDelSelect_Click(sender, e); }
+    private void OnTool3Click(object sender, EventArgs e) { nxoqG5AYv(sender, e); }
+    private void OnTool4Click(object sender, EventArgs e) { btnUp_ClickImpl(sender, e); }
+    private void OnTool5Click(object sender, EventArgs e) { btnDown_ClickImpl(sender, e); }
+    private void OnOption1Click(object sender, EventArgs e) { OptionsMenuItem_Click(sender, e); }
+    private void OnOption2Click(object sender, EventArgs e) { PlayMenuItem_Click(sender, e); }
+    private void OnFileListDoubleClick(object sender, EventArgs e) { PlayMenuItem_Click(sender, e); }
+    private void OnEditClick(object sender, EventArgs e) { EditItemsMenuItem_Click(sender, e); }
+    private void OnAction2Click(object sender, EventArgs e) { EditItemsMenuItem_Click(sender, e); }
+    private void OnAction1Click(object sender, EventArgs e) { EditPresetsButton_Click(sender, e); }
+    private void OnFormatSelectedIndexChanged(object sender, EventArgs e) { CategoryChanged(sender, e); }
+    private void OnFileListDragEnter(object sender, DragEventArgs e) { Form_DragEnterImpl(sender, e); }
+    private void OnFileListDragDrop(object sender, DragEventArgs e) { buttonDelete_DragDropImpl(sender, e); }
+    private void OnFileListMouseUp(object sender, MouseEventArgs e) { FilesListView_MouseUp(sender, e); }
+    private void OnOutputDirKeyDown(object sender, KeyEventArgs e) { tbxPath_KeyDownImpl(sender, e); }
+    private void OnTimer1Tick(object sender, EventArgs e) { Timer_Tick(sender, e); }
+    private void OnQuitClick(object sender, EventArgs e) { hONnLlbIRWIXy1nKheQ(this); }
+
+    private void OnSelectClick(object sender, EventArgs e)
+    {
+      btnBrowseOutFolder_Click(sender, e);
+      ag(v7EvMVLxTj, e);
+    }
+
+    private void OnTimer2Tick(object sender, EventArgs e)
+    {
+      Q34bXttU5a.Stop();
+      UpdateSelectedIndex();
+    }
+
+    private void OnTopMostClick(object sender, EventArgs e)
+    {
+      TopMost = !TopMost;
+      menuTopMost.Checked = TopMost;
+    }
+
+    private void OnHelpAboutClick(object sender, EventArgs e)
+    {
+      ba(GetAppTitleWithVersion(), Application.ProductName);
+    }
+
+    private void OnHelpContentsClick(object sender, EventArgs e)
+    {
+      Process.Start(Programs.HelpPageUrl);
+    }
+    #endregion
+
+    #region The same members under the names the other parts call
+    private IAVConverter ue7sxgT7Y() { return GetConverter(); }
+    private IAVConverter Converter { get { return GetConverter(); } }
+    private FormProgress JYLSwtp4o() { return GetProgressForm(); }
+    private FormProgress ProgressForm { get { return GetProgressForm(); } }
+    private FormProgress CreateProgressDlg() { return GetProgressForm(); }
+    private IPresetEditor MbVNvp75p() { return GetPresetEditor(); }
+    private OptionsForm wBcEDbXkx() { return GetOptionsForm(); }
+    private NameFormatForm jNMxVUO2C() { return GetNameForm(); }
+    private TagsForm mG8TjCL87() { return GetTagsForm(); }
+    private IList<Control> yHIUlGr98() { return GetRelocatedControls(); }
+    private IList<ConversionItem> FoROjwR4v(bool isSelection) { return GetConversionItems(isSelection); }
+    private IList<ConversionItem> GetConversionItemsFromList(bool isSelection = false) { return GetConversionItems(isSelection); }
+    private void cfVWgFZHQ(IList<ConversionItem> items) { UpdateSelectedItems(items); }
+    private string ad() { return PresetExt(); }
+    private void uyGKq6DbN(Preset preset) { SelectPreset(preset); }
+    private bool wXMnpZgfK() { return IsiTunes4NetPresent(); }
+    private ConversionItem GetSelectedConversionItem() { return GetFirstConversionItem(); }
+    private int GetCategoryIndex(string category) { return DefaultCategoryIndex(category); }
+    private void UpdateButtons() { UpdateButtonsState(); }
+    private void ab(int category) { FillPresetComboBox(category); }
+    private void aa() { CategoryComboBoxSelectCategory(); }
+    private void iqyPPoCSF(object sender, EventArgs e) { AudioStreamsSel_Click(sender, e); }
+    private void nxoqG5AYv(object sender, EventArgs e) { bClearList_Click(sender, e); }
+    private void jUcHDMKYn(object sender, EventArgs e) { FileList_SelectedIndexChanged(sender, e); }
+    private void tRtdxUTC5(object sender, RunWorkerCompletedEventArgs e) { ProcessVideoConvertFinished(sender, e); }
+    private void FYxZ0MseY(object sender, EventArgs<int> e) { OnStartProcessingItem(sender, e); }
+    private void FSQ7y0yCA() { CancelProcessing(); }
+    private void ac(string culture) { ApplyCulture(culture); }
+    private void GdD8jPjaU(string theme) { ApplyTheme(theme); }
+    private void N1hVOYaLh(object sender, EventArgs e) { OnCheckForUpdatesClick(sender, e); }
+    private void gHoQyMcwg(bool adjust) { UpdateThemeLayout(adjust); }
+    private void ag(object sender, EventArgs e) { CheckOutputName(sender, e); }
+    private string DestFolder { get { return GetOutputFolder(); } }
+    private PropsProvider p { get { return GetProvider(); } }
+    private Preset CJivrFG2dk() { return PresetInfo; }
+    private NameTemplate NamingTemplate { get { return jNMxVUO2C().Template; } }
+    internal static void OHgNCCYSXGisUNrTjO(object e, object o) { AddShownHandler(e, o); }
+    internal static object ZCTVAY97oRA3EnApsR(object e) { return LayoutAdjuster.GetItems(e); }
+    internal static int RFrpt3TSnBa02GRfYi(object e) { return LayoutAdjuster.GetItemCount(e); }
+    internal static void ot2iQXvfGnSZXJD4RT6(object e) { LayoutAdjuster.RefreshControl(e); }
+    #endregion
+
+    /// <summary>
+    /// Starts the conversion of the items once the progress window is shown.
+    /// </summary>
+    private void PassItemsToProgressForm(IList<ConversionItem> items)
+    {
+      EventHandler start = null;
+      start = delegate
+      {
+        ProgressForm.Shown -= start;
+        ConvertItems(items);
+      };
+      OHgNCCYSXGisUNrTjO(ProgressForm, start);
+    }
+
+    private DialogResult ba(string text, string caption)
+    {
+      return MessageBox.Show(this, text, caption);
+    }
+
+    /// <summary>
+    /// Widens the category list to its longest name.
+    /// </summary>
+    private void ah(object sender, EventArgs e)
+    {
+      int width = f06brmXYrx.Width;
+      foreach (object item in f06brmXYrx.Items)
+      {
+        width = Math.Max(width, TextRenderer.MeasureText(item.ToString(), f06brmXYrx.Font).Width + SystemInformation.VerticalScrollBarWidth);
+      }
+      f06brmXYrx.DropDownWidth = width;
+    }
+
+    private void vcUyOkuSV()
+    {
+      UpdateSelectedIndex();
+    }
+
+    private void dwjfqswTr()
+    {
+      r.DoWork();
+      ZGjvkjKp60.Refresh(true);
+    }
+
+    private static string Pv7XhCW8R()
+    {
+      return Path.GetTempPath();
+    }
+
+    private static string bf()
+    {
+      return Utils.GetLocalizedString("Stop");
+    }
+
+    private static string GetPlayMenuItemText()
+    {
+      return Utils.GetLocalizedString("Play");
+    }
+
+    private static string I3WbFjbl7JcYie9jRpf()
+    {
+      return GetPlayMenuItemText();
+    }
+
+    private static string an()
+    {
+      return Utils.GetLocalizedString("All files were converted successfully.");
+    }
+
+    private static string IhUUsCwXMNcTma1xlr()
+    {
+      return Utils.GetLocalizedString(" file(s) were not converted.");
+    }
+
+    private static string VmUkr4pemwlxaxekoi()
+    {
+      return Utils.GetLocalizedString("Some files were not converted.");
+    }
+
+    private static string LgxtVvK5fhUWT8clYR()
+    {
+      return Utils.GetLocalizedString("No files were converted.");
+    }
+
+    internal static List<int> ap(object e)
+    {
+      List<int> indices = new List<int>();
+      foreach (int index in ((ListView)e).SelectedIndices)
+      {
+        indices.Add(index);
+      }
+      indices.Sort();
+      return indices;
+    }
+    internal static void ay(object e, bool o)
+    {
+      ((ListViewItem)e).Focused = o;
+    }
+    internal static void bb(object e, object o)
+    {
+      ((IPresetEditor)e).Presets = (PresetCollection)o;
+    }
+    internal static object bc(object e)
+    {
+      return ((IPresetEditor)e).Presets;
+    }
+    internal static bool bd(string e, string o)
+    {
+      return !string.Equals(e, o, StringComparison.OrdinalIgnoreCase);
+    }
+    internal static void JIexlbbro9yIyWYvepc(object e, object o)
+    {
+      ((ToolStripItem)e).Text = (string)o;
+    }
+    internal static void c1Nr5ActFCFjcVmvVq(object e, object o)
+    {
+      ((Form)e).Icon = (Icon)o;
+    }
+    internal static object ptbwwsOIoUG28GdGar(object e)
+    {
+      return ((Form)e).Icon;
+    }
+    internal static void eEvWaEdFSb7gNVsvfe(object e, object o)
+    {
+      c1Nr5ActFCFjcVmvVq(e, o);
+    }
+    internal static void hONnLlbIRWIXy1nKheQ(object e)
+    {
+      ((Form)e).Close();
+    }
+    internal static void mC3AkVIY4lLa5c2gqV(object e, string o, object arg)
+    {
+      ((StringBuilder)e).AppendFormat(o, arg);
+    }
+    internal static void jZQhZ2bURUgeDqLmIjZ(object e)
+    {
+      ((Timer)e).Stop();
+      ((Timer)e).Start();
+    }
+    internal static void SNpTRHEcJUwvZeEcUw(object e)
+    {
+      ((Control)e).Update();
+    }
+    internal static object QqxiCSbxCAbVjFEU9aG(object e)
+    {
+      return ((IPresetEditor)e).CapabilityKey;
+    }
+    internal static object n24Nhxb1V6JZ8PTL3SX(object e)
+    {
+      return ((IPresetEditor)e).ExtenderKey;
+    }
+  }
+}
