@@ -274,7 +274,7 @@ namespace DVDVideoSoft.AppFx
         public DvsMain()
         {
             Assembly asm = GetType().Assembly;
-            string appPath = Path.GetDirectoryName(asm.Location) + Path.DirectorySeparatorChar;
+            string appPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             appAsmName = asm.GetName().Name;
             versionStr = asm.GetName().Version.ToString(3);
             appPersonalProfileDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar;
