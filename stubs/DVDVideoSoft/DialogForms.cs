@@ -124,7 +124,10 @@ namespace DVDVideoSoft.DialogForms
 
         public void HideAndClear()
         {
-            Hide();
+            if (Modal)
+                DialogResult = DialogResult.OK;
+            else
+                Hide();
             strings.Items.Clear();
             progress.Value = 0;
             total.Value = 0;

@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.DialogForms;
+using Microsoft.Win32;
+using Xunit;
+using static FreeVideoToApp.Tests.Window;
+
+namespace FreeVideoToApp.Tests
+{
+    public class OutputTests
+    {
+        private static readonly string Sep = Path.DirectorySeparatorChar.ToString();
+
+        private static void Type(Main main, string text)
+        {
+            TextBox box = Get<TextBox>(main, "txtOutputDir");
+            box.Text = text;
+            Call(main, "OnOutputDirKeyDown", box, new KeyEventArgs(Keys.A));
+            Call(box, "OnLeave", System.EventArgs.Empty);
+        }
+
+        private static string Saved()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegKey))
+                return (string)key.GetValue("LastOutputFolder");
+        }
+
+        [Fact]
+        public void TypedFolderIsCreatedAndSavedARelativeOneRevertsAndBrowseAndOpenUseTheFolder()
+        {
+            Run(main =>
+            {
+                string typed = Path.Combine(Media, "typed");
+                if (Directory.Exists(typed)) Directory.Delete(typed, true);
+                Type(main, typed);
+                Assert.Equal(typed + Sep, Get<TextBox>(main, "txtOutputDir").Text);
+                Assert.True(Directory.Exists(typed));
+                Assert.Equal(typed + Sep, Saved());
+                Type(main, "relative");
+                Assert.Equal(typed + Sep, Get<TextBox>(main, "txtOutputDir").Text);
+
+                FolderBrowserDialog browser = Get<FolderBrowserDialog>(main, "folderBrowserDialog");
+                browser.SelectedPath = Media;
+                Answer(form =>
+                {
+                    if (!form.Controls.OfType<Button>().Any(b => b.Text == "Make New Folder")) return false;
+                    form.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                    return true;
+                });
+                Click(main, "OnSelectClick");
+                Assert.Equal(Media + Sep, Saved());
+
+                string bin = Path.Combine(Media, "bin"), opened = Path.Combine(Media, "opened.txt");
+                Directory.CreateDirectory(bin);
+                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+                File.Delete(opened);
+                string path = System.Environment.GetEnvironmentVariable("PATH");
+                System.Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+                try
+                {
+                    Click(main, "OnInputOpenDirClick");
+                    PumpUntil(() => File.Exists(opened), 5000);
+                    Assert.Equal(Media + Sep, File.ReadAllText(opened).Trim());
+                }
+                finally { System.Environment.SetEnvironmentVariable("PATH", path); }
+            });
+        }
+
+        [Fact]
+        public void OutputNamesFollowTheTemplateAndNeverCollide()
+        {
+            Run(main =>
+            {
+                string outDir = Path.Combine(Media, "names");
+                if (Directory.Exists(outDir)) Directory.Delete(outDir, true);
+                Type(main, outDir);
+                string[] sources = { MakeMedia("b.avi"), MakeMedia("b.mp4") };
+                AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), sources);
+                Click(main, "OnTool1Click");
+                File.WriteAllText(Path.Combine(outDir, "b.mp4"), "");
+                IList<ConversionItem> items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
+                Assert.Equal(new[] { "b (1).mp4", "b (1) (1).mp4" }, items.Select(i => Path.GetFileName(i.OutFileName)));
+                Assert.All(items, i => Assert.Equal(outDir + Sep, Path.GetDirectoryName(i.OutFileName) + Sep));
+
+                Answer(form =>
+                {
+                    if (!(form is NameFormatForm)) return false;
+                    form.Controls["txtPattern"].Text = "{Name}-phone";
+                    ((Button)form.AcceptButton).PerformClick();
+                    return true;
+                });
+                Click(main, "OutputBrowseButton_Click");
+                main.Close();
+                Main next = Start();
+                AnswerFileDialog(Get<OpenFileDialog>(next, "openFilesDialog"), sources[0]);
+                Click(next, "OnTool1Click");
+                Assert.Equal("b-phone.mp4", Path.GetFileName(((IList<ConversionItem>)Call(next, "GetConversionItems", false))[0].OutFileName));
+                next.Close();
+            });
+        }
+    }
+}
