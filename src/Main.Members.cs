@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Resources;
@@ -197,7 +196,8 @@ namespace FreeVideoToApp
 
     private void OnHelpContentsClick(object sender, EventArgs e)
     {
-      Process.Start(Programs.HelpPageUrl);
+      // The desktop's opener takes the address as it takes a folder.
+      FileUtils.OpenDirectory(Programs.HelpPageUrl);
     }
     #endregion
 

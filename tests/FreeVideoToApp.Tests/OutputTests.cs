@@ -54,20 +54,7 @@ namespace FreeVideoToApp.Tests
                 Click(main, "OnSelectClick");
                 Assert.Equal(Media + Sep, Saved());
 
-                string bin = Path.Combine(Media, "bin"), opened = Path.Combine(Media, "opened.txt");
-                Directory.CreateDirectory(bin);
-                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
-                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
-                File.Delete(opened);
-                string path = System.Environment.GetEnvironmentVariable("PATH");
-                System.Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
-                try
-                {
-                    Click(main, "OnInputOpenDirClick");
-                    PumpUntil(() => File.Exists(opened), 5000);
-                    Assert.Equal(Media + Sep, File.ReadAllText(opened).Trim());
-                }
-                finally { System.Environment.SetEnvironmentVariable("PATH", path); }
+                Assert.Equal(Media + Sep, Opened(() => Click(main, "OnInputOpenDirClick")));
             });
         }
 

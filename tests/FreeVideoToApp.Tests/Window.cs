@@ -150,6 +150,25 @@ namespace FreeVideoToApp.Tests
             });
         }
 
+        /// <summary>What the action handed to the desktop's opener (a recording xdg-open put first in PATH).</summary>
+        public static string Opened(Action action)
+        {
+            string bin = Path.Combine(Media, "bin"), opened = Path.Combine(Media, "opened.txt");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            File.Delete(opened);
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+            try
+            {
+                action();
+                PumpUntil(() => File.Exists(opened) && File.ReadAllText(opened).EndsWith("\n"), 5000);
+                return File.ReadAllText(opened).Trim();
+            }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+        }
+
         /// <summary>A medium made by ffmpeg from lavfi sources.</summary>
         public static string MakeMedia(string name, string args = "-f lavfi -i testsrc=size=320x240:rate=25:duration=2 -f lavfi -i sine=frequency=440:duration=2 -c:v mpeg4 -c:a mp2")
         {
