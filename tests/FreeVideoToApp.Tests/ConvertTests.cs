@@ -25,10 +25,7 @@ namespace FreeVideoToApp.Tests
         {
             string outDir = Path.Combine(Media, name);
             if (Directory.Exists(outDir)) Directory.Delete(outDir, true);
-            TextBox box = Get<TextBox>(main, "txtOutputDir");
-            box.Text = outDir;
-            Call(main, "OnOutputDirKeyDown", box, new KeyEventArgs(Keys.A));
-            Call(box, "OnLeave", System.EventArgs.Empty);
+            TypeOutputFolder(main, outDir);
             AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), files);
             Click(main, "OnTool1Click");
             return outDir;

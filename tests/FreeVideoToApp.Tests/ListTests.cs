@@ -44,17 +44,21 @@ namespace FreeVideoToApp.Tests
         }
 
         [Fact]
-        public void DroppedFilesAreAddedWhenTheDialogFilterTakesThem()
+        public void DroppedFilesAreAddedWhenTheDialogFilterTakesThemAndTheColumnNarrows()
         {
             Run(main =>
             {
                 string notes = Path.Combine(Media, "notes.txt");
                 File.WriteAllText(notes, "text");
-                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { MakeMedia("b.avi"), notes }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                string[] copies = Enumerable.Range(1, 14).Select(i => Path.Combine(Media, "copy" + i + ".avi")).ToArray();
+                foreach (string copy in copies) File.Copy(MakeMedia("b.avi"), copy, true);
+                int width = List(main).Columns[0].Width;
+                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, copies.Concat(new[] { notes }).ToArray()), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
                 Call(main, "OnFileListDragEnter", main, drop);
                 Assert.Equal(DragDropEffects.Copy, drop.Effect);
                 Call(main, "OnFileListDragDrop", main, drop);
-                Assert.Equal(new[] { MakeMedia("b.avi") }, Rows(main));
+                Assert.Equal(copies, Rows(main));
+                Assert.Equal(width - 22, List(main).Columns[0].Width);
             });
         }
 

@@ -15,14 +15,6 @@ namespace FreeVideoToApp.Tests
     {
         private static readonly string Sep = Path.DirectorySeparatorChar.ToString();
 
-        private static void Type(Main main, string text)
-        {
-            TextBox box = Get<TextBox>(main, "txtOutputDir");
-            box.Text = text;
-            Call(main, "OnOutputDirKeyDown", box, new KeyEventArgs(Keys.A));
-            Call(box, "OnLeave", System.EventArgs.Empty);
-        }
-
         private static string Saved()
         {
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegKey))
@@ -36,11 +28,11 @@ namespace FreeVideoToApp.Tests
             {
                 string typed = Path.Combine(Media, "typed");
                 if (Directory.Exists(typed)) Directory.Delete(typed, true);
-                Type(main, typed);
+                TypeOutputFolder(main, typed);
                 Assert.Equal(typed + Sep, Get<TextBox>(main, "txtOutputDir").Text);
                 Assert.True(Directory.Exists(typed));
                 Assert.Equal(typed + Sep, Saved());
-                Type(main, "relative");
+                TypeOutputFolder(main, "relative");
                 Assert.Equal(typed + Sep, Get<TextBox>(main, "txtOutputDir").Text);
 
                 FolderBrowserDialog browser = Get<FolderBrowserDialog>(main, "folderBrowserDialog");
@@ -65,7 +57,7 @@ namespace FreeVideoToApp.Tests
             {
                 string outDir = Path.Combine(Media, "names");
                 if (Directory.Exists(outDir)) Directory.Delete(outDir, true);
-                Type(main, outDir);
+                TypeOutputFolder(main, outDir);
                 string[] sources = { MakeMedia("b.avi"), MakeMedia("b.mp4") };
                 AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), sources);
                 Click(main, "OnTool1Click");

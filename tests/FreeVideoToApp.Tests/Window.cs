@@ -107,6 +107,15 @@ namespace FreeVideoToApp.Tests
         public static ListView List(Main main) { return Get<ListView>(main, "fileList"); }
         public static string[] Rows(Main main) { return List(main).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); }
 
+        /// <summary>Types a folder in the output box and leaves it.</summary>
+        public static void TypeOutputFolder(Main main, string text)
+        {
+            TextBox box = Get<TextBox>(main, "txtOutputDir");
+            box.Text = text;
+            Call(main, "OnOutputDirKeyDown", box, new KeyEventArgs(Keys.A));
+            Call(box, "OnLeave", EventArgs.Empty);
+        }
+
         /// <summary>Answers the next modal form that the handler opens; returns what it said.</summary>
         public static void Answer(Func<Form, bool> answer)
         {
