@@ -96,7 +96,7 @@ namespace FreeVideoToApp.Tests
         }
 
         [Fact]
-        public void AboutHelpTopMostAndQuit()
+        public void AboutHelpConverterPageTopMostAndQuit()
         {
             Run(main =>
             {
@@ -106,6 +106,9 @@ namespace FreeVideoToApp.Tests
                 Assert.Equal("Free Video to iPhone Converter 5.0.0", said.Single());
 
                 Assert.Equal("http://localhost/help/free-video-to-iphone-converter.htm", Opened(() => Click(main, "OnHelpContentsClick")));
+                string page = Opened(() => Click(main, "DvdVideoConverterMenuItem_Click"));
+                Assert.StartsWith("http://localhost/", page);
+                Assert.EndsWith("programs/freedvdvideoconverter.htm", page);
 
                 Click(main, "OnTopMostClick");
                 Assert.True(main.TopMost);

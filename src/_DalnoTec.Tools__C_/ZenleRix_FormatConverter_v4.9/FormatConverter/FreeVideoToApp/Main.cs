@@ -255,7 +255,7 @@ namespace FreeVideoToApp
 
             builder.Append(Programs.GetProgramPageUrlSubstring(Programs.ID.FreeDVDVideoConverter));
 
-            Process.Start(builder.ToString());
+            FileUtils.OpenDirectory(builder.ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
