@@ -273,16 +273,26 @@ namespace DVDVideoSoft.DialogForms
         {
             [DisplayName("Shut down the computer after conversion")] public bool ShutDown { get; set; }
             [DisplayName("Create iTunes playlist")] public bool CreateITunesPlaylist { get; set; }
-            [DisplayName("Language (culture name)")] public string Culture { get; set; }
-            [TypeConverter(typeof(ThemeConverter))] public string Theme { get; set; }
+            [DisplayName("Language"), TypeConverter(typeof(ChoiceConverter))] public string Culture { get; set; }
+            [TypeConverter(typeof(ChoiceConverter))] public string Theme { get; set; }
             [ReadOnly(true)] public string Version { get; set; }
         }
 
-        private class ThemeConverter : StringConverter
+        /// <summary>The themes, or the cultures, to choose from.</summary>
+        private class ChoiceConverter : StringConverter
         {
             public override bool GetStandardValuesSupported(ITypeDescriptorContext context) { return true; }
             public override bool GetStandardValuesExclusive(ITypeDescriptorContext context) { return true; }
-            public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) { return new StandardValuesCollection(ThemeLoader.Themes); }
+            public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+            {
+                if (context.PropertyDescriptor.Name == "Theme")
+                    return new StandardValuesCollection(ThemeLoader.Themes);
+                List<string> cultures = new List<string>();
+                foreach (System.Globalization.CultureInfo culture in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures))
+                    cultures.Add(culture.Name);
+                cultures.Sort();
+                return new StandardValuesCollection(cultures);
+            }
         }
 
         private readonly PropertyGrid grid = new PropertyGrid { Name = "grid", ToolbarVisible = false };
