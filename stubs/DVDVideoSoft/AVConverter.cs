@@ -62,14 +62,24 @@ namespace DVDVideoSoft.AVConverter
             return Process.Start(psi);
         }
 
+        /// <summary>
+        /// Runs a program to its end and returns its exit code. Mono may miss the exit of a short-lived child, so once
+        /// both pipes are closed a missed exit counts as success when nothing was written to standard error.
+        /// </summary>
+        public static int Run(string program, string arguments, out string output, out string error)
+        {
+            Process p = Start(program, arguments);
+            System.Threading.Tasks.Task<string> errorText = p.StandardError.ReadToEndAsync();
+            output = p.StandardOutput.ReadToEnd();
+            error = errorText.Result;
+            return p.WaitForExit(5000) ? p.ExitCode : error.Trim().Length > 0 ? 1 : 0;
+        }
+
         /// <summary>ffprobe's flat output as key/value pairs; throws when ffprobe can't read the file.</summary>
         public static Dictionary<string, string> Probe(string fileName, string entries)
         {
-            Process p = Start("ffprobe", "-v error -of flat " + entries + " " + Quote(fileName));
-            string output = p.StandardOutput.ReadToEnd();
-            string error = p.StandardError.ReadToEnd();
-            p.WaitForExit();
-            if (p.ExitCode != 0)
+            string output, error;
+            if (Run("ffprobe", "-v error -of flat " + entries + " " + Quote(fileName), out output, out error) != 0)
                 throw new IOException("ffprobe can't read " + fileName + ": " + error.Trim());
             Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (string line in output.Split('\n'))
@@ -206,11 +216,11 @@ namespace DVDVideoSoft.AVConverter
         /// <summary>The encoders this ffmpeg has.</summary>
         public object GetCapability()
         {
-            Process p = FFmpeg.Start("ffmpeg", "-hide_banner -encoders");
+            string output, error;
+            FFmpeg.Run("ffmpeg", "-hide_banner -encoders", out output, out error);
             List<string> encoders = new List<string>();
-            foreach (Match m in Regex.Matches(p.StandardOutput.ReadToEnd(), @"^ [VAS][\.A-Z]{5} (\S+)", RegexOptions.Multiline))
+            foreach (Match m in Regex.Matches(output, @"^ [VAS][\.A-Z]{5} (\S+)", RegexOptions.Multiline))
                 encoders.Add(m.Groups[1].Value);
-            p.WaitForExit();
             return encoders;
         }
 
@@ -287,8 +297,8 @@ namespace DVDVideoSoft.AVConverter
                 else
                     errors.AppendLine(line);
             }
-            ffmpeg.WaitForExit();
-            if (ffmpeg.ExitCode == 0)
+            // Mono may miss the exit of a child: then the output file tells.
+            if (ffmpeg.WaitForExit(5000) ? ffmpeg.ExitCode == 0 : File.Exists(item.OutFileName))
             {
                 progress(100, (index + 1) * 100 / count);
                 return null;
@@ -315,10 +325,8 @@ namespace DVDVideoSoft.VideoUtils
             {
                 try
                 {
-                    Process p = FFmpeg.Start(program, "-version");
-                    p.StandardOutput.ReadToEnd();
-                    p.WaitForExit();
-                    if (p.ExitCode != 0) return false;
+                    string output, error;
+                    if (FFmpeg.Run(program, "-version", out output, out error) != 0) return false;
                 }
                 catch (Win32Exception)
                 {

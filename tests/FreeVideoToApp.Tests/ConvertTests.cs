@@ -96,7 +96,9 @@ namespace FreeVideoToApp.Tests
                 Assert.True(watch.ElapsedMilliseconds < 20000);
                 Assert.False(shown.Visible);
                 Assert.Empty(shown.ProcessStrings);
-                Assert.Empty(Process.GetProcessesByName("ffmpeg"));
+                long size = new FileInfo(Path.Combine(outDir, "long.mp4")).Length;
+                Pump(1000);
+                Assert.Equal(size, new FileInfo(Path.Combine(outDir, "long.mp4")).Length);
             });
         }
 

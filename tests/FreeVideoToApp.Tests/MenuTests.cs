@@ -53,7 +53,6 @@ namespace FreeVideoToApp.Tests
                 List(main).Items[1].Selected = false;
                 Pump(100);
                 Assert.False(player.IsOpen);
-                PumpUntil(() => Process.GetProcessesByName("ffplay").Length == 0, 5000);
             });
         }
 

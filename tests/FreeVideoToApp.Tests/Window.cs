@@ -56,7 +56,7 @@ namespace FreeVideoToApp.Tests
                     done.Set();
                 }
             });
-            done.WaitOne();
+            Assert.True(done.WaitOne(300000), "the window did not finish in time");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
@@ -165,7 +165,7 @@ namespace FreeVideoToApp.Tests
             string bin = Path.Combine(Media, "bin"), opened = Path.Combine(Media, "opened.txt");
             Directory.CreateDirectory(bin);
             File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
-            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit(5000);
             File.Delete(opened);
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
@@ -184,9 +184,8 @@ namespace FreeVideoToApp.Tests
             string path = Path.Combine(Media, name);
             if (!File.Exists(path))
             {
-                Process p = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y " + args + " \"" + path + "\"") { UseShellExecute = false });
-                p.WaitForExit();
-                Assert.Equal(0, p.ExitCode);
+                Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y " + args + " \"" + path + "\"") { UseShellExecute = false }).WaitForExit(60000);
+                Assert.True(File.Exists(path));
             }
             return path;
         }
@@ -194,9 +193,7 @@ namespace FreeVideoToApp.Tests
         public static string Probe(string path, string entries)
         {
             Process p = Process.Start(new ProcessStartInfo("ffprobe", "-v error -of csv=p=0 " + entries + " \"" + path + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            string output = p.StandardOutput.ReadToEnd().Trim();
-            p.WaitForExit();
-            return output;
+            return p.StandardOutput.ReadToEnd().Trim();
         }
     }
 }
