@@ -264,17 +264,20 @@ namespace DVDVideoSoft.AVConverter
         {
             ConversionInfo info = item.Info as ConversionInfo;
             StringBuilder args = new StringBuilder("-y -hide_banner -nostdin -i ").Append(FFmpeg.Quote(item.FileName));
-            bool video = !string.IsNullOrEmpty(preset.VideoCodec) && info.SelectedVideoTrackId >= 0;
-            if (video)
+            if (!string.IsNullOrEmpty(preset.VideoCodec) && info.SelectedVideoTrackId >= 0)
+            {
                 args.Append(" -map 0:v:0 -c:v ").Append(preset.VideoCodec)
                     .Append(" -vf scale=").Append(preset.VideoWidth).Append(':').Append(preset.VideoHeight).Append(",setsar=1 -pix_fmt yuv420p");
+                if (!string.IsNullOrEmpty(preset.VideoBitrate)) args.Append(" -b:v ").Append(preset.VideoBitrate);
+                if (!string.IsNullOrEmpty(preset.FrameRate)) args.Append(" -r ").Append(preset.FrameRate);
+            }
             else
                 args.Append(" -vn");
-            if (video && !string.IsNullOrEmpty(preset.VideoBitrate)) args.Append(" -b:v ").Append(preset.VideoBitrate);
-            if (video && !string.IsNullOrEmpty(preset.FrameRate)) args.Append(" -r ").Append(preset.FrameRate);
             if (info.SelectedAudioTrackIds.Length > 0)
+            {
                 args.Append(" -map 0:a:").Append(info.SelectedAudioTrackIds[0]).Append(" -c:a ").Append(preset.AudioCodec);
-            if (info.SelectedAudioTrackIds.Length > 0 && !string.IsNullOrEmpty(preset.AudioBitrate)) args.Append(" -b:a ").Append(preset.AudioBitrate);
+                if (!string.IsNullOrEmpty(preset.AudioBitrate)) args.Append(" -b:a ").Append(preset.AudioBitrate);
+            }
             if (tagsWriter != null && VideoDefs.IsTaggableFormat(item.OutFileName))
                 args.Append(tagsWriter.GetArguments(info));
             args.Append(' ').Append(FFmpeg.Quote(item.OutFileName));

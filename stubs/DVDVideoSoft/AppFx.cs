@@ -21,7 +21,7 @@ namespace DVDVideoSoft.AppFx
 {
     public delegate void VoidIntDelegate(int value);
 
-    public enum UIProgressState { NoProgress, Normal, Paused, Error }
+    public enum UIProgressState { NoProgress, Normal }
 
     public class InitException : Exception { public InitException(string message) : base(message) { } }
 
@@ -116,7 +116,6 @@ namespace DVDVideoSoft.AppFx
             }
         }
 
-        public object Get(object key) { object value; values.TryGetValue(key.ToString(), out value); return value; }
         public string GetString(object key) { return Get<string>(key, null); }
         public int GetInt(object key) { return Get(key, 0); }
         public bool ContainsKey(object key) { return values.ContainsKey(key.ToString()); }

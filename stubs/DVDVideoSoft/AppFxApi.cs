@@ -44,8 +44,6 @@ namespace DVDVideoSoft.AppFxApi
     /// <summary>A list that answers Length as an array does.</summary>
     public class CountedList<T> : List<T>
     {
-        public CountedList() { }
-        public CountedList(IEnumerable<T> items) : base(items) { }
         public int Length { get { return Count; } }
     }
 

@@ -15,7 +15,7 @@ namespace DVDVideoSoft.DialogForms
 {
     public enum ProgressDisplayMode { ProgressSimple, ProgressDetailed, Completed }
 
-    public enum ProgressColorKind { Current, Error, Done }
+    public enum ProgressColorKind { Current, Error }
 
     public class ProcessingString
     {
@@ -112,7 +112,6 @@ namespace DVDVideoSoft.DialogForms
         }
 
         public int Progress { get { return progress.Value; } }
-        public int TotalProgress { get { return total.Value; } }
 
         public void SetCaptionBase(string caption, bool unused) { captionBase = caption; Text = caption; }
 
@@ -153,7 +152,7 @@ namespace DVDVideoSoft.DialogForms
 
         public Color GetColor(ProgressColorKind kind)
         {
-            return kind == ProgressColorKind.Error ? Color.Red : kind == ProgressColorKind.Done ? Color.Green : SystemColors.ControlText;
+            return kind == ProgressColorKind.Error ? Color.Red : SystemColors.ControlText;
         }
 
         private void DrawString(object sender, DrawItemEventArgs e)
