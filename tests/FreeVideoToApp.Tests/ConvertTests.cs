@@ -23,11 +23,8 @@ namespace FreeVideoToApp.Tests
 
         private static string Prepare(Main main, string name, params string[] files)
         {
-            string outDir = Path.Combine(Media, name);
-            if (Directory.Exists(outDir)) Directory.Delete(outDir, true);
-            TypeOutputFolder(main, outDir);
-            AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), files);
-            Click(main, "OnTool1Click");
+            string outDir = NewOutputFolder(main, name);
+            AddFiles(main, files);
             return outDir;
         }
 
@@ -107,16 +104,13 @@ namespace FreeVideoToApp.Tests
         {
             Run(main =>
             {
-                string outDir = Prepare(main, "tagged", MakeMedia("a.mp4", "-f lavfi -i testsrc=size=320x240:rate=25:duration=2 -f lavfi -i sine=duration=2 -c:v mpeg4 -c:a aac -metadata artist=Ann -metadata title=Song"));
+                string outDir = Prepare(main, "tagged", TaggedMedia());
                 string title = null;
-                Answer(form =>
+                Accept<TagsForm>(form =>
                 {
-                    if (!(form is TagsForm)) return false;
                     ConversionInfo tags = (ConversionInfo)((PropertyGrid)form.Controls["grid"]).SelectedObjects[0];
                     title = tags.Title;
                     tags.Artist = "Bob";
-                    ((Button)form.AcceptButton).PerformClick();
-                    return true;
                 });
                 Click(main, "OnAction2Click");
                 Assert.Equal("Song", title);

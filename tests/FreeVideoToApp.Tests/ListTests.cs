@@ -12,10 +12,9 @@ namespace FreeVideoToApp.Tests
     {
         private static string[] AddTwo(Main main)
         {
-            string a = MakeMedia("a.mp4", "-f lavfi -i testsrc=size=320x240:rate=25:duration=2 -f lavfi -i sine=duration=2 -c:v mpeg4 -c:a aac -metadata artist=Ann -metadata title=Song"), b = MakeMedia("b.avi");
-            AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), a, b);
-            Click(main, "OnTool1Click");
-            return new[] { a, b };
+            string[] files = { TaggedMedia(), MakeMedia("b.avi") };
+            AddFiles(main, files);
+            return files;
         }
 
         [Fact]

@@ -15,19 +15,13 @@ namespace FreeVideoToApp.Tests
 {
     public class MenuTests
     {
-        private static void Add(Main main, params string[] files)
-        {
-            AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), files);
-            Click(main, "OnTool1Click");
-        }
-
         [Fact]
         public void PlayHandsTheFileToFfplayAndAudioStopsOnTheSecondClick()
         {
             Run(main =>
             {
                 string audio = MakeMedia("tone.wav", "-f lavfi -i sine=duration=30"), video = MakeMedia("b.avi");
-                Add(main, audio, video);
+                AddFiles(main, audio, video);
                 ToolStripMenuItem play = Get<ToolStripMenuItem>(main, "menuOption2");
                 MediaPlayer player = Get<MediaPlayer>(main, "DGov4fslPt");
                 Click(main, "SelectAllMenuItem_Click");
@@ -64,19 +58,15 @@ namespace FreeVideoToApp.Tests
             {
                 Run(main =>
                 {
-                    Add(main, MakeMedia("b.avi"));
+                    AddFiles(main, MakeMedia("b.avi"));
                     List<string> said = new List<string>();
-                    Answer(form =>
+                    Accept<OptionsForm>(options =>
                     {
-                        OptionsForm options = form as OptionsForm;
-                        if (options == null) return false;
                         options.Edited.ShutDown = true;
                         options.Edited.Theme = "Flat";
                         options.Edited.Culture = "de-DE";
                         AnswerMessageBox(said);
                         ((Button)options.Controls.OfType<FlowLayoutPanel>().Single().Controls["btnCheckforupdates"]).PerformClick();
-                        ((Button)options.AcceptButton).PerformClick();
-                        return true;
                     });
                     Click(main, "OnOption1Click");
                     Assert.Equal("The update server cannot be reached.", said.Single());

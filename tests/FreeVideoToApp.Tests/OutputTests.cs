@@ -26,9 +26,7 @@ namespace FreeVideoToApp.Tests
         {
             Run(main =>
             {
-                string typed = Path.Combine(Media, "typed");
-                if (Directory.Exists(typed)) Directory.Delete(typed, true);
-                TypeOutputFolder(main, typed);
+                string typed = NewOutputFolder(main, "typed");
                 Assert.Equal(typed + Sep, Get<TextBox>(main, "txtOutputDir").Text);
                 Assert.True(Directory.Exists(typed));
                 Assert.Equal(typed + Sep, Saved());
@@ -55,29 +53,19 @@ namespace FreeVideoToApp.Tests
         {
             Run(main =>
             {
-                string outDir = Path.Combine(Media, "names");
-                if (Directory.Exists(outDir)) Directory.Delete(outDir, true);
-                TypeOutputFolder(main, outDir);
+                string outDir = NewOutputFolder(main, "names");
                 string[] sources = { MakeMedia("b.avi"), MakeMedia("b.mp4") };
-                AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), sources);
-                Click(main, "OnTool1Click");
+                AddFiles(main, sources);
                 File.WriteAllText(Path.Combine(outDir, "b.mp4"), "");
                 IList<ConversionItem> items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
                 Assert.Equal(new[] { "b (1).mp4", "b (1) (1).mp4" }, items.Select(i => Path.GetFileName(i.OutFileName)));
                 Assert.All(items, i => Assert.Equal(outDir + Sep, Path.GetDirectoryName(i.OutFileName) + Sep));
 
-                Answer(form =>
-                {
-                    if (!(form is NameFormatForm)) return false;
-                    form.Controls["txtPattern"].Text = "{Name}-phone";
-                    ((Button)form.AcceptButton).PerformClick();
-                    return true;
-                });
+                Accept<NameFormatForm>(form => form.Controls["txtPattern"].Text = "{Name}-phone");
                 Click(main, "OutputBrowseButton_Click");
                 main.Close();
                 Main next = Start();
-                AnswerFileDialog(Get<OpenFileDialog>(next, "openFilesDialog"), sources[0]);
-                Click(next, "OnTool1Click");
+                AddFiles(next, sources[0]);
                 Assert.Equal("b-phone.mp4", Path.GetFileName(((IList<ConversionItem>)Call(next, "GetConversionItems", false))[0].OutFileName));
                 next.Close();
             });

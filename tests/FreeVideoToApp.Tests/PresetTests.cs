@@ -85,14 +85,10 @@ namespace FreeVideoToApp.Tests
                 Click(main, "OnAction1Click");
                 Assert.Equal("iPhone (480x320)", Get<ComboBox>(main, "cmbProfile").Text);
 
-                Answer(form =>
+                Accept<PresetEditorForm>(editor =>
                 {
-                    PresetEditorForm editor = form as PresetEditorForm;
-                    if (editor == null) return false;
                     ((ListBox)editor.Controls["lstPresets"]).SelectedIndex = 1;
                     ((Preset)((PropertyGrid)editor.Controls["grid"]).SelectedObject).Name = "My iPhone";
-                    ((Button)editor.AcceptButton).PerformClick();
-                    return true;
                 });
                 Click(main, "OnAction1Click");
                 Assert.Equal(new[] { "iPhone (480x320)", "My iPhone" }, Items(Get<ComboBox>(main, "cmbProfile")));

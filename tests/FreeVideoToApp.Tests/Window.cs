@@ -116,6 +116,35 @@ namespace FreeVideoToApp.Tests
             Call(box, "OnLeave", EventArgs.Empty);
         }
 
+        /// <summary>Adds files through the toolbar's Add button and its file dialog.</summary>
+        public static void AddFiles(Main main, params string[] paths)
+        {
+            AnswerFileDialog(Get<OpenFileDialog>(main, "openFilesDialog"), paths);
+            Click(main, "OnTool1Click");
+        }
+
+        /// <summary>Types a new, empty output folder under the test media folder.</summary>
+        public static string NewOutputFolder(Main main, string name)
+        {
+            string folder = Path.Combine(Media, name);
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            TypeOutputFolder(main, folder);
+            return folder;
+        }
+
+        /// <summary>Answers the next dialog of type T: edits it, then clicks its OK button.</summary>
+        public static void Accept<T>(Action<T> edit) where T : Form
+        {
+            Answer(form =>
+            {
+                T dialog = form as T;
+                if (dialog == null) return false;
+                edit(dialog);
+                ((Button)dialog.AcceptButton).PerformClick();
+                return true;
+            });
+        }
+
         /// <summary>Answers the next modal form that the handler opens; returns what it said.</summary>
         public static void Answer(Func<Form, bool> answer)
         {
@@ -176,6 +205,12 @@ namespace FreeVideoToApp.Tests
                 return File.ReadAllText(opened).Trim();
             }
             finally { Environment.SetEnvironmentVariable("PATH", path); }
+        }
+
+        /// <summary>A video with artist and title tags.</summary>
+        public static string TaggedMedia()
+        {
+            return MakeMedia("a.mp4", "-f lavfi -i testsrc=size=320x240:rate=25:duration=2 -f lavfi -i sine=duration=2 -c:v mpeg4 -c:a aac -metadata artist=Ann -metadata title=Song");
         }
 
         /// <summary>A medium made by ffmpeg from lavfi sources.</summary>
