@@ -322,7 +322,6 @@ namespace DVDVideoSoft.AppFx
             string culture = provider.GetString(Defs.PN.CurrentCulture);
             locMgr.ApplyCultureForAll(string.IsNullOrEmpty(culture) ? locMgr.CurrentCulture : culture);
             themeLoader.Load(provider.Get(Defs.PN.CurrentTheme, ThemeLoader.Themes[0]));
-            SetTheme(true);
             OnSystemThemeChanged(Application.RenderWithVisualStyles);
             SystemEvents.UserPreferenceChanged += delegate { OnSystemThemeChanged(Application.RenderWithVisualStyles); };
         }
