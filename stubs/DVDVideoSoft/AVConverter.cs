@@ -164,9 +164,17 @@ namespace DVDVideoSoft.AVConverter
 
         public void ClientIsReadyToReceiveNotifications(object sender, EventArgs e) { clientReady.Set(); }
 
+        /// <summary>Probes the file; one that ffprobe can't read can't be added.</summary>
         public void Open(string fileName)
         {
-            probe = FFmpeg.Probe(fileName, "-show_entries format=duration:stream=codec_type,r_frame_rate:stream_tags=language,title");
+            try
+            {
+                probe = FFmpeg.Probe(fileName, "-show_entries format=duration:stream=codec_type,r_frame_rate:stream_tags=language,title");
+            }
+            catch (IOException e)
+            {
+                throw new FileAdditionException(e.Message, FileAdditionException.ErrorTypeEnum.Unknown);
+            }
         }
 
         public void Close() { probe = null; }
@@ -250,7 +258,11 @@ namespace DVDVideoSoft.AVConverter
                         ProgressChanged(this, new ProgressChangedEventArgs(total, new ProgressState(total, true)));
                     }, null), index, items.Count);
                     if (cancelled)
+                    {
+                        // The stopped item's output is unfinished: it goes.
+                        File.Delete(items[i].OutFileName);
                         break;
+                    }
                     ErrorInfos.Add(error);
                     context.Send(_ => { if (ItemProcessed != null) ItemProcessed(this, new ItemProcessedEventArgs(index, error)); }, null);
                 }

@@ -72,6 +72,7 @@ namespace FreeVideoToApp.Tests
                 Assert.False(Get<Button>(main, "btnTool5").Enabled, "down on the last row");
                 Click(main, "OnTool4Click");
                 Assert.Equal(files.Reverse(), Rows(main));
+                Assert.All(List(main).Items.Cast<ListViewItem>(), row => Assert.Equal(row.Bounds.Top, row.SubItems[1].Bounds.Top));
                 Assert.Equal(files[1], ((ConversionItem)List(main).Items[0].Tag).FileName);
                 Click(main, "OnTool5Click");
                 Assert.Equal(files, Rows(main));
@@ -100,13 +101,16 @@ namespace FreeVideoToApp.Tests
                 Click(main, "OnMenuExportClickedImpl");
                 Assert.Equal(files, File.ReadAllLines(list));
 
-                File.AppendAllText(list, files[0] + "\n");
+                string broken = Path.Combine(Media, "broken.avi");
+                File.WriteAllText(broken, "not a video");
+                File.AppendAllText(list, files[0] + "\n" + broken + "\n");
                 List<string> said = new List<string>();
                 AnswerFileDialog(Get<OpenFileDialog>(main, "openFileDialog"), list);
                 AnswerMessageBox(said);
                 Click(main, "OnMenuImportClickedImpl");
                 Assert.Equal(files, Rows(main));
                 Assert.Contains("a.mp4 - already in the list", said.Single());
+                Assert.Contains("broken.avi", said.Single());
             });
         }
     }

@@ -214,9 +214,9 @@ namespace FreeVideoToApp
 
 			foreach (int i in ap(ZGjvkjKp60))
 			{
-				item = ZGjvkjKp60.Items[i].Clone() as ListViewItem;
-				ZGjvkjKp60.Items[i] = ZGjvkjKp60.Items[i - 1].Clone() as ListViewItem;
-				ZGjvkjKp60.Items[i - 1] = item;
+				item = ZGjvkjKp60.Items[i];
+				ZGjvkjKp60.Items.RemoveAt(i);
+				ZGjvkjKp60.Items.Insert(i - 1, item);
 				ZGjvkjKp60.Focus();
 				ZGjvkjKp60.Items[i].Selected = false;
 				ay(ZGjvkjKp60.Items[i - 1], true);
@@ -245,9 +245,9 @@ namespace FreeVideoToApp
 			for (i = count - 1; i >= 0; i--)
 			{
 				int index = ap(ZGjvkjKp60)[i];
-				item = ZGjvkjKp60.Items[index].Clone() as ListViewItem;
-				ZGjvkjKp60.Items[index] = ZGjvkjKp60.Items[index + 1].Clone() as ListViewItem;
-				ZGjvkjKp60.Items[index + 1] = item;
+				item = ZGjvkjKp60.Items[index];
+				ZGjvkjKp60.Items.RemoveAt(index);
+				ZGjvkjKp60.Items.Insert(index + 1, item);
 				ZGjvkjKp60.Focus();
 				ZGjvkjKp60.Items[index].Selected = false;
 				ay(ZGjvkjKp60.Items[index + 1], true);
