@@ -127,7 +127,9 @@ namespace FreeVideoToApp
       formMain_LoadImpl(sender, e);
       FillCategories();
       CreateHoverButtonImages();
-      v7EvMVLxTj.Text = string.IsNullOrEmpty(GetProvider().GetString(Defs.PN.LastOutputFolder)) ? appPersonalProfileDir : GetProvider().GetString(Defs.PN.LastOutputFolder);
+      if (string.IsNullOrEmpty(GetProvider().GetString(Defs.PN.LastOutputFolder)))
+        GetProvider().Set(Defs.PN.LastOutputFolder, appPersonalProfileDir);
+      v7EvMVLxTj.Text = GetProvider().GetString(Defs.PN.LastOutputFolder);
       r.Init(this);
       Application.Idle += new EventHandler(OnApplicationIdleImpl);
       AddSelectedIndexChangedHandler(ZGjvkjKp60, new EventHandler(jUcHDMKYn));

@@ -53,7 +53,8 @@ namespace DVDVideoSoft.Controls
         public bool DynamicItemHeight { get; set; }
         public Font Line1Font { get; set; }
         public Font Line2Font { get; set; }
-        public int PreciseHeight { get; set; }
+        /// <summary>The height of an item; the drop-down list's height follows ItemHeight.</summary>
+        public int PreciseHeight { get { return ItemHeight; } set { ItemHeight = value; } }
 
         public void SetItems(IList<CustomListItem<CustomListItemRow>> items)
         {
@@ -88,9 +89,10 @@ namespace DVDVideoSoft.Controls
             CustomListItem<CustomListItemRow> item = e.Index >= 0 ? Items[e.Index] as CustomListItem<CustomListItemRow> : null;
             if (item != null)
             {
-                int y = e.Bounds.Top;
+                // The closed box is one line high: it shows the name only.
+                int y = e.Bounds.Top, lines = (e.State & DrawItemState.ComboBoxEdit) != 0 ? 1 : 2;
                 using (Brush brush = new SolidBrush(e.ForeColor))
-                    for (int i = 0; i < item.Rows.Count && i < 2; i++)
+                    for (int i = 0; i < item.Rows.Count && i < lines; i++)
                     {
                         Font font = i == 0 ? Line1Font : Line2Font;
                         e.Graphics.DrawString(item.Rows[i].Text, font, brush, e.Bounds.Left + 2, y);

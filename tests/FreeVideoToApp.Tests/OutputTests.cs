@@ -26,6 +26,9 @@ namespace FreeVideoToApp.Tests
         {
             Run(main =>
             {
+                string shown = Get<TextBox>(main, "txtOutputDir").Text;
+                TypeOutputFolder(main, "relative");
+                Assert.Equal(shown, Get<TextBox>(main, "txtOutputDir").Text);
                 string typed = NewOutputFolder(main, "typed");
                 Assert.Equal(typed + Sep, Get<TextBox>(main, "txtOutputDir").Text);
                 Assert.True(Directory.Exists(typed));
@@ -60,13 +63,16 @@ namespace FreeVideoToApp.Tests
                 IList<ConversionItem> items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
                 Assert.Equal(new[] { "b (1).mp4", "b (1) (1).mp4" }, items.Select(i => Path.GetFileName(i.OutFileName)));
                 Assert.All(items, i => Assert.Equal(outDir + Sep, Path.GetDirectoryName(i.OutFileName) + Sep));
+                Get<ComboBox>(main, "cmbFormat").SelectedIndex = 1;
+                items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
+                Assert.Equal(new[] { "b.m4v", "b (1).m4v" }, items.Select(i => Path.GetFileName(i.OutFileName)));
 
                 Accept<NameFormatForm>(form => form.Controls["txtPattern"].Text = "{Name}-phone");
                 Click(main, "OutputBrowseButton_Click");
                 main.Close();
                 Main next = Start();
                 AddFiles(next, sources[0]);
-                Assert.Equal("b-phone.mp4", Path.GetFileName(((IList<ConversionItem>)Call(next, "GetConversionItems", false))[0].OutFileName));
+                Assert.Equal("b-phone.m4v", Path.GetFileName(((IList<ConversionItem>)Call(next, "GetConversionItems", false))[0].OutFileName));
                 next.Close();
             });
         }

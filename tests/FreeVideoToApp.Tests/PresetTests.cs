@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DVDVideoSoft.AppFxApi;
 using DVDVideoSoft.PresetEditor;
@@ -20,6 +21,11 @@ namespace FreeVideoToApp.Tests
             {
                 Get<ComboBox>(main, "cmbFormat").SelectedIndex = 1;
                 Assert.Equal(new[] { "iPod touch (480x320)", "iPod classic (320x240)" }, Items(Get<ComboBox>(main, "cmbProfile")));
+                ComboBox profiles = Get<ComboBox>(main, "cmbProfile");
+                profiles.DroppedDown = true;
+                Control list = (Control)typeof(ComboBox).GetField("listbox_ctrl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(profiles);
+                Assert.True(list.Height >= profiles.GetItemHeight(0) + profiles.GetItemHeight(1), "the drop-down list shows both presets");
+                profiles.DroppedDown = false;
                 Get<ComboBox>(main, "cmbProfile").SelectedIndex = 1;
                 main.Close();
                 Main next = Start();

@@ -116,6 +116,11 @@ namespace FreeVideoToApp
 
          ProduceOutputName(ci);
 
+         if (Path.GetExtension(ci.OutFileName).ToLower() != fileExt.ToLower())
+         {
+            ci.OutFileName = Path.ChangeExtension(ci.OutFileName, fileExt);
+         }
+
          if (File.Exists(ci.OutFileName))
          {
             ci.OutFileName = FileUtils.AppendIndexToFileName(ci.OutFileName);
@@ -126,11 +131,6 @@ namespace FreeVideoToApp
          if (addedNames.Contains(newFileName))
          {
             ci.OutFileName = Path.GetDirectoryName(ci.OutFileName) + Path.DirectorySeparatorChar + FileUtils.AppendIndexToFileName(newFileName) + Path.GetExtension(ci.OutFileName);
-         }
-
-         if (Path.GetExtension(ci.OutFileName).ToLower() != fileExt.ToLower())
-         {
-            ci.OutFileName = Path.ChangeExtension(ci.OutFileName, fileExt);
          }
 
          return ci;
