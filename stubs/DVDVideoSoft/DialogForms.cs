@@ -51,7 +51,7 @@ namespace DVDVideoSoft.DialogForms
 
         public Button AddButton(string text, DialogResult result)
         {
-            Button button = new Button { Text = text, DialogResult = result, Name = "btn" + text.Replace(" ", "") };
+            Button button = new Button { Text = text, DialogResult = result, Name = "btn" + text.Replace(" ", ""), AutoSize = true };
             Buttons.Controls.Add(button);
             return button;
         }

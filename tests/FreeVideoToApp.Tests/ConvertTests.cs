@@ -93,9 +93,7 @@ namespace FreeVideoToApp.Tests
                 Assert.True(watch.ElapsedMilliseconds < 20000);
                 Assert.False(shown.Visible);
                 Assert.Empty(shown.ProcessStrings);
-                long size = new FileInfo(Path.Combine(outDir, "long.mp4")).Length;
-                Pump(1000);
-                Assert.Equal(size, new FileInfo(Path.Combine(outDir, "long.mp4")).Length);
+                Assert.False(File.Exists(Path.Combine(outDir, "long.mp4")), "the stopped item's output is left behind");
             });
         }
 
