@@ -77,12 +77,6 @@ namespace DVDVideoSoft.Controls
 
         public void OnSystemThemeChanged(bool visualStylesEnabled) { FlatStyle = visualStylesEnabled ? FlatStyle.Standard : FlatStyle.Flat; }
 
-        protected override void OnMeasureItem(MeasureItemEventArgs e)
-        {
-            e.ItemHeight = PreciseHeight;
-            base.OnMeasureItem(e);
-        }
-
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             e.DrawBackground();
