@@ -102,7 +102,7 @@ namespace FreeVideoToApp
                         builder.AppendFormat("{0}", Path.GetFileName(fileName));
                         if (ex.ErrorType == FileAdditionException.ErrorTypeEnum.AlreadyExist)
                         {
-                            builder.AppendFormat("{0}", "next");
+                            builder.AppendFormat("{0}", " - already in the list");
                         }
                         else if (Log.IsErrorEnabled)
                         {

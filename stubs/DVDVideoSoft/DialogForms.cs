@@ -86,6 +86,14 @@ namespace DVDVideoSoft.DialogForms
             stop.Text = "Stop";
             stop.DialogResult = DialogResult.None;
             stop.Click += delegate { if (displayMode == ProgressDisplayMode.Completed) HideAndClear(); else this.stopHandler(); };
+            // Closing the window does what its button does: during a run it stops the run (the window goes when the run
+            // has ended), after it the report is cleared.
+            FormClosing += delegate(object sender, FormClosingEventArgs e)
+            {
+                if (displayMode == ProgressDisplayMode.Completed)
+                    strings.Items.Clear();
+                else if (DialogResult != DialogResult.OK) { e.Cancel = true; this.stopHandler(); }
+            };
             strings.DrawItem += DrawString;
             AddFill(strings);
             Controls.Add(total);
@@ -118,6 +126,7 @@ namespace DVDVideoSoft.DialogForms
         public void ShowProgressForm(Form owner)
         {
             Text = captionBase;
+            DialogResult = DialogResult.None;
             ShowDialog(owner);
         }
 

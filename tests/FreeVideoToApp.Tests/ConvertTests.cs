@@ -28,8 +28,8 @@ namespace FreeVideoToApp.Tests
             return outDir;
         }
 
-        /// <summary>Clicks Convert; the progress window's lines at the end are returned and the window closed.</summary>
-        private static List<ProcessingString> Convert(Main main)
+        /// <summary>Clicks Convert; the progress window's lines at the end are returned and the window closed, by its button or its title bar.</summary>
+        private static List<ProcessingString> Convert(Main main, bool closeWindow = false)
         {
             List<ProcessingString> report = null;
             Answer(form =>
@@ -37,7 +37,7 @@ namespace FreeVideoToApp.Tests
                 FormProgress progress = form as FormProgress;
                 if (progress == null || progress.DisplayMode != ProgressDisplayMode.Completed) return false;
                 report = progress.ProcessStrings.ToList();
-                ((Button)progress.AcceptButton).PerformClick();
+                if (closeWindow) progress.Close(); else ((Button)progress.AcceptButton).PerformClick();
                 return true;
             });
             Click(main, "OnConvertClick");
@@ -65,10 +65,11 @@ namespace FreeVideoToApp.Tests
             Run(main =>
             {
                 Prepare(main, "failed", MakeMedia("b.avi"));
-                List<ProcessingString> report = Convert(main);
+                List<ProcessingString> report = Convert(main, closeWindow: true);
                 Assert.Equal(MakeMedia("b.avi") + " (invalid preset)", report[0].Text);
                 Assert.Equal(System.Drawing.Color.Red, report[0].Color);
                 Assert.Equal("No files were converted.", report.Last().Text);
+                Assert.Equal(report.Select(s => s.Text), Convert(main).Select(s => s.Text));
             }, keepSettings: true);
         }
 
@@ -94,6 +95,17 @@ namespace FreeVideoToApp.Tests
                 Assert.False(shown.Visible);
                 Assert.Empty(shown.ProcessStrings);
                 Assert.False(File.Exists(Path.Combine(outDir, "long.mp4")), "the stopped item's output is left behind");
+
+                Answer(form =>
+                {
+                    shown = form as FormProgress;
+                    if (shown == null || shown.Progress < 2) return false;
+                    shown.Close();
+                    return true;
+                });
+                Click(main, "OnConvertClick");
+                Assert.False(shown.Visible);
+                Assert.False(File.Exists(Path.Combine(outDir, "long.mp4")), "closing the window does not stop the run");
             });
         }
 

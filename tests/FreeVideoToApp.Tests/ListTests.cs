@@ -36,7 +36,7 @@ namespace FreeVideoToApp.Tests
                 AnswerMessageBox(said);
                 Click(main, "OnInputOpenFileClick");
                 Assert.Equal(3, Rows(main).Length);
-                Assert.Contains("a.mp4", said.Single());
+                Assert.Contains("a.mp4 - already in the list", said.Single());
                 Assert.Contains("broken.mp4", said.Single());
                 Assert.DoesNotContain("c.mp4", said.Single());
             });
@@ -52,7 +52,7 @@ namespace FreeVideoToApp.Tests
                 string[] copies = Enumerable.Range(1, 14).Select(i => Path.Combine(Media, "copy" + i + ".avi")).ToArray();
                 foreach (string copy in copies) File.Copy(MakeMedia("b.avi"), copy, true);
                 int width = List(main).Columns[0].Width;
-                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, copies.Concat(new[] { notes }).ToArray()), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                DragEventArgs drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, copies.Concat(new[] { copies[0], notes }).ToArray()), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
                 Call(main, "OnFileListDragEnter", main, drop);
                 Assert.Equal(DragDropEffects.Copy, drop.Effect);
                 Call(main, "OnFileListDragDrop", main, drop);

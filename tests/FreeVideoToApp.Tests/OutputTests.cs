@@ -57,15 +57,18 @@ namespace FreeVideoToApp.Tests
             Run(main =>
             {
                 string outDir = NewOutputFolder(main, "names");
-                string[] sources = { MakeMedia("b.avi"), MakeMedia("b.mp4") };
+                string[] sources = { MakeMedia("b.avi"), MakeMedia("b.mp4"), MakeMedia("b.mkv") };
                 AddFiles(main, sources);
                 File.WriteAllText(Path.Combine(outDir, "b.mp4"), "");
                 IList<ConversionItem> items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
-                Assert.Equal(new[] { "b (1).mp4", "b (1) (1).mp4" }, items.Select(i => Path.GetFileName(i.OutFileName)));
+                Assert.Equal(new[] { "b (1).mp4", "b (1) (1).mp4", "b (1) (1) (1).mp4" }, items.Select(i => Path.GetFileName(i.OutFileName)));
                 Assert.All(items, i => Assert.Equal(outDir + Sep, Path.GetDirectoryName(i.OutFileName) + Sep));
                 Get<ComboBox>(main, "cmbFormat").SelectedIndex = 1;
                 items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
-                Assert.Equal(new[] { "b.m4v", "b (1).m4v" }, items.Select(i => Path.GetFileName(i.OutFileName)));
+                Assert.Equal(new[] { "b.m4v", "b (1).m4v", "b (1) (1).m4v" }, items.Select(i => Path.GetFileName(i.OutFileName)));
+                File.WriteAllText(Path.Combine(outDir, "b (1).m4v"), "");
+                items = (IList<ConversionItem>)Call(main, "GetConversionItems", false);
+                Assert.Equal(new[] { "b.m4v", "b (2).m4v", "b (2) (1).m4v" }, items.Select(i => Path.GetFileName(i.OutFileName)));
 
                 Accept<NameFormatForm>(form => form.Controls["txtPattern"].Text = "{Name}-phone");
                 Click(main, "OutputBrowseButton_Click");

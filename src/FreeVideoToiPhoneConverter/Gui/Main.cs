@@ -186,7 +186,17 @@ namespace FreeVideoToApp
 			{
 				if (gDDv95Xisl.Filter.Contains(Path.GetExtension(item).ToLower()))
 				{
-					AddItemToList(item);
+					try
+					{
+						AddItemToList(item);
+					}
+					catch (FileAdditionException ex)
+					{
+						if (Log.IsErrorEnabled)
+						{
+							Log.Error(String.Concat("Dropped file not added: ", item, " ", ex.Message));
+						}
+					}
 				}
 			}
 

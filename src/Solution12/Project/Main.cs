@@ -128,9 +128,10 @@ namespace FreeVideoToApp
 
          string newFileName = Path.GetFileNameWithoutExtension(ci.OutFileName);
 
-         if (addedNames.Contains(newFileName))
+         while (addedNames.Contains(newFileName))
          {
-            ci.OutFileName = Path.GetDirectoryName(ci.OutFileName) + Path.DirectorySeparatorChar + FileUtils.AppendIndexToFileName(newFileName) + Path.GetExtension(ci.OutFileName);
+            ci.OutFileName = FileUtils.AppendIndexToFileName(ci.OutFileName);
+            newFileName = Path.GetFileNameWithoutExtension(ci.OutFileName);
          }
 
          return ci;
