@@ -33,15 +33,15 @@ namespace FreeVideoToApp
 				Log.Trace("****************INTERRUPTING CONVERSION!!!");
 
 			Qx3vAG71o8.DoAction (Defs.ACT.SaveState, null, null, null);
-			ag(v7EvMVLxTj, new EventArgs());
+			ag(txtOutputDir, new EventArgs());
 
 			if (GetProvider() != null)
 			{
 				//Save last cat index...
-				GetProvider().Set(Defs.PN.LastCategoryIndex, f06brmXYrx.SelectedIndex); 
+				GetProvider().Set(Defs.PN.LastCategoryIndex, cmbFormat.SelectedIndex); 
 				
 				//Save last preset index...
-				GetProvider().Set(Defs.PN.LastPresetIndex, GRibZUiuiV.SelectedIndex); 
+				GetProvider().Set(Defs.PN.LastPresetIndex, cmbProfile.SelectedIndex); 
 			}
 				
 			showOfferScreen = false;
@@ -82,8 +82,8 @@ namespace FreeVideoToApp
 			if (this.rWlvPvvuCD == null)
 			{
 				this.rWlvPvvuCD = new List<Control>();
-				this.rWlvPvvuCD.Add(this.v7EvMVLxTj);
-				this.rWlvPvvuCD.Add(this.DCVbvdn3Mp);
+				this.rWlvPvvuCD.Add(this.txtOutputDir);
+				this.rWlvPvvuCD.Add(this.btnSelect);
 				if (this.Qx3vAG71o8 != null)
 				{
 					//See if any new controls have been added
@@ -166,7 +166,7 @@ namespace FreeVideoToApp
 				eEvWaEdFSb7gNVsvfe(this.AUTvLOyYFW, ptbwwsOIoUG28GdGar(this));
 			}
 			this.q = new PropsProvider (new RegistryPropsReader(this.appRegKey));
-			this.CTSvKjhIye = new ToolTip (this.kCuvqOM00q);
+			this.CTSvKjhIye = new ToolTip (this.components);
 			return this.AUTvLOyYFW;
 		}
 
@@ -197,7 +197,7 @@ namespace FreeVideoToApp
 			get
 			{
 				bool taggable = false;
-				foreach (ListViewItem item in this.ZGjvkjKp60.Items)
+				foreach (ListViewItem item in this.fileList.Items)
 				{
 					taggable |= VD.IsTaggableFormat((item.Tag as ConversionItem).OutFileName);
 				}
@@ -234,7 +234,7 @@ namespace FreeVideoToApp
 		public override void OnSystemThemeChanged(bool visualStylesEnabled)
 		{
 				base.OnSystemThemeChanged(visualStylesEnabled);
-				this.GRibZUiuiV.AdjustTheme();
+				this.cmbProfile.AdjustTheme();
 				this.gHoQyMcwg(true);
                 this.EOZvlhxy13 = !this.visualStylesEnabled;
                 
@@ -262,7 +262,7 @@ namespace FreeVideoToApp
 				return;
 			}
 
-			if (state.IsTotal || RFrpt3TSnBa02GRfYi(ZCTVAY97oRA3EnApsR(this.ZGjvkjKp60)) == 1)
+			if (state.IsTotal || RFrpt3TSnBa02GRfYi(ZCTVAY97oRA3EnApsR(this.fileList)) == 1)
 			{
 				DisplayProgress((float)state.Value);
 			}
@@ -278,7 +278,7 @@ namespace FreeVideoToApp
 
 			if (e.ProgressPercentage == 100)
 			{
-				SNpTRHEcJUwvZeEcUw(this.s);
+				SNpTRHEcJUwvZeEcUw(this.dcivFAVUYP);
 			}
 		}
 

@@ -25,8 +25,8 @@ namespace FreeVideoToApp
       {
          if (themeLoader.Loaded)
          {
-            ZGjvkjKp60.BorderStyle = themeLoader.IsBorderless ? BorderStyle.None : BorderStyle.FixedSingle;            
-            v7EvMVLxTj.BorderStyle = themeLoader.IsBorderless ? BorderStyle.None : BorderStyle.FixedSingle;            
+            fileList.BorderStyle = themeLoader.IsBorderless ? BorderStyle.None : BorderStyle.FixedSingle;            
+            txtOutputDir.BorderStyle = themeLoader.IsBorderless ? BorderStyle.None : BorderStyle.FixedSingle;            
 
             base.SetTheme(createBackgrounds);
          }
@@ -85,10 +85,10 @@ namespace FreeVideoToApp
       {
          get
          {
-            if (GRibZUiuiV.SelectedItem == null)
+            if (cmbProfile.SelectedItem == null)
                return null;
 
-            return ((GRibZUiuiV.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset);
+            return ((cmbProfile.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset);
          }
       }
 
@@ -107,11 +107,11 @@ namespace FreeVideoToApp
 
          if (isSelection)
          {
-            ci = ((ConversionItem) ZGjvkjKp60.SelectedItems[idx].Tag);
+            ci = ((ConversionItem) fileList.SelectedItems[idx].Tag);
          }
          else
          {
-            ci = ((ConversionItem) ZGjvkjKp60.Items[idx].Tag);
+            ci = ((ConversionItem) fileList.Items[idx].Tag);
          }
 
          ProduceOutputName(ci);
@@ -139,9 +139,9 @@ namespace FreeVideoToApp
 
       private void UpdateSelectedItems(IList<ConversionItem> items)
       {
-         for (int i = 0; i < ZGjvkjKp60.SelectedItems.Count; i++)
+         for (int i = 0; i < fileList.SelectedItems.Count; i++)
          {
-            ZGjvkjKp60.SelectedItems[i].Tag = items[i];
+            fileList.SelectedItems[i].Tag = items[i];
          }
       }
 
@@ -155,7 +155,7 @@ namespace FreeVideoToApp
 
          if (isSelection)
          {
-            for (int i = 0; i < ZGjvkjKp60.SelectedItems.Count; i++)
+            for (int i = 0; i < fileList.SelectedItems.Count; i++)
             {
                items.Add(CheckFileOutputName(i, presetInfo.Extension, isSelection, addedNames));
                addedNames.Add(Path.GetFileNameWithoutExtension(items[i].OutFileName));
@@ -163,7 +163,7 @@ namespace FreeVideoToApp
          }
          else
          {
-            for (int i = 0; i < ZGjvkjKp60.Items.Count; i++)
+            for (int i = 0; i < fileList.Items.Count; i++)
             {
                items.Add(CheckFileOutputName(i, presetInfo.Extension, isSelection, addedNames));
                addedNames.Add(Path.GetFileNameWithoutExtension(items[i].OutFileName));
@@ -175,7 +175,7 @@ namespace FreeVideoToApp
 
       public void AddItemToList(string fileName)
       {
-         foreach (ListViewItem existing in ZGjvkjKp60.Items)
+         foreach (ListViewItem existing in fileList.Items)
          {
             if (string.Compare(existing.Text, fileName, true) == 0)
                throw new FileAdditionException("", FileAdditionException.ErrorTypeEnum.AlreadyExist);
@@ -235,7 +235,7 @@ namespace FreeVideoToApp
             Log.Info(log.ToString());
          }
 
-         ListViewItem item = ZGjvkjKp60.Items.Add(fileName);
+         ListViewItem item = fileList.Items.Add(fileName);
          item.SubItems.Add(durationText);
 
          this.NamingTemplate.Extension = PresetExt();
@@ -318,12 +318,12 @@ namespace FreeVideoToApp
 
       private ConversionItem GetFirstConversionItem()
       {
-         return ZGjvkjKp60.SelectedIndices.Count == 1 ? (ConversionItem)ZGjvkjKp60.Items[ZGjvkjKp60.SelectedIndices[0]].Tag : null;
+         return fileList.SelectedIndices.Count == 1 ? (ConversionItem)fileList.Items[fileList.SelectedIndices[0]].Tag : null;
       }
 
       private void SelectPreset(Preset val)
       {
-         int idx = GRibZUiuiV.IndexOf(val);
+         int idx = cmbProfile.IndexOf(val);
 
          if (idx == -1)
          {
@@ -332,22 +332,22 @@ namespace FreeVideoToApp
             if (idx == -1)
                return;
 
-            f06brmXYrx.SelectedIndex = GetCategoryIndex(val.Category);
+            cmbFormat.SelectedIndex = GetCategoryIndex(val.Category);
 
-            idx = GRibZUiuiV.IndexOf(val);
+            idx = cmbProfile.IndexOf(val);
          }
 
-         GRibZUiuiV.SelectedIndex = idx;
-         GRibZUiuiV.Refresh();
+         cmbProfile.SelectedIndex = idx;
+         cmbProfile.Refresh();
       }
 
       private void btnBrowseOutFolder_Click(object sender, EventArgs e)
       {
-         if (cNwvCmKTjJ.ShowDialog() == DialogResult.OK)
+         if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
          {
-            v7EvMVLxTj.Text = cNwvCmKTjJ.SelectedPath;
-            v7EvMVLxTj.Tag = true;
-            v7EvMVLxTj.Refresh();
+            txtOutputDir.Text = folderBrowserDialog.SelectedPath;
+            txtOutputDir.Tag = true;
+            txtOutputDir.Refresh();
          }
       }
 

@@ -17,8 +17,8 @@ namespace FreeVideoToApp
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && (kCuvqOM00q != null)) {
-				kCuvqOM00q.Dispose();
+			if (disposing && (components != null)) {
+				components.Dispose();
 			}
 			base.Dispose(disposing);
 		}

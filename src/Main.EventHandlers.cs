@@ -26,20 +26,20 @@ namespace FreeVideoToApp
 			StringBuilder text;
 			System.IO.StreamWriter writer;
 					
-			if (u3lbNAetqq.ShowDialog(this) != DialogResult.OK)
+			if (saveFileDialog.ShowDialog(this) != DialogResult.OK)
 			{
 				return;
 			}
 		
-			ncheck = ZGjvkjKp60.Items.Count;
+			ncheck = fileList.Items.Count;
 			text = new StringBuilder();
 			for (int i = 0; i < ncheck; i++)
 			{
-				line = String.Concat(ZGjvkjKp60.Items[i].Text, Environment.NewLine);
+				line = String.Concat(fileList.Items[i].Text, Environment.NewLine);
 				text.Append(line);
 			}
 				
-			writer = new System.IO.StreamWriter(u3lbNAetqq.FileName);
+			writer = new System.IO.StreamWriter(saveFileDialog.FileName);
 			writer.Write(text.ToString());
 			writer.Close();
 		}
@@ -52,14 +52,14 @@ namespace FreeVideoToApp
 			string line;
 			StringBuilder errors;
 			
-			if (MjibTgdyky.ShowDialog(this) != DialogResult.OK)
+			if (openFileDialog.ShowDialog(this) != DialogResult.OK)
 			{
 				return;
 			}
 
 			nxoqG5AYv(sender, e);
 			errors = new StringBuilder();
-			reader = new StreamReader(MjibTgdyky.FileName);
+			reader = new StreamReader(openFileDialog.FileName);
 			while (!String.IsNullOrEmpty(line = reader.ReadLine()))
 			{
 				try
@@ -92,7 +92,7 @@ namespace FreeVideoToApp
 		{
 			if (e.KeyCode != Keys.Tab)
 			{
-				v7EvMVLxTj.Tag = true;
+				txtOutputDir.Tag = true;
 			}
 		}
 		
@@ -102,7 +102,7 @@ namespace FreeVideoToApp
 			string previousValue = GetProvider().GetString(Defs.PN.LastOutputFolder);
 			try
 			{
-				Path.IsPathRooted(v7EvMVLxTj.Text);
+				Path.IsPathRooted(txtOutputDir.Text);
 			}
 			catch (ArgumentException ex)
 			{
@@ -110,41 +110,41 @@ namespace FreeVideoToApp
 				{
 					Log.Error(String.Concat("CheckOutputName (for testDirName.Text) Exception:", ex.ToString(), "\tDir:"));
 				}
-				v7EvMVLxTj.Text = previousValue;
-				v7EvMVLxTj.Tag = false;
+				txtOutputDir.Text = previousValue;
+				txtOutputDir.Tag = false;
 				return;
 			}
 
-			if (v7EvMVLxTj.Text == "" || !Path.IsPathRooted(v7EvMVLxTj.Text))
+			if (txtOutputDir.Text == "" || !Path.IsPathRooted(txtOutputDir.Text))
 			{
-				v7EvMVLxTj.Text = previousValue;
-				v7EvMVLxTj.Tag = false;
+				txtOutputDir.Text = previousValue;
+				txtOutputDir.Tag = false;
 			}
 
-			if (v7EvMVLxTj.Tag == null || !(bool)v7EvMVLxTj.Tag)
+			if (txtOutputDir.Tag == null || !(bool)txtOutputDir.Tag)
 			{
 				return;
 			}
 
-			if (!v7EvMVLxTj.Text.EndsWith(Path.DirectorySeparatorChar.ToString()))
+			if (!txtOutputDir.Text.EndsWith(Path.DirectorySeparatorChar.ToString()))
 			{
-				v7EvMVLxTj.Text = v7EvMVLxTj.Text + Path.DirectorySeparatorChar.ToString();
+				txtOutputDir.Text = txtOutputDir.Text + Path.DirectorySeparatorChar.ToString();
 			}
 
-			if (FileUtils.CreateDirectoryWithAlternate(v7EvMVLxTj.Text, appPersonalProfileDir))
+			if (FileUtils.CreateDirectoryWithAlternate(txtOutputDir.Text, appPersonalProfileDir))
 			{
-				v7EvMVLxTj.Tag = false;
-				registry.SetValueSafe(Defs.PN.LastOutputFolder.ToString(), v7EvMVLxTj.Text);
-				GetProvider().Set(Defs.PN.LastOutputFolder, v7EvMVLxTj.Text);
+				txtOutputDir.Tag = false;
+				registry.SetValueSafe(Defs.PN.LastOutputFolder.ToString(), txtOutputDir.Text);
+				GetProvider().Set(Defs.PN.LastOutputFolder, txtOutputDir.Text);
 			}
 			else
 			{
 				if (Directory.Exists(appPersonalProfileDir))
 				{
 					GetProvider().Set(Defs.PN.LastOutputFolder, appPersonalProfileDir);
-					v7EvMVLxTj.Text = appPersonalProfileDir;
+					txtOutputDir.Text = appPersonalProfileDir;
 				}
-				v7EvMVLxTj.Focus();
+				txtOutputDir.Focus();
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace FreeVideoToApp
 			
 			foreach(string item in lista)
 			{
-				if (gDDv95Xisl.Filter.Contains(Path.GetExtension(item).ToLower()))
+				if (openFilesDialog.Filter.Contains(Path.GetExtension(item).ToLower()))
 				{
 					try
 					{
@@ -200,9 +200,9 @@ namespace FreeVideoToApp
 				}
 			}
 
-			if (ZGjvkjKp60.Items.Count > 0)
+			if (fileList.Items.Count > 0)
 			{
-				ZGjvkjKp60.EnsureVisible(ZGjvkjKp60.Items.Count - 1);
+				fileList.EnsureVisible(fileList.Items.Count - 1);
 			}
 			r.Invoke();
 			vcUyOkuSV();
@@ -214,26 +214,26 @@ namespace FreeVideoToApp
 		{
 			ListViewItem item;
 			
-			ZGjvkjKp60.BeginUpdate();
-			if (ap(ZGjvkjKp60).Count != 0 && ap(ZGjvkjKp60)[0] < 1)
+			fileList.BeginUpdate();
+			if (ap(fileList).Count != 0 && ap(fileList)[0] < 1)
 			{
-				ZGjvkjKp60.EndUpdate();
-				ZGjvkjKp60.Focus();
+				fileList.EndUpdate();
+				fileList.Focus();
 				return;
 			}
 
-			foreach (int i in ap(ZGjvkjKp60))
+			foreach (int i in ap(fileList))
 			{
-				item = ZGjvkjKp60.Items[i];
-				ZGjvkjKp60.Items.RemoveAt(i);
-				ZGjvkjKp60.Items.Insert(i - 1, item);
-				ZGjvkjKp60.Focus();
-				ZGjvkjKp60.Items[i].Selected = false;
-				ay(ZGjvkjKp60.Items[i - 1], true);
-				ZGjvkjKp60.Items[i - 1].Selected = true;
-				ZGjvkjKp60.Items[i - 1].EnsureVisible();
+				item = fileList.Items[i];
+				fileList.Items.RemoveAt(i);
+				fileList.Items.Insert(i - 1, item);
+				fileList.Focus();
+				fileList.Items[i].Selected = false;
+				ay(fileList.Items[i - 1], true);
+				fileList.Items[i - 1].Selected = true;
+				fileList.Items[i - 1].EnsureVisible();
 			}
-			ZGjvkjKp60.EndUpdate();
+			fileList.EndUpdate();
 		}
 
 		///<see cref="Main.btnDown_ClickImpl"/>
@@ -243,28 +243,28 @@ namespace FreeVideoToApp
 			int count, i;
 			ListViewItem item;
 			
-			ZGjvkjKp60.BeginUpdate();
-			count = ap(ZGjvkjKp60).Count;
-			if (count != 0 && ap(ZGjvkjKp60)[count - 1] > ZGjvkjKp60.Items.Count - 2)
+			fileList.BeginUpdate();
+			count = ap(fileList).Count;
+			if (count != 0 && ap(fileList)[count - 1] > fileList.Items.Count - 2)
 			{
-				ZGjvkjKp60.EndUpdate();
-				ZGjvkjKp60.Focus();
+				fileList.EndUpdate();
+				fileList.Focus();
 				return;
 			}
 
 			for (i = count - 1; i >= 0; i--)
 			{
-				int index = ap(ZGjvkjKp60)[i];
-				item = ZGjvkjKp60.Items[index];
-				ZGjvkjKp60.Items.RemoveAt(index);
-				ZGjvkjKp60.Items.Insert(index + 1, item);
-				ZGjvkjKp60.Focus();
-				ZGjvkjKp60.Items[index].Selected = false;
-				ay(ZGjvkjKp60.Items[index + 1], true);
-				ZGjvkjKp60.Items[index + 1].Selected = true;
-				ZGjvkjKp60.Items[index + 1].EnsureVisible();
+				int index = ap(fileList)[i];
+				item = fileList.Items[index];
+				fileList.Items.RemoveAt(index);
+				fileList.Items.Insert(index + 1, item);
+				fileList.Focus();
+				fileList.Items[index].Selected = false;
+				ay(fileList.Items[index + 1], true);
+				fileList.Items[index + 1].Selected = true;
+				fileList.Items[index + 1].EnsureVisible();
 			}
-			ZGjvkjKp60.EndUpdate();
+			fileList.EndUpdate();
 		}
 		
 		///<see cref="Main.formMain_LoadImpl"/>

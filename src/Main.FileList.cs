@@ -36,7 +36,7 @@ namespace FreeVideoToApp
                 return;
             }
             BeforeConversion(GetMainForm());
-            if (ZGjvkjKp60.SelectedItems.Count <= 1)
+            if (fileList.SelectedItems.Count <= 1)
             {
                 ProgressForm.DisplayMode = ProgressDisplayMode.ProgressSimple;
             }
@@ -77,19 +77,19 @@ namespace FreeVideoToApp
 
         private void AddList_Click(object e, EventArgs o)
         {
-            gDDv95Xisl.RestoreDirectory = true;
-            gDDv95Xisl.Multiselect = true;
+            openFilesDialog.RestoreDirectory = true;
+            openFilesDialog.Multiselect = true;
             StringBuilder builder = new StringBuilder();
-            if (gDDv95Xisl.ShowDialog() == DialogResult.OK)
+            if (openFilesDialog.ShowDialog() == DialogResult.OK)
             {
                 UseWaitCursor = true;
                 Update();
                 Cursor.Current = Cursors.WaitCursor;
-                if ((gDDv95Xisl.FileNames.Length > 10) || ((gDDv95Xisl.FileNames.Length + ZGjvkjKp60.Items.Count) > 10))
+                if ((openFilesDialog.FileNames.Length > 10) || ((openFilesDialog.FileNames.Length + fileList.Items.Count) > 10))
                 {
-                    ZGjvkjKp60.Visible = false;
+                    fileList.Visible = false;
                 }
-                string[] fileNames = gDDv95Xisl.FileNames;
+                string[] fileNames = openFilesDialog.FileNames;
                 for (int index = 0; index < fileNames.Length; index++)
                 {
                     string fileName = fileNames[index];
@@ -119,14 +119,14 @@ namespace FreeVideoToApp
                     }
                 }
             }
-            ZGjvkjKp60.Visible = true;
-            if (ZGjvkjKp60.Items.Count > 0)
+            fileList.Visible = true;
+            if (fileList.Items.Count > 0)
             {
-                ZGjvkjKp60.SelectedItems.Clear();
-                ZGjvkjKp60.Items[ZGjvkjKp60.Items.Count - 1].Selected = true;
-                ZGjvkjKp60.Focus();
-                ZGjvkjKp60.Items[ZGjvkjKp60.Items.Count - 1].Focused = true;
-                ZGjvkjKp60.EnsureVisible(ZGjvkjKp60.Items.Count - 1);
+                fileList.SelectedItems.Clear();
+                fileList.Items[fileList.Items.Count - 1].Selected = true;
+                fileList.Focus();
+                fileList.Items[fileList.Items.Count - 1].Focused = true;
+                fileList.EnsureVisible(fileList.Items.Count - 1);
                 r.DoWork();
             }
             Cursor.Current = Cursors.Default;
@@ -145,47 +145,47 @@ namespace FreeVideoToApp
         private void UpdateSelectedIndex()
         {
             uZ7vHk3r00 = -1;
-            if ((ZGjvkjKp60.Items.Count != 0) && (ZGjvkjKp60.SelectedItems.Count == 1))
+            if ((fileList.Items.Count != 0) && (fileList.SelectedItems.Count == 1))
             {
-                uZ7vHk3r00 = ZGjvkjKp60.SelectedItems[0].Index;
+                uZ7vHk3r00 = fileList.SelectedItems[0].Index;
             }
             UpdateButtons();
         }
 
         private void bDelSelect_Click(object e, EventArgs o)
         {
-            ZGjvkjKp60.BeginUpdate();
-            int count = ZGjvkjKp60.SelectedItems.Count;
+            fileList.BeginUpdate();
+            int count = fileList.SelectedItems.Count;
             if (count < 1)
             {
-                ZGjvkjKp60.EndUpdate();
+                fileList.EndUpdate();
                 return;
             }
-            int recToSel = ZGjvkjKp60.SelectedItems[0].Index;
+            int recToSel = fileList.SelectedItems[0].Index;
             for (int i = 0; i < count; i++)
             {
-                if (string.Equals(DGov4fslPt.FileName, ZGjvkjKp60.SelectedItems[0].Text))
+                if (string.Equals(DGov4fslPt.FileName, fileList.SelectedItems[0].Text))
                 {
-                    PlayMenuItem_Click(OqkbYN2ENm, new EventArgs());
+                    PlayMenuItem_Click(menuOption2, new EventArgs());
                 }
-                ZGjvkjKp60.SelectedItems[0].Remove();
+                fileList.SelectedItems[0].Remove();
             }
-            if (ZGjvkjKp60.Focused && (ZGjvkjKp60.FocusedItem != null))
+            if (fileList.Focused && (fileList.FocusedItem != null))
             {
-                ZGjvkjKp60.FocusedItem.Selected = true;
-                ZGjvkjKp60.FocusedItem.EnsureVisible();
+                fileList.FocusedItem.Selected = true;
+                fileList.FocusedItem.EnsureVisible();
             }
-            else if (ZGjvkjKp60.Items.Count != 0)
+            else if (fileList.Items.Count != 0)
             {
-                if (recToSel >= ZGjvkjKp60.Items.Count)
+                if (recToSel >= fileList.Items.Count)
                 {
-                    recToSel = ZGjvkjKp60.Items.Count - 1;
+                    recToSel = fileList.Items.Count - 1;
                 }
-                ZGjvkjKp60.Items[recToSel].Focused = true;
-                ZGjvkjKp60.Items[recToSel].Selected = true;
+                fileList.Items[recToSel].Focused = true;
+                fileList.Items[recToSel].Selected = true;
             }
-            ZGjvkjKp60.Focus();
-            ZGjvkjKp60.EndUpdate();
+            fileList.Focus();
+            fileList.EndUpdate();
             r.DoWork();
             UpdateSelectedIndex();
             if (Log.IsTraceEnabled)
@@ -197,13 +197,13 @@ namespace FreeVideoToApp
 
         private void FileList_SelectedIndexChanged(object e, EventArgs o)
         {
-            Q34bXttU5a.Stop();
-            Q34bXttU5a.Start();
-            ZGjvkjKp60.Refresh(false);
+            timer2.Stop();
+            timer2.Start();
+            fileList.Refresh(false);
             if (DGov4fslPt.IsOpen)
             {
                 DGov4fslPt.Close();
-                OqkbYN2ENm.Text = GetPlayMenuItemText();
+                menuOption2.Text = GetPlayMenuItemText();
             }
         }
 
@@ -221,7 +221,7 @@ namespace FreeVideoToApp
 
         private void bClearList_Click(object e, EventArgs o)
         {
-            ZGjvkjKp60.Items.Clear();
+            fileList.Items.Clear();
             r.DoWork();
             UpdateSelectedIndex();
         }

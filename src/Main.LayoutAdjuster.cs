@@ -20,22 +20,22 @@ namespace FreeVideoToApp
       {
         base.Init(e);
         mainForm = form as Main;
-        initialDimensions[(string)GetName(((Main)mainForm).v7EvMVLxTj)] = GetWidth(((Main)mainForm).v7EvMVLxTj);
-        initialDimensions[GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0).ToString()] = GetColumnWidth(GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0));
-        initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)] = GetLocation(((Main)mainForm).v7EvMVLxTj);
-        initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] = GetWidth(((Main)mainForm).GRibZUiuiV);
+        initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] = GetWidth(((Main)mainForm).txtOutputDir);
+        initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()] = GetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0));
+        initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)] = GetLocation(((Main)mainForm).txtOutputDir);
+        initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] = GetWidth(((Main)mainForm).cmbProfile);
       }
       public void ShiftSettingsControl(bool e)
       {
         if (e)
         {
-          SetLocation(((Main)mainForm).v7EvMVLxTj, new Point(initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].X + 5, initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].Y));
-          SetWidth(((Main)mainForm).v7EvMVLxTj, (initialDimensions[(string)GetName(((Main)mainForm).v7EvMVLxTj)] - 5));
+          SetLocation(((Main)mainForm).txtOutputDir, new Point(initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].X + 5, initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].Y));
+          SetWidth(((Main)mainForm).txtOutputDir, (initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] - 5));
         }
         else
         {
-          SetLocation(((Main)mainForm).v7EvMVLxTj, new Point(initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].X, initialLocations[(string)GetName(((Main)mainForm).v7EvMVLxTj)].Y - 4));
-          SetWidth(((Main)mainForm).v7EvMVLxTj, (initialDimensions[(string)GetName(((Main)mainForm).v7EvMVLxTj)] + 4));
+          SetLocation(((Main)mainForm).txtOutputDir, new Point(initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].X, initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].Y - 4));
+          SetWidth(((Main)mainForm).txtOutputDir, (initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] + 4));
         }
       }
       protected override void AdjustOnThemeChange(bool e)
@@ -44,14 +44,14 @@ namespace FreeVideoToApp
         {
           if (e)
           {
-            ((Main)mainForm).ZGjvkjKp60.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).ZGjvkjKp60).X, GetLocation(((Main)mainForm).ZGjvkjKp60).Y, GetWidth(((Main)mainForm).ZGjvkjKp60), GetHeight(((Main)mainForm).ZGjvkjKp60)));
+            ((Main)mainForm).fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).fileList).X, GetLocation(((Main)mainForm).fileList).Y, GetWidth(((Main)mainForm).fileList), GetHeight(((Main)mainForm).fileList)));
           }
           else
           {
-            ((Main)mainForm).ZGjvkjKp60.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).ZGjvkjKp60).X - 2, GetLocation(((Main)mainForm).ZGjvkjKp60).Y, GetWidth(((Main)mainForm).ZGjvkjKp60), GetHeight(((Main)mainForm).ZGjvkjKp60)));
+            ((Main)mainForm).fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).fileList).X - 2, GetLocation(((Main)mainForm).fileList).Y, GetWidth(((Main)mainForm).fileList), GetHeight(((Main)mainForm).fileList)));
             if (GetBackgroundImage(mainForm) == null)
             {
-              RefreshControl(((Main)mainForm).ZGjvkjKp60);
+              RefreshControl(((Main)mainForm).fileList);
             }
           }
         }
@@ -61,15 +61,15 @@ namespace FreeVideoToApp
       {
         if (((LocalizableForm)mainForm).dpiX > 96f)
         {
-          SetHeight(((Main)mainForm).ZGNbdHvWat, GetTop(((Main)mainForm).f06brmXYrx) + GetHeight(((Main)mainForm).f06brmXYrx) - GetTop(((Main)mainForm).ZGNbdHvWat) + 1);
-          ((Main)mainForm).GRibZUiuiV.PreciseHeight = 34;
+          SetHeight(((Main)mainForm).btnAction1, GetTop(((Main)mainForm).cmbFormat) + GetHeight(((Main)mainForm).cmbFormat) - GetTop(((Main)mainForm).btnAction1) + 1);
+          ((Main)mainForm).cmbProfile.PreciseHeight = 34;
         }
       }
       public override void Adjust(bool e, bool o)
       {
         if (o)
         {
-          ((Main)mainForm).GRibZUiuiV.OnSystemThemeChanged(((DvsMain)mainForm).visualStylesEnabled);
+          ((Main)mainForm).cmbProfile.OnSystemThemeChanged(((DvsMain)mainForm).visualStylesEnabled);
           AdjustOnThemeChange(e);
         }
         ShiftSettingsControl(e);
@@ -77,39 +77,39 @@ namespace FreeVideoToApp
       }
       public void UpdateListColumn()
       {
-        if (GetItemCount(GetItems(((Main)mainForm).ZGjvkjKp60)) > 0)
+        if (GetItemCount(GetItems(((Main)mainForm).fileList)) > 0)
         {
-          Rectangle e = GetItemBounds(GetItem(GetItems(((Main)mainForm).ZGjvkjKp60), 0));
-          if (e.Height * GetItemCount(GetItems(((Main)mainForm).ZGjvkjKp60)) > GetHeight(((Main)mainForm).ZGjvkjKp60))
+          Rectangle e = GetItemBounds(GetItem(GetItems(((Main)mainForm).fileList), 0));
+          if (e.Height * GetItemCount(GetItems(((Main)mainForm).fileList)) > GetHeight(((Main)mainForm).fileList))
           {
-            ((Main)mainForm).ZGjvkjKp60.DrawBackgroundImage = false;
-            SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0).ToString()] - 22);
+            ((Main)mainForm).fileList.DrawBackgroundImage = false;
+            SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()] - 22);
             return;
           }
         }
-        ((Main)mainForm).ZGjvkjKp60.DrawBackgroundImage = true;
-        SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).ZGjvkjKp60), 0).ToString()]);
+        ((Main)mainForm).fileList.DrawBackgroundImage = true;
+        SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()]);
       }
       public void AdjustProfileCombo(bool e)
       {
         if (savedComboLeft == 0)
         {
-          savedComboLeft = GetLocation(((Main)mainForm).GRibZUiuiV).X;
+          savedComboLeft = GetLocation(((Main)mainForm).cmbProfile).X;
         }
-        int o = (savedComboLeft - GetLocation(((Main)mainForm).GRibZUiuiV).X);
-        SetLocation(((Main)mainForm).GRibZUiuiV, new Point(savedComboLeft, GetLocation(((Main)mainForm).GRibZUiuiV).Y));
-        SetSize(((Main)mainForm).GRibZUiuiV, new Size(GetSize(((Main)mainForm).GRibZUiuiV).Width - o,
-            GetSize(((Main)mainForm).GRibZUiuiV).Height));
-        if (initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] == 0)
+        int o = (savedComboLeft - GetLocation(((Main)mainForm).cmbProfile).X);
+        SetLocation(((Main)mainForm).cmbProfile, new Point(savedComboLeft, GetLocation(((Main)mainForm).cmbProfile).Y));
+        SetSize(((Main)mainForm).cmbProfile, new Size(GetSize(((Main)mainForm).cmbProfile).Width - o,
+            GetSize(((Main)mainForm).cmbProfile).Height));
+        if (initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] == 0)
         {
-          initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] = GetWidth(((Main)mainForm).GRibZUiuiV);
+          initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] = GetWidth(((Main)mainForm).cmbProfile);
         }
         if (e)
         {
-          SetVisible(((Main)mainForm).w, false);
-          SetVisible(((Main)mainForm).f06brmXYrx, false);
-          SetWidth(((Main)mainForm).GRibZUiuiV, initialDimensions[(string)GetName(((Main)mainForm).GRibZUiuiV)] + (GetLocation(((Main)mainForm).GRibZUiuiV).X - GetLocation(((Main)mainForm).f06brmXYrx).X));
-          SetLocation(((Main)mainForm).GRibZUiuiV, new Point(GetLocation(((Main)mainForm).f06brmXYrx).X, GetLocation(((Main)mainForm).GRibZUiuiV).Y));
+          SetVisible(((Main)mainForm).lblPreset, false);
+          SetVisible(((Main)mainForm).cmbFormat, false);
+          SetWidth(((Main)mainForm).cmbProfile, initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] + (GetLocation(((Main)mainForm).cmbProfile).X - GetLocation(((Main)mainForm).cmbFormat).X));
+          SetLocation(((Main)mainForm).cmbProfile, new Point(GetLocation(((Main)mainForm).cmbFormat).X, GetLocation(((Main)mainForm).cmbProfile).Y));
         }
       }
       public void SetSingleCategoryMode(bool e)

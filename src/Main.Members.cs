@@ -47,33 +47,6 @@ namespace FreeVideoToApp
     private TextBox txtOutputDir;
     #endregion
 
-    #region The designer's controls under the names the other parts use
-    private IContainer kCuvqOM00q { get { return components; } }
-    private SkinListView ZGjvkjKp60 { get { return fileList; } }
-    private DoubleCombo GRibZUiuiV { get { return cmbProfile; } }
-    private ComboBox f06brmXYrx { get { return cmbFormat; } }
-    private TextBox v7EvMVLxTj { get { return txtOutputDir; } }
-    private FolderBrowserDialog cNwvCmKTjJ { get { return folderBrowserDialog; } }
-    private OpenFileDialog gDDv95Xisl { get { return openFilesDialog; } }
-    private SaveFileDialog u3lbNAetqq { get { return saveFileDialog; } }
-    private OpenFileDialog MjibTgdyky { get { return openFileDialog; } }
-    private Timer ff3b5XH5lL { get { return timer1; } }
-    private Timer Q34bXttU5a { get { return timer2; } }
-    private Button DCVbvdn3Mp { get { return btnSelect; } }
-    private Button K1Iv6NVsFv { get { return btnTool2; } }
-    private Button t { get { return btnTool3; } }
-    private Button iVHbGHb6NG { get { return btnTool4; } }
-    private Button TU1bilkaIj { get { return btnTool5; } }
-    private Button ZGNbdHvWat { get { return btnAction1; } }
-    private Button Towvz66XH2 { get { return btnAction2; } }
-    private Button V2dbAOCP3N { get { return btnAbout; } }
-    private ToolStripMenuItem OqkbYN2ENm { get { return menuOption2; } }
-    private Label w { get { return lblPreset; } }
-    private Label p86buRSNKs { get { return lblTitle; } }
-    private Label TZsbthxsRM { get { return lblInfo; } }
-    private FormProgress s { get { return dcivFAVUYP; } }
-    #endregion
-
     private readonly LayoutAdjuster r = new LayoutAdjuster();
     private readonly MediaPlayer DGov4fslPt = new MediaPlayer();
     private readonly IMediaTagsReader MediaTagsReader = new DVDVideoSoft.AVConverter.MediaTagsReader();
@@ -129,11 +102,11 @@ namespace FreeVideoToApp
       CreateHoverButtonImages();
       if (string.IsNullOrEmpty(GetProvider().GetString(Defs.PN.LastOutputFolder)))
         GetProvider().Set(Defs.PN.LastOutputFolder, appPersonalProfileDir);
-      v7EvMVLxTj.Text = GetProvider().GetString(Defs.PN.LastOutputFolder);
+      txtOutputDir.Text = GetProvider().GetString(Defs.PN.LastOutputFolder);
       r.Init(this);
       Application.Idle += new EventHandler(OnApplicationIdleImpl);
-      AddSelectedIndexChangedHandler(ZGjvkjKp60, new EventHandler(jUcHDMKYn));
-      AddLeaveHandler(v7EvMVLxTj, new EventHandler(ag));
+      AddSelectedIndexChangedHandler(fileList, new EventHandler(jUcHDMKYn));
+      AddLeaveHandler(txtOutputDir, new EventHandler(ag));
     }
 
     private void OnMainShown(object sender, EventArgs e)
@@ -176,12 +149,12 @@ namespace FreeVideoToApp
     private void OnSelectClick(object sender, EventArgs e)
     {
       btnBrowseOutFolder_Click(sender, e);
-      ag(v7EvMVLxTj, e);
+      ag(txtOutputDir, e);
     }
 
     private void OnTimer2Tick(object sender, EventArgs e)
     {
-      Q34bXttU5a.Stop();
+      timer2.Stop();
       UpdateSelectedIndex();
     }
 
@@ -270,12 +243,12 @@ namespace FreeVideoToApp
     /// </summary>
     private void ah(object sender, EventArgs e)
     {
-      int width = f06brmXYrx.Width;
-      foreach (object item in f06brmXYrx.Items)
+      int width = cmbFormat.Width;
+      foreach (object item in cmbFormat.Items)
       {
-        width = Math.Max(width, TextRenderer.MeasureText(item.ToString(), f06brmXYrx.Font).Width + SystemInformation.VerticalScrollBarWidth);
+        width = Math.Max(width, TextRenderer.MeasureText(item.ToString(), cmbFormat.Font).Width + SystemInformation.VerticalScrollBarWidth);
       }
-      f06brmXYrx.DropDownWidth = width;
+      cmbFormat.DropDownWidth = width;
     }
 
     private void vcUyOkuSV()
@@ -286,7 +259,7 @@ namespace FreeVideoToApp
     private void dwjfqswTr()
     {
       r.DoWork();
-      ZGjvkjKp60.Refresh(true);
+      fileList.Refresh(true);
     }
 
     private static string Pv7XhCW8R()

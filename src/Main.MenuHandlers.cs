@@ -37,8 +37,8 @@ namespace FreeVideoToApp
                 return;
             }
 
-            formatIndex = f06brmXYrx.SelectedIndex;
-            presetIndex = GRibZUiuiV.SelectedIndex;
+            formatIndex = cmbFormat.SelectedIndex;
+            presetIndex = cmbProfile.SelectedIndex;
 
             q.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), ue7sxgT7Y().GetCapability());
 
@@ -49,9 +49,9 @@ namespace FreeVideoToApp
 
             bb(presetEditor, AovvGYH0M5);
 
-            if (GRibZUiuiV.SelectedItem != null)
+            if (cmbProfile.SelectedItem != null)
             {
-                currentPreset = (GRibZUiuiV.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
+                currentPreset = (cmbProfile.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
             }
             else
             {
@@ -63,35 +63,35 @@ namespace FreeVideoToApp
                 AovvGYH0M5 = (PresetCollection)bc(presetEditor);
                 AovvGYH0M5.Save();
 
-                ab(f06brmXYrx.SelectedIndex);
+                ab(cmbFormat.SelectedIndex);
 
-                f06brmXYrx.Items.Clear();
+                cmbFormat.Items.Clear();
 
                 foreach (string category in AovvGYH0M5.Categories)
                 {
-                    f06brmXYrx.Items.Add(category);
+                    cmbFormat.Items.Add(category);
                 }
 
-                if (formatIndex >= f06brmXYrx.Items.Count)
+                if (formatIndex >= cmbFormat.Items.Count)
                 {
                     formatIndex = 0;
                 }
 
                 aa();
 
-                f06brmXYrx.SelectedIndex = formatIndex;
+                cmbFormat.SelectedIndex = formatIndex;
 
-                if (presetIndex < GRibZUiuiV.Items.Count && presetIndex > 0)
+                if (presetIndex < cmbProfile.Items.Count && presetIndex > 0)
                 {
-                    GRibZUiuiV.SelectedIndex = presetIndex;
+                    cmbProfile.SelectedIndex = presetIndex;
                 }
                 else
                 {
-                    GRibZUiuiV.SelectedIndex = GRibZUiuiV.Items.Count > 0 ? 0 : -1;
+                    cmbProfile.SelectedIndex = cmbProfile.Items.Count > 0 ? 0 : -1;
                 }
 
-                ot2iQXvfGnSZXJD4RT6(GRibZUiuiV);
-                ot2iQXvfGnSZXJD4RT6(f06brmXYrx);
+                ot2iQXvfGnSZXJD4RT6(cmbProfile);
+                ot2iQXvfGnSZXJD4RT6(cmbFormat);
             }
 
             if (selectedPreset != null)
@@ -192,15 +192,15 @@ namespace FreeVideoToApp
             ConversionInfo info;
             ToolStripMenuItem selectedTrackMenuItem;
 
-            u.Enabled = ZGjvkjKp60.SelectedItems.Count == 1;
-            U7DbUx8RpL.Enabled = u.Enabled && Towvz66XH2.Enabled;
-            v.Enabled = ZGjvkjKp60.Items.Count > 0;
+            u.Enabled = fileList.SelectedItems.Count == 1;
+            U7DbUx8RpL.Enabled = u.Enabled && btnAction2.Enabled;
+            v.Enabled = fileList.Items.Count > 0;
             T4PbRhPXfY.Enabled = v.Enabled;
 
-            singleSelection = ZGjvkjKp60.SelectedItems.Count == 1;
+            singleSelection = fileList.SelectedItems.Count == 1;
 
-            OqkbYN2ENm.Enabled = singleSelection && AudioFormat.IsPlayable(ZGjvkjKp60.SelectedItems[0].Text);
-            BkNbVIRAGK.Enabled = OqkbYN2ENm.Enabled;
+            menuOption2.Enabled = singleSelection && AudioFormat.IsPlayable(fileList.SelectedItems[0].Text);
+            BkNbVIRAGK.Enabled = menuOption2.Enabled;
 
             bbqbe2sudd.DropDownItems.Clear();
 
@@ -209,7 +209,7 @@ namespace FreeVideoToApp
                 return;
             }
 
-            item = (ConversionItem)ZGjvkjKp60.SelectedItems[0].Tag;
+            item = (ConversionItem)fileList.SelectedItems[0].Tag;
             trackSet = item.TrackSet as TrackSet;
 
             foreach (TrackSet.BasicTrackInfo track in trackSet.Tracks)
@@ -261,7 +261,7 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectAllMenuItem_Click(object e, EventArgs o)
         {
-            foreach (ListViewItem listItem in ZGjvkjKp60.Items)
+            foreach (ListViewItem listItem in fileList.Items)
             {
                 listItem.Selected = true;
             }
@@ -270,16 +270,16 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RefreshMenuItem_Click(object e, EventArgs o)
         {
-            jZQhZ2bURUgeDqLmIjZ(Q34bXttU5a);
+            jZQhZ2bURUgeDqLmIjZ(timer2);
             dwjfqswTr();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FilesListView_MouseUp(object e, MouseEventArgs o)
         {
-            if (ZGjvkjKp60.SelectedIndices.Count == 0 && ZGjvkjKp60.Items.Count > 0)
+            if (fileList.SelectedIndices.Count == 0 && fileList.Items.Count > 0)
             {
-                ZGjvkjKp60.SelectedIndices.Add(ZGjvkjKp60.Items.Count - 1);
+                fileList.SelectedIndices.Add(fileList.Items.Count - 1);
             }
         }
 
@@ -289,14 +289,14 @@ namespace FreeVideoToApp
             string fileName;
             bool isAudio;
 
-            fileName = ZGjvkjKp60.Items[ZGjvkjKp60.SelectedIndices[0]].Text;
+            fileName = fileList.Items[fileList.SelectedIndices[0]].Text;
             isAudio = !VideoDefs.IsVideoFormat(fileName);
 
             if (isAudio && DGov4fslPt.IsOpen)
             {
                 DGov4fslPt.Close();
 
-                JIexlbbro9yIyWYvepc(OqkbYN2ENm, I3WbFjbl7JcYie9jRpf());
+                JIexlbbro9yIyWYvepc(menuOption2, I3WbFjbl7JcYie9jRpf());
 
                 return;
             }
@@ -310,7 +310,7 @@ namespace FreeVideoToApp
 
             if (!DGov4fslPt.IsOpen)
             {
-                JIexlbbro9yIyWYvepc(OqkbYN2ENm, I3WbFjbl7JcYie9jRpf());
+                JIexlbbro9yIyWYvepc(menuOption2, I3WbFjbl7JcYie9jRpf());
 
                 return;
             }
@@ -319,7 +319,7 @@ namespace FreeVideoToApp
 
             if (isAudio)
             {
-                JIexlbbro9yIyWYvepc(OqkbYN2ENm, bf());
+                JIexlbbro9yIyWYvepc(menuOption2, bf());
             }
         }
 

@@ -122,7 +122,7 @@ namespace FreeVideoToApp
                 {
                     JYLSwtp4o().AddProcessString(new ProcessingString(ProcessingString.StringKind.Success));
                 }
-                else if (warningsCount < ZGjvkjKp60.Items.Count)
+                else if (warningsCount < fileList.Items.Count)
                 {
                     JYLSwtp4o().AddProcessString((string)VmUkr4pemwlxaxekoi(), FormProgress.CommonIcons.Info, JYLSwtp4o().GetColor(ProgressColorKind.Current));
                 }
@@ -174,35 +174,35 @@ namespace FreeVideoToApp
             }
             yUdvwku6ul = 0;
             t9Mvp88eBT = progress;
-            ff3b5XH5lL.Enabled = true;
+            timer1.Enabled = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CategoryComboBoxSelectCategory()
         {
-            int selIndex = f06brmXYrx.SelectedIndex;
+            int selIndex = cmbFormat.SelectedIndex;
 
-            f06brmXYrx.Items.Clear();
+            cmbFormat.Items.Clear();
 
             foreach(string categName in AovvGYH0M5.Categories)
             {
                 string localizedCategName = (string)JBUvX97t2G.GetObject(categName);
 
-                f06brmXYrx.Items.Add(string.IsNullOrEmpty(localizedCategName) ? categName : localizedCategName);
+                cmbFormat.Items.Add(string.IsNullOrEmpty(localizedCategName) ? categName : localizedCategName);
             }
 
             if (selIndex == -1)
             {
-                selIndex = GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.LastCategoryIndex, f06brmXYrx.SelectedIndex);
+                selIndex = GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.LastCategoryIndex, cmbFormat.SelectedIndex);
             }
 
-            if (selIndex >= f06brmXYrx.Items.Count || selIndex == -1)
+            if (selIndex >= cmbFormat.Items.Count || selIndex == -1)
             {
-                f06brmXYrx.SelectedIndex = DefaultCategoryIndex(AovvGYH0M5.DefaultCategory);
+                cmbFormat.SelectedIndex = DefaultCategoryIndex(AovvGYH0M5.DefaultCategory);
                 return;
             }
 
-            f06brmXYrx.SelectedIndex = selIndex;
+            cmbFormat.SelectedIndex = selIndex;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -218,7 +218,7 @@ namespace FreeVideoToApp
                 return;
             }
 
-            int selIndex = GRibZUiuiV.SelectedIndex;
+            int selIndex = cmbProfile.SelectedIndex;
 
             string categFilter = AovvGYH0M5.Categories[category];
             IList<Preset> list = new List<Preset>();
@@ -231,30 +231,30 @@ namespace FreeVideoToApp
                 }
             }
 
-            GRibZUiuiV.SetItems(GuiLib.CreateCustomItemsList(list));
+            cmbProfile.SetItems(GuiLib.CreateCustomItemsList(list));
 
-            if (selIndex >= GRibZUiuiV.Items.Count || selIndex == -1)
+            if (selIndex >= cmbProfile.Items.Count || selIndex == -1)
             {
-                if (GRibZUiuiV.Items.Count > 0)
+                if (cmbProfile.Items.Count > 0)
                 {
                     int lastIndex = GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.LastPresetIndex, 0);
 
-                    if (lastIndex == -1 || GRibZUiuiV.Items.Count <= lastIndex)
+                    if (lastIndex == -1 || cmbProfile.Items.Count <= lastIndex)
                     {
-                        GRibZUiuiV.SelectedIndex = 0;
+                        cmbProfile.SelectedIndex = 0;
                     }
                     else
                     {
-                        GRibZUiuiV.SelectedIndex = lastIndex;
+                        cmbProfile.SelectedIndex = lastIndex;
                     }
                 }
             }
             else
             {
-                GRibZUiuiV.SelectedIndex = selIndex;
+                cmbProfile.SelectedIndex = selIndex;
             }
 
-            GRibZUiuiV.Refresh();
+            cmbProfile.Refresh();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -267,7 +267,7 @@ namespace FreeVideoToApp
                 defCateg = localizedDefCateg;
             }
 
-            return f06brmXYrx.Items.IndexOf(defCateg);
+            return cmbFormat.Items.IndexOf(defCateg);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -275,10 +275,10 @@ namespace FreeVideoToApp
         {
             try
             {
-                iVHbGHb6NG.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.btn_open.png")));
-                TU1bilkaIj.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.btn_edit_mp4.png")));
-                ZGNbdHvWat.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.advanced_settings.png")));
-                V2dbAOCP3N.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.icon_button.png")));
+                btnTool4.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.btn_open.png")));
+                btnTool5.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.btn_edit_mp4.png")));
+                btnAction1.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.advanced_settings.png")));
+                btnAbout.UpdateImage(new Bitmap(Assembly.GetAssembly(typeof(Main)).GetManifestResourceStream("FreeVideoToiPhoneConverter.Resources.icon_button.png")));
             } 
             catch
             {
@@ -286,14 +286,14 @@ namespace FreeVideoToApp
 
             if (!FormattingFunctions.IsTrueValue(propman[App_TagsEditingEnabled_EN]))
             {
-                Towvz66XH2.Visible = false;
+                btnAction2.Visible = false;
             }
 
-            gDDv95Xisl.Filter = GetInputFileFilter();
+            openFilesDialog.Filter = GetInputFileFilter();
 
-            if (string.IsNullOrEmpty(gDDv95Xisl.Filter))
+            if (string.IsNullOrEmpty(openFilesDialog.Filter))
             {
-                gDDv95Xisl.Filter = VideoDefs.AllVideoFormatsFileDialogFilter;
+                openFilesDialog.Filter = VideoDefs.AllVideoFormatsFileDialogFilter;
             }
         }
     }

@@ -16,14 +16,14 @@ namespace FreeVideoToApp
     {
       string cultureName;
       EOZvlhxy13 = NativeMethods.IsThemeActive() == 0;
-      f06brmXYrx.DropDown -= new EventHandler(ah);
-      f06brmXYrx.Items.Clear();
+      cmbFormat.DropDown -= new EventHandler(ah);
+      cmbFormat.Items.Clear();
       foreach (string str in AovvGYH0M5.Categories)
       {
         cultureName = (string) JBUvX97t2G.GetString(str);
-        f06brmXYrx.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
+        cmbFormat.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
       }
-      f06brmXYrx.DropDown += new EventHandler(ah);
+      cmbFormat.DropDown += new EventHandler(ah);
       aa();
     }
 
@@ -35,8 +35,8 @@ namespace FreeVideoToApp
         this.r.Adjust(this.themeLoader.IsBorderless, adjust);
       if (this.themeLoader.Loaded)
         themeValue = this.themeLoader.GetProperty(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1802));
-      this.p86buRSNKs.Visible = string.IsNullOrEmpty(themeValue) || !FormattingFunctions.IsFalseValue(themeValue);
-      this.TZsbthxsRM.Visible = this.p86buRSNKs.Visible;
+      this.lblTitle.Visible = string.IsNullOrEmpty(themeValue) || !FormattingFunctions.IsFalseValue(themeValue);
+      this.lblInfo.Visible = this.lblTitle.Visible;
       if (adjust)
         this.r.AdjustOnDpiChange();
     }
@@ -84,10 +84,10 @@ namespace FreeVideoToApp
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateButtonsState()
     {
-      this.K1Iv6NVsFv.Enabled = this.ZGjvkjKp60.SelectedIndices.Count > 0;
+      this.btnTool2.Enabled = this.fileList.SelectedIndices.Count > 0;
       if (this.Qx3vAG71o8 is DummyExtender)
       {
-        this.Towvz66XH2.Enabled = this.K1Iv6NVsFv.Enabled;
+        this.btnAction2.Enabled = this.btnTool2.Enabled;
       }
       else
       {
@@ -95,20 +95,20 @@ namespace FreeVideoToApp
           Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1952));
         this.Qx3vAG71o8.DoAction(Defs.ACT.CheckButtonsState, (Form) null, (object) null, (object) null);
       }
-      this.t.Enabled = this.ZGjvkjKp60.Items.Count > 0;
-      this.TU1bilkaIj.Enabled = this.ZGjvkjKp60.Items.Count > 1 && this.ZGjvkjKp60.SelectedItems.Count == 1;
-      this.iVHbGHb6NG.Enabled = this.TU1bilkaIj.Enabled;
-      this.TU1bilkaIj.Enabled = this.ZGjvkjKp60.SelectedIndices.Count != 0 && this.ZGjvkjKp60.Items.Count > 1;
-      foreach (int num in this.ZGjvkjKp60.SelectedIndices)
+      this.btnTool3.Enabled = this.fileList.Items.Count > 0;
+      this.btnTool5.Enabled = this.fileList.Items.Count > 1 && this.fileList.SelectedItems.Count == 1;
+      this.btnTool4.Enabled = this.btnTool5.Enabled;
+      this.btnTool5.Enabled = this.fileList.SelectedIndices.Count != 0 && this.fileList.Items.Count > 1;
+      foreach (int num in this.fileList.SelectedIndices)
       {
-        if (num == this.ZGjvkjKp60.Items.Count - 1)
-          this.TU1bilkaIj.Enabled = false;
+        if (num == this.fileList.Items.Count - 1)
+          this.btnTool5.Enabled = false;
       }
-      this.iVHbGHb6NG.Enabled = this.ZGjvkjKp60.SelectedIndices.Count != 0 && this.ZGjvkjKp60.Items.Count > 1;
-      foreach (int num in this.ZGjvkjKp60.SelectedIndices)
+      this.btnTool4.Enabled = this.fileList.SelectedIndices.Count != 0 && this.fileList.Items.Count > 1;
+      foreach (int num in this.fileList.SelectedIndices)
       {
         if (num == 0)
-          this.iVHbGHb6NG.Enabled = false;
+          this.btnTool4.Enabled = false;
       }
     }
 
@@ -117,7 +117,7 @@ namespace FreeVideoToApp
     {
       if (this.GetProvider() == null || string.IsNullOrEmpty(this.GetProvider().GetString(Defs.PN.LastOutputFolder)))
         return this.appPersonalProfileDir;
-      return this.GetProvider().GetString(Defs.PN.LastOutputFolder) + (this.v7EvMVLxTj.Text.EndsWith(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2024)) ? "" : FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2030));
+      return this.GetProvider().GetString(Defs.PN.LastOutputFolder) + (this.txtOutputDir.Text.EndsWith(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2024)) ? "" : FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2030));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -196,9 +196,9 @@ namespace FreeVideoToApp
       if (this.r.Initialized)
         this.r.SetSingleCategoryMode(this.AovvGYH0M5.Categories.Count == 1 && this.AovvGYH0M5.Categories[0] == FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2470));
       this.JYLSwtp4o().SetCaptionBase(Application.ProductName, true);
-      this.f06brmXYrx.DropDown -= new EventHandler(ah);
+      this.cmbFormat.DropDown -= new EventHandler(ah);
       this.aa();
-      this.f06brmXYrx.DropDown += new EventHandler(ah);
+      this.cmbFormat.DropDown += new EventHandler(ah);
       if (this.r.Initialized)
       {
         this.r.Adjust(this.themeLoader.IsBorderless);
@@ -207,8 +207,8 @@ namespace FreeVideoToApp
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2476));
       this.Qx3vAG71o8.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
-      if (this.ZGjvkjKp60.Items.Count > 0)
-        this.jUcHDMKYn((object) this.ZGjvkjKp60, new EventArgs());
+      if (this.fileList.Items.Count > 0)
+        this.jUcHDMKYn((object) this.fileList, new EventArgs());
     }
   }
 }
