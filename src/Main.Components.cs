@@ -33,7 +33,7 @@ namespace FreeVideoToApp
 				Log.Trace("****************INTERRUPTING CONVERSION!!!");
 
 			Qx3vAG71o8.DoAction (Defs.ACT.SaveState, null, null, null);
-			ag(txtOutputDir, new EventArgs());
+			CheckOutputName(txtOutputDir, new EventArgs());
 
 			if (GetProvider() != null)
 			{
@@ -113,10 +113,10 @@ namespace FreeVideoToApp
 				this.vSoviqKOxw = new DVDVideoSoft.AVConverter.AVConverter(Log);
 				this.vSoviqKOxw.Init (GetTagsWriter(), isActivated ? this.eWRvQyh8Dd : null, false);
 				this.vSoviqKOxw.ProgressChanged += this.converter_ProgressChanged;
-				this.vSoviqKOxw.Complete += this.tRtdxUTC5;
+				this.vSoviqKOxw.Complete += this.ProcessVideoConvertFinished;
 				this.vSoviqKOxw.ItemProcessed += this.converter_ItemProcessed;
-				this.vSoviqKOxw.ProceedToNextItem += this.FYxZ0MseY;
-				OHgNCCYSXGisUNrTjO(GetProgressForm(), new EventHandler(this.vSoviqKOxw.ClientIsReadyToReceiveNotifications));
+				this.vSoviqKOxw.ProceedToNextItem += this.OnStartProcessingItem;
+				AddShownHandler(GetProgressForm(), new EventHandler(this.vSoviqKOxw.ClientIsReadyToReceiveNotifications));
 			}
 
 			this.vSoviqKOxw.SetTempPath(Pv7XhCW8R());
@@ -132,7 +132,7 @@ namespace FreeVideoToApp
 		{
 			if (this.dAWvYRm8eY == null)
 			{
-				this.dAWvYRm8eY = new FormProgress(new FormProgress.StopProgressHandler(this.FSQ7y0yCA), this);
+				this.dAWvYRm8eY = new FormProgress(new FormProgress.StopProgressHandler(this.CancelProcessing), this);
 				this.dAWvYRm8eY.ShowProgressInCaption = false;
 				c1Nr5ActFCFjcVmvVq(this.dAWvYRm8eY, ptbwwsOIoUG28GdGar(this));
 				this.locMgr.Add(this.dAWvYRm8eY);
@@ -177,9 +177,9 @@ namespace FreeVideoToApp
 			{
 				this.LT6v8moQNB = new OptionsForm(this);
 				c1Nr5ActFCFjcVmvVq(this.LT6v8moQNB, ptbwwsOIoUG28GdGar(this));
-				this.LT6v8moQNB.CultureChanged += this.ac;
-				this.LT6v8moQNB.AppThemeChanged += this.GdD8jPjaU;
-				this.LT6v8moQNB.CheckUpdatesClicked += this.N1hVOYaLh;
+				this.LT6v8moQNB.CultureChanged += this.ApplyCulture;
+				this.LT6v8moQNB.AppThemeChanged += this.ApplyTheme;
+				this.LT6v8moQNB.CheckUpdatesClicked += this.OnCheckForUpdatesClick;
 
 				DvsMain.Log.Trace(" Executing Qx.modify");
 				Qx3vAG71o8.DoAction (Defs.ACT.ModifyOptionsForm, this.LT6v8moQNB, null, null);
@@ -235,7 +235,7 @@ namespace FreeVideoToApp
 		{
 				base.OnSystemThemeChanged(visualStylesEnabled);
 				this.cmbProfile.AdjustTheme();
-				this.gHoQyMcwg(true);
+				this.UpdateThemeLayout(true);
                 this.EOZvlhxy13 = !this.visualStylesEnabled;
                 
                 if (this.r.Initialized)
@@ -243,7 +243,7 @@ namespace FreeVideoToApp
                     this.r.Adjust (themeLoader.IsBorderless, true);
                 }
                 this.SetTheme (false);
-                this.gHoQyMcwg(true);
+                this.UpdateThemeLayout(true);
 		}
 		#endregion
 		
@@ -262,7 +262,7 @@ namespace FreeVideoToApp
 				return;
 			}
 
-			if (state.IsTotal || RFrpt3TSnBa02GRfYi(ZCTVAY97oRA3EnApsR(this.fileList)) == 1)
+			if (state.IsTotal || LayoutAdjuster.GetItemCount(LayoutAdjuster.GetItems(this.fileList)) == 1)
 			{
 				DisplayProgress((float)state.Value);
 			}

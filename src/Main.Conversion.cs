@@ -43,7 +43,7 @@ namespace FreeVideoToApp
 
          try
          {
-            addMp4ForiTunes = this.IsiTunes4NetPresent() && Convert.ToInt32(this.p.GetInt(Defs.PN.CreateITunesPlaylist.ToString())) == 1;
+            addMp4ForiTunes = this.IsiTunes4NetPresent() && Convert.ToInt32(this.GetProvider().GetInt(Defs.PN.CreateITunesPlaylist.ToString())) == 1;
          }
          catch
          {
@@ -65,7 +65,7 @@ namespace FreeVideoToApp
 
          addMp4ForiTunes &= extMp3 || PresetInfo.Extension.ToLower() == VideoDefs.GetFormatExt(VideoDefs.Format.M4V);
 
-         dcivFAVUYP = this.CreateProgressDlg();
+         dcivFAVUYP = this.GetProgressForm();
          dcivFAVUYP.SetProgress(1);
          dcivFAVUYP.SetTotalProgress(1);
 
@@ -75,7 +75,7 @@ namespace FreeVideoToApp
          if (Log.IsInfoEnabled)
             Log.Info(string.Format("Conversion preset: name = '{0}', description = '{1}'", preset.Name, preset.Description));
 
-         this.Converter.Convert(items, preset, addMp4ForiTunes);
+         this.GetConverter().Convert(items, preset, addMp4ForiTunes);
 
          if (Log.IsDebugEnabled)
             Log.Debug("< converting");
@@ -96,7 +96,7 @@ namespace FreeVideoToApp
       {
          string outFile = FileUtils.MakeSafeName(this.NamingTemplate.MakeName(Path.GetFileName(e.FileName), true));
 
-         e.OutFileName = Path.Combine(this.DestFolder, outFile);
+         e.OutFileName = Path.Combine(this.GetOutputFolder(), outFile);
 
          return e;
       }
@@ -181,7 +181,7 @@ namespace FreeVideoToApp
                throw new FileAdditionException("", FileAdditionException.ErrorTypeEnum.AlreadyExist);
          }
 
-         this.Converter.Open(fileName);
+         this.GetConverter().Open(fileName);
 
          double dur = -1;
 
@@ -189,7 +189,7 @@ namespace FreeVideoToApp
 
          try
          {
-            info.SelectedVideoTrackId = this.Converter.FirstVideoTrackIndex;
+            info.SelectedVideoTrackId = this.GetConverter().FirstVideoTrackIndex;
          }
          catch (Exception e)
          {
@@ -240,9 +240,9 @@ namespace FreeVideoToApp
 
          this.NamingTemplate.Extension = PresetExt();
 
-         TrackSet tracks = this.Converter.GetAudioTracks() as TrackSet;
+         TrackSet tracks = this.GetConverter().GetAudioTracks() as TrackSet;
 
-         this.Converter.Close();
+         this.GetConverter().Close();
 
          if (tracks.Tracks.Length > 0)
          {
@@ -316,7 +316,7 @@ namespace FreeVideoToApp
             return "";
       }
 
-      private ConversionItem GetFirstConversionItem()
+      private ConversionItem GetSelectedConversionItem()
       {
          return fileList.SelectedIndices.Count == 1 ? (ConversionItem)fileList.Items[fileList.SelectedIndices[0]].Tag : null;
       }
@@ -353,7 +353,7 @@ namespace FreeVideoToApp
 
       private void OpenOutFolder(object o, EventArgs e)
       {
-         string folder = this.DestFolder;
+         string folder = this.GetOutputFolder();
 
          Directory.CreateDirectory(folder);
 

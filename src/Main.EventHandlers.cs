@@ -57,7 +57,7 @@ namespace FreeVideoToApp
 				return;
 			}
 
-			nxoqG5AYv(sender, e);
+			bClearList_Click(sender, e);
 			errors = new StringBuilder();
 			reader = new StreamReader(openFileDialog.FileName);
 			while (!String.IsNullOrEmpty(line = reader.ReadLine()))
@@ -152,7 +152,7 @@ namespace FreeVideoToApp
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		void CategoryChanged(object e, EventArgs o)
 		{
-			ab((e as ComboBox).SelectedIndex);
+			FillPresetComboBox((e as ComboBox).SelectedIndex);
 			GetProvider().Set(Defs.PN.LastCategoryIndex, (object)(e as ComboBox).SelectedIndex);
 		}
 		///<see cref="Main.OnApplicationIdleImpl"/>

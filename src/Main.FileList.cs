@@ -26,7 +26,7 @@ namespace FreeVideoToApp
             {
                 Log.Trace("  AppExtender.DoAction(OnMainAction)");
             }
-            object obj2 = Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItemsFromList(), null);
+            object obj2 = Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItems(false), null);
             if ((obj2 != null) && (bool)obj2)
             {
                 if (Log.IsInfoEnabled)
@@ -38,13 +38,13 @@ namespace FreeVideoToApp
             BeforeConversion(GetMainForm());
             if (fileList.SelectedItems.Count <= 1)
             {
-                ProgressForm.DisplayMode = ProgressDisplayMode.ProgressSimple;
+                GetProgressForm().DisplayMode = ProgressDisplayMode.ProgressSimple;
             }
             else
             {
-                ProgressForm.DisplayMode = ProgressDisplayMode.ProgressDetailed;
+                GetProgressForm().DisplayMode = ProgressDisplayMode.ProgressDetailed;
             }
-            this.dCOv3pJxvm = GetConversionItemsFromList(false);
+            this.dCOv3pJxvm = GetConversionItems(false);
             StringBuilder st = new StringBuilder();
             if (Log.IsDebugEnabled)
             {
@@ -69,9 +69,9 @@ namespace FreeVideoToApp
                 Log.Trace("  OnCreateConversionItems");
             }
             Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnCreateConversionItems, this, dCOv3pJxvm, null);
-            ProgressForm.DisplayMode = (dCOv3pJxvm.Count > 1) ? ProgressDisplayMode.ProgressDetailed : ProgressDisplayMode.ProgressSimple;
+            GetProgressForm().DisplayMode = (dCOv3pJxvm.Count > 1) ? ProgressDisplayMode.ProgressDetailed : ProgressDisplayMode.ProgressSimple;
             PassItemsToProgressForm(dCOv3pJxvm);
-            ProgressForm.ShowProgressForm(GetMainForm());
+            GetProgressForm().ShowProgressForm(GetMainForm());
             dCOv3pJxvm = null;
         }
 
@@ -149,7 +149,7 @@ namespace FreeVideoToApp
             {
                 uZ7vHk3r00 = fileList.SelectedItems[0].Index;
             }
-            UpdateButtons();
+            UpdateButtonsState();
         }
 
         private void bDelSelect_Click(object e, EventArgs o)

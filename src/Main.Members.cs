@@ -105,8 +105,8 @@ namespace FreeVideoToApp
       txtOutputDir.Text = GetProvider().GetString(Defs.PN.LastOutputFolder);
       r.Init(this);
       Application.Idle += new EventHandler(OnApplicationIdleImpl);
-      AddSelectedIndexChangedHandler(fileList, new EventHandler(jUcHDMKYn));
-      AddLeaveHandler(txtOutputDir, new EventHandler(ag));
+      AddSelectedIndexChangedHandler(fileList, new EventHandler(FileList_SelectedIndexChanged));
+      AddLeaveHandler(txtOutputDir, new EventHandler(CheckOutputName));
     }
 
     private void OnMainShown(object sender, EventArgs e)
@@ -129,7 +129,7 @@ namespace FreeVideoToApp
     private void OnInputOpenFileClick(object sender, EventArgs e) { AddList_Click(sender, e); }
     private void OnTool1Click(object sender, EventArgs e) { AddList_Click(sender, e); }
     private void OnTool2Click(object sender, EventArgs e) { bDelSelect_Click(sender, e); }
-    private void OnTool3Click(object sender, EventArgs e) { nxoqG5AYv(sender, e); }
+    private void OnTool3Click(object sender, EventArgs e) { bClearList_Click(sender, e); }
     private void OnTool4Click(object sender, EventArgs e) { btnUp_ClickImpl(sender, e); }
     private void OnTool5Click(object sender, EventArgs e) { btnDown_ClickImpl(sender, e); }
     private void OnOption1Click(object sender, EventArgs e) { OptionsMenuItem_Click(sender, e); }
@@ -149,7 +149,7 @@ namespace FreeVideoToApp
     private void OnSelectClick(object sender, EventArgs e)
     {
       btnBrowseOutFolder_Click(sender, e);
-      ag(txtOutputDir, e);
+      CheckOutputName(txtOutputDir, e);
     }
 
     private void OnTimer2Tick(object sender, EventArgs e)
@@ -176,48 +176,7 @@ namespace FreeVideoToApp
     }
     #endregion
 
-    #region The same members under the names the other parts call
-    private IAVConverter ue7sxgT7Y() { return GetConverter(); }
-    private IAVConverter Converter { get { return GetConverter(); } }
-    private FormProgress JYLSwtp4o() { return GetProgressForm(); }
-    private FormProgress ProgressForm { get { return GetProgressForm(); } }
-    private FormProgress CreateProgressDlg() { return GetProgressForm(); }
-    private IPresetEditor MbVNvp75p() { return GetPresetEditor(); }
-    private OptionsForm wBcEDbXkx() { return GetOptionsForm(); }
-    private NameFormatForm jNMxVUO2C() { return GetNameForm(); }
-    private TagsForm mG8TjCL87() { return GetTagsForm(); }
-    private IList<Control> yHIUlGr98() { return GetRelocatedControls(); }
-    private IList<ConversionItem> FoROjwR4v(bool isSelection) { return GetConversionItems(isSelection); }
-    private IList<ConversionItem> GetConversionItemsFromList(bool isSelection = false) { return GetConversionItems(isSelection); }
-    private void cfVWgFZHQ(IList<ConversionItem> items) { UpdateSelectedItems(items); }
-    private string ad() { return PresetExt(); }
-    private void uyGKq6DbN(Preset preset) { SelectPreset(preset); }
-    private bool wXMnpZgfK() { return IsiTunes4NetPresent(); }
-    private ConversionItem GetSelectedConversionItem() { return GetFirstConversionItem(); }
-    private int GetCategoryIndex(string category) { return DefaultCategoryIndex(category); }
-    private void UpdateButtons() { UpdateButtonsState(); }
-    private void ab(int category) { FillPresetComboBox(category); }
-    private void aa() { CategoryComboBoxSelectCategory(); }
-    private void iqyPPoCSF(object sender, EventArgs e) { AudioStreamsSel_Click(sender, e); }
-    private void nxoqG5AYv(object sender, EventArgs e) { bClearList_Click(sender, e); }
-    private void jUcHDMKYn(object sender, EventArgs e) { FileList_SelectedIndexChanged(sender, e); }
-    private void tRtdxUTC5(object sender, RunWorkerCompletedEventArgs e) { ProcessVideoConvertFinished(sender, e); }
-    private void FYxZ0MseY(object sender, EventArgs<int> e) { OnStartProcessingItem(sender, e); }
-    private void FSQ7y0yCA() { CancelProcessing(); }
-    private void ac(string culture) { ApplyCulture(culture); }
-    private void GdD8jPjaU(string theme) { ApplyTheme(theme); }
-    private void N1hVOYaLh(object sender, EventArgs e) { OnCheckForUpdatesClick(sender, e); }
-    private void gHoQyMcwg(bool adjust) { UpdateThemeLayout(adjust); }
-    private void ag(object sender, EventArgs e) { CheckOutputName(sender, e); }
-    private string DestFolder { get { return GetOutputFolder(); } }
-    private PropsProvider p { get { return GetProvider(); } }
-    private Preset CJivrFG2dk() { return PresetInfo; }
-    private NameTemplate NamingTemplate { get { return jNMxVUO2C().Template; } }
-    internal static void OHgNCCYSXGisUNrTjO(object e, object o) { AddShownHandler(e, o); }
-    internal static object ZCTVAY97oRA3EnApsR(object e) { return LayoutAdjuster.GetItems(e); }
-    internal static int RFrpt3TSnBa02GRfYi(object e) { return LayoutAdjuster.GetItemCount(e); }
-    internal static void ot2iQXvfGnSZXJD4RT6(object e) { LayoutAdjuster.RefreshControl(e); }
-    #endregion
+    private NameTemplate NamingTemplate { get { return GetNameForm().Template; } }
 
     /// <summary>
     /// Starts the conversion of the items once the progress window is shown.
@@ -227,10 +186,10 @@ namespace FreeVideoToApp
       EventHandler start = null;
       start = delegate
       {
-        ProgressForm.Shown -= start;
+        GetProgressForm().Shown -= start;
         ConvertItems(items);
       };
-      OHgNCCYSXGisUNrTjO(ProgressForm, start);
+      AddShownHandler(GetProgressForm(), start);
     }
 
     private DialogResult ba(string text, string caption)

@@ -30,7 +30,7 @@ namespace FreeVideoToApp
             Preset currentPreset;
             Preset selectedPreset;
 
-            presetEditor = MbVNvp75p();
+            presetEditor = GetPresetEditor();
 
             if (presetEditor == null)
             {
@@ -40,7 +40,7 @@ namespace FreeVideoToApp
             formatIndex = cmbFormat.SelectedIndex;
             presetIndex = cmbProfile.SelectedIndex;
 
-            q.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), ue7sxgT7Y().GetCapability());
+            q.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), GetConverter().GetCapability());
 
             if (!(Qx3vAG71o8 is DummyExtender) && !q.ContainsKey((string)n24Nhxb1V6JZ8PTL3SX(presetEditor)))
             {
@@ -63,7 +63,7 @@ namespace FreeVideoToApp
                 AovvGYH0M5 = (PresetCollection)bc(presetEditor);
                 AovvGYH0M5.Save();
 
-                ab(cmbFormat.SelectedIndex);
+                FillPresetComboBox(cmbFormat.SelectedIndex);
 
                 cmbFormat.Items.Clear();
 
@@ -77,7 +77,7 @@ namespace FreeVideoToApp
                     formatIndex = 0;
                 }
 
-                aa();
+                CategoryComboBoxSelectCategory();
 
                 cmbFormat.SelectedIndex = formatIndex;
 
@@ -90,13 +90,13 @@ namespace FreeVideoToApp
                     cmbProfile.SelectedIndex = cmbProfile.Items.Count > 0 ? 0 : -1;
                 }
 
-                ot2iQXvfGnSZXJD4RT6(cmbProfile);
-                ot2iQXvfGnSZXJD4RT6(cmbFormat);
+                LayoutAdjuster.RefreshControl(cmbProfile);
+                LayoutAdjuster.RefreshControl(cmbFormat);
             }
 
             if (selectedPreset != null)
             {
-                uyGKq6DbN(selectedPreset);
+                SelectPreset(selectedPreset);
             }
         }
 
@@ -125,19 +125,19 @@ namespace FreeVideoToApp
 
             if (!string.IsNullOrEmpty(playlistEnabled) && bd(playlistEnabled, "PlaylistValueA") && bd(playlistEnabled, "PlaylistValueB"))
             {
-                p.Set(OptionsForm.ITunesInstalled_PN, wXMnpZgfK());
+                GetProvider().Set(OptionsForm.ITunesInstalled_PN, IsiTunes4NetPresent());
             }
             else
             {
-                p.Set(OptionsForm.ITunesInstalled_PN, false);
+                GetProvider().Set(OptionsForm.ITunesInstalled_PN, false);
             }
 
-            p.Set(Defs.PN.AvailableThemes.ToString(), availableThemes);
-            p.Set(Defs.PN.CurrentTheme.ToString(), themeLoader != null ? themeLoader.Name : "");
-            p.Set(Defs.PN.CurrentCulture.ToString(), locMgr.CurrentCulture);
-            p.Set(Defs.PN.VersionStr.ToString(), versionStr);
+            GetProvider().Set(Defs.PN.AvailableThemes.ToString(), availableThemes);
+            GetProvider().Set(Defs.PN.CurrentTheme.ToString(), themeLoader != null ? themeLoader.Name : "");
+            GetProvider().Set(Defs.PN.CurrentCulture.ToString(), locMgr.CurrentCulture);
+            GetProvider().Set(Defs.PN.VersionStr.ToString(), versionStr);
 
-            wBcEDbXkx();
+            GetOptionsForm();
 
             if (DvsMain.Log.IsTraceEnabled)
             {
@@ -146,9 +146,9 @@ namespace FreeVideoToApp
 
             Qx3vAG71o8.DoAction(Defs.ACT.BeforeConfigurationChanged, this, GetProvider(), null);
 
-            if (wBcEDbXkx().ShowModal(p) == DialogResult.OK)
+            if (GetOptionsForm().ShowModal(GetProvider()) == DialogResult.OK)
             {
-                ((IPropsSaveToHelper)p).SaveTo(new RegistryPropsWriter(appRegKey));
+                ((IPropsSaveToHelper)GetProvider()).SaveTo(new RegistryPropsWriter(appRegKey));
             }
 
             if (DvsMain.Log.IsTraceEnabled)
@@ -167,18 +167,18 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OutputBrowseButton_Click(object e, EventArgs o)
         {
-            jNMxVUO2C().Extension = ad();
-            jNMxVUO2C().ShowDialog(this);
+            GetNameForm().Extension = PresetExt();
+            GetNameForm().ShowDialog(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditItemsMenuItem_Click(object e, EventArgs o)
         {
-            IList<ConversionItem> items = FoROjwR4v(true);
+            IList<ConversionItem> items = GetConversionItems(true);
 
-            if (mG8TjCL87().ShowModal(this, items))
+            if (GetTagsForm().ShowModal(this, items))
             {
-                cfVWgFZHQ(items);
+                UpdateSelectedItems(items);
             }
         }
 
@@ -214,7 +214,7 @@ namespace FreeVideoToApp
 
             foreach (TrackSet.BasicTrackInfo track in trackSet.Tracks)
             {
-                trackMenuItem = bbqbe2sudd.DropDownItems.Add(track.Name, null, new EventHandler(iqyPPoCSF));
+                trackMenuItem = bbqbe2sudd.DropDownItems.Add(track.Name, null, new EventHandler(AudioStreamsSel_Click));
                 trackMenuItem.Tag = track.InternalIndex;
             }
 

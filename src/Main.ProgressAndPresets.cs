@@ -49,7 +49,7 @@ namespace FreeVideoToApp
 
             if (e.Cancelled)
             {
-                JYLSwtp4o().HideAndClear();
+                GetProgressForm().HideAndClear();
                 showOfferScreen = false;
                 return;
             }
@@ -62,7 +62,7 @@ namespace FreeVideoToApp
 
             //Формируем отчет о результатах конвертации
 
-            foreach(BasicErrorInfo eti in ue7sxgT7Y().ErrorInfos)
+            foreach(BasicErrorInfo eti in GetConverter().ErrorInfos)
             {
                 if (eti == null)
                     continue;
@@ -102,7 +102,7 @@ namespace FreeVideoToApp
                 Log.Trace("Raising OnAllItemsComplete");
             }
 
-            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnAllItemsComplete, null, new Point(CJivrFG2dk().VideoWidth, CJivrFG2dk().VideoHeight), null);
+            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnAllItemsComplete, null, new Point(PresetInfo.VideoWidth, PresetInfo.VideoHeight), null);
 
             if (Log.IsTraceEnabled)
             {
@@ -114,28 +114,28 @@ namespace FreeVideoToApp
             object completed = Qx3vAG71o8.Get(DVDVideoSoft.AppFxApi.Defs.PN.Completed);
             A9wvdEQyH9 = A9wvdEQyH9 & (completed != null && (bool)completed);
 
-            if (p.Get(DVDVideoSoft.AppFxApi.Defs.PN.ShutDown, DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.Off) != DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.On)
+            if (GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.ShutDown, DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.Off) != DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.On)
             {
                 //Показываем отчет
 
                 if (warningsCount == 0)
                 {
-                    JYLSwtp4o().AddProcessString(new ProcessingString(ProcessingString.StringKind.Success));
+                    GetProgressForm().AddProcessString(new ProcessingString(ProcessingString.StringKind.Success));
                 }
                 else if (warningsCount < fileList.Items.Count)
                 {
-                    JYLSwtp4o().AddProcessString((string)VmUkr4pemwlxaxekoi(), FormProgress.CommonIcons.Info, JYLSwtp4o().GetColor(ProgressColorKind.Current));
+                    GetProgressForm().AddProcessString((string)VmUkr4pemwlxaxekoi(), FormProgress.CommonIcons.Info, GetProgressForm().GetColor(ProgressColorKind.Current));
                 }
                 else
                 {
-                    JYLSwtp4o().AddProcessString((string)LgxtVvK5fhUWT8clYR(), FormProgress.CommonIcons.Error, JYLSwtp4o().GetColor(ProgressColorKind.Error));
+                    GetProgressForm().AddProcessString((string)LgxtVvK5fhUWT8clYR(), FormProgress.CommonIcons.Error, GetProgressForm().GetColor(ProgressColorKind.Error));
                 }
 
-                JYLSwtp4o().DisplayMode = ProgressDisplayMode.Completed;
+                GetProgressForm().DisplayMode = ProgressDisplayMode.Completed;
 
                 if (A9wvdEQyH9)
                 {
-                    JYLSwtp4o().HideAndClear();
+                    GetProgressForm().HideAndClear();
 
                     if (Log.IsTraceEnabled)
                     {
@@ -152,7 +152,7 @@ namespace FreeVideoToApp
             }
             else
             {
-                JYLSwtp4o().HideAndClear();
+                GetProgressForm().HideAndClear();
 
                 if (Log.IsTraceEnabled)
                 {
@@ -198,7 +198,7 @@ namespace FreeVideoToApp
 
             if (selIndex >= cmbFormat.Items.Count || selIndex == -1)
             {
-                cmbFormat.SelectedIndex = DefaultCategoryIndex(AovvGYH0M5.DefaultCategory);
+                cmbFormat.SelectedIndex = GetCategoryIndex(AovvGYH0M5.DefaultCategory);
                 return;
             }
 
@@ -258,7 +258,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private int DefaultCategoryIndex(string defCateg)
+        private int GetCategoryIndex(string defCateg)
         {
             string localizedDefCateg = (string)JBUvX97t2G.GetObject(defCateg);
 

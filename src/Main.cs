@@ -24,7 +24,7 @@ namespace FreeVideoToApp
         cmbFormat.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
       }
       cmbFormat.DropDown += new EventHandler(ah);
-      aa();
+      CategoryComboBoxSelectCategory();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -156,7 +156,7 @@ namespace FreeVideoToApp
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void CancelProcessing()
     {
-      this.ue7sxgT7Y().Cancel();
+      this.GetConverter().Cancel();
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2326));
       this.Qx3vAG71o8.DoAction(Defs.ACT.OnProcessingCancelled, (Form) this, (object) null, (object) null);
@@ -175,14 +175,14 @@ namespace FreeVideoToApp
     public override void BeforeSetCulture()
     {
       this.SuspendLayout();
-      foreach (Control control in this.yHIUlGr98())
+      foreach (Control control in this.GetRelocatedControls())
         control.Visible = false;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void AfterSetCulture()
     {
-      foreach (Control control in this.yHIUlGr98())
+      foreach (Control control in this.GetRelocatedControls())
         control.Visible = true;
       this.ResumeLayout();
     }
@@ -195,9 +195,9 @@ namespace FreeVideoToApp
       this.Text = GetAppTitleWithVersion();
       if (this.r.Initialized)
         this.r.SetSingleCategoryMode(this.AovvGYH0M5.Categories.Count == 1 && this.AovvGYH0M5.Categories[0] == FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2470));
-      this.JYLSwtp4o().SetCaptionBase(Application.ProductName, true);
+      this.GetProgressForm().SetCaptionBase(Application.ProductName, true);
       this.cmbFormat.DropDown -= new EventHandler(ah);
-      this.aa();
+      this.CategoryComboBoxSelectCategory();
       this.cmbFormat.DropDown += new EventHandler(ah);
       if (this.r.Initialized)
       {
@@ -208,7 +208,7 @@ namespace FreeVideoToApp
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2476));
       this.Qx3vAG71o8.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
       if (this.fileList.Items.Count > 0)
-        this.jUcHDMKYn((object) this.fileList, new EventArgs());
+        this.FileList_SelectedIndexChanged((object) this.fileList, new EventArgs());
     }
   }
 }
