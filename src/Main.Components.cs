@@ -32,7 +32,7 @@ namespace FreeVideoToApp
 			if (Log.IsTraceEnabled)
 				Log.Trace("****************INTERRUPTING CONVERSION!!!");
 
-			Qx3vAG71o8.DoAction (Defs.ACT.SaveState, null, null, null);
+			appExtender.DoAction (Defs.ACT.SaveState, null, null, null);
 			CheckOutputName(txtOutputDir, new EventArgs());
 
 			if (GetProvider() != null)
@@ -64,7 +64,7 @@ namespace FreeVideoToApp
 			bool RelocateControls = true;
 
 			//See if the setting in the application options exists
-			object val = Qx3vAG71o8.Get(Defs.PN.IsRelocatingControlsEnabled);
+			object val = appExtender.Get(Defs.PN.IsRelocatingControlsEnabled);
 
 			//if it does see what the value is
 			if (val != null)
@@ -79,48 +79,48 @@ namespace FreeVideoToApp
 
 			//if it has not been instantiated, create the controls
 			//to relocate if they do not exist
-			if (this.rWlvPvvuCD == null)
+			if (this.relocatedControls == null)
 			{
-				this.rWlvPvvuCD = new List<Control>();
-				this.rWlvPvvuCD.Add(this.txtOutputDir);
-				this.rWlvPvvuCD.Add(this.btnSelect);
-				if (this.Qx3vAG71o8 != null)
+				this.relocatedControls = new List<Control>();
+				this.relocatedControls.Add(this.txtOutputDir);
+				this.relocatedControls.Add(this.btnSelect);
+				if (this.appExtender != null)
 				{
 					//See if any new controls have been added
-					IList<Control> addedControls = this.Qx3vAG71o8.Get(Defs.PN.RelocatedControls.ToString()) as IList<Control>;
+					IList<Control> addedControls = this.appExtender.Get(Defs.PN.RelocatedControls.ToString()) as IList<Control>;
 					if (addedControls != null)
 					{
 						//add them to the list of controls
 						foreach (Control con in addedControls)
 						{
-							this.rWlvPvvuCD.Add(con);
+							this.relocatedControls.Add(con);
 						}
 					}
 				}
 			}
 
-			return this.rWlvPvvuCD;
+			return this.relocatedControls;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IAVConverter GetConverter()
 		{
-			if (!this.e9lvjwdiNV)
+			if (!this.tempFolderExists)
 				throw new InitException("Cannot initialize conversion processor: you must use tempPath in TEMP folder");
 
-			if (this.vSoviqKOxw == null)
+			if (this.converter == null)
 			{
-				this.vSoviqKOxw = new DVDVideoSoft.AVConverter.AVConverter(Log);
-				this.vSoviqKOxw.Init (GetTagsWriter(), isActivated ? this.eWRvQyh8Dd : null, false);
-				this.vSoviqKOxw.ProgressChanged += this.converter_ProgressChanged;
-				this.vSoviqKOxw.Complete += this.ProcessVideoConvertFinished;
-				this.vSoviqKOxw.ItemProcessed += this.converter_ItemProcessed;
-				this.vSoviqKOxw.ProceedToNextItem += this.OnStartProcessingItem;
-				AddShownHandler(GetProgressForm(), new EventHandler(this.vSoviqKOxw.ClientIsReadyToReceiveNotifications));
+				this.converter = new DVDVideoSoft.AVConverter.AVConverter(Log);
+				this.converter.Init (GetTagsWriter(), isActivated ? this.eWRvQyh8Dd : null, false);
+				this.converter.ProgressChanged += this.converter_ProgressChanged;
+				this.converter.Complete += this.ProcessVideoConvertFinished;
+				this.converter.ItemProcessed += this.converter_ItemProcessed;
+				this.converter.ProceedToNextItem += this.OnStartProcessingItem;
+				AddShownHandler(GetProgressForm(), new EventHandler(this.converter.ClientIsReadyToReceiveNotifications));
 			}
 
-			this.vSoviqKOxw.SetTempPath(Pv7XhCW8R());
-			return this.vSoviqKOxw;
+			this.converter.SetTempPath(Pv7XhCW8R());
+			return this.converter;
 		}
  
 		/// <summary>
@@ -130,63 +130,63 @@ namespace FreeVideoToApp
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private FormProgress GetProgressForm()
 		{
-			if (this.dAWvYRm8eY == null)
+			if (this.progressForm == null)
 			{
-				this.dAWvYRm8eY = new FormProgress(new FormProgress.StopProgressHandler(this.CancelProcessing), this);
-				this.dAWvYRm8eY.ShowProgressInCaption = false;
-				c1Nr5ActFCFjcVmvVq(this.dAWvYRm8eY, ptbwwsOIoUG28GdGar(this));
-				this.locMgr.Add(this.dAWvYRm8eY);
+				this.progressForm = new FormProgress(new FormProgress.StopProgressHandler(this.CancelProcessing), this);
+				this.progressForm.ShowProgressInCaption = false;
+				c1Nr5ActFCFjcVmvVq(this.progressForm, ptbwwsOIoUG28GdGar(this));
+				this.locMgr.Add(this.progressForm);
 			}
-			return this.dAWvYRm8eY;
+			return this.progressForm;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IMediaTagsWriter GetTagsWriter()
 		{
-			if (this.JQPv59uBT8 == null)
+			if (this.tagsWriter == null)
 			{
-				this.JQPv59uBT8 = new MediaTagsWriter();
-				this.JQPv59uBT8.Init (this.eWRvQyh8Dd);
+				this.tagsWriter = new MediaTagsWriter();
+				this.tagsWriter.Init (this.eWRvQyh8Dd);
 			}
-			if (this.JQPv59uBT8 == null || !this.JQPv59uBT8.Initialized)
+			if (this.tagsWriter == null || !this.tagsWriter.Initialized)
 			{
 				return null;
 			}
-			return this.JQPv59uBT8;
+			return this.tagsWriter;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IPresetEditor GetPresetEditor()
 		{
-			this.AUTvLOyYFW = this.propman.GetCodeObject(PresetEditor_PN) as IPresetEditor;
-			if (this.AUTvLOyYFW != null)
+			this.presetEditor = this.propman.GetCodeObject(PresetEditor_PN) as IPresetEditor;
+			if (this.presetEditor != null)
 			{
-				this.systemThemeChangedEvent += ((this.AUTvLOyYFW) as ILocalizable).OnSystemThemeChanged;
-				this.locMgr.Add ((ILocalizable)this.AUTvLOyYFW);
-				eEvWaEdFSb7gNVsvfe(this.AUTvLOyYFW, ptbwwsOIoUG28GdGar(this));
+				this.systemThemeChangedEvent += ((this.presetEditor) as ILocalizable).OnSystemThemeChanged;
+				this.locMgr.Add ((ILocalizable)this.presetEditor);
+				eEvWaEdFSb7gNVsvfe(this.presetEditor, ptbwwsOIoUG28GdGar(this));
 			}
-			this.q = new PropsProvider (new RegistryPropsReader(this.appRegKey));
-			this.CTSvKjhIye = new ToolTip (this.components);
-			return this.AUTvLOyYFW;
+			this.presetEditorProps = new PropsProvider (new RegistryPropsReader(this.appRegKey));
+			this.presetToolTip = new ToolTip (this.components);
+			return this.presetEditor;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private OptionsForm GetOptionsForm()
 		{
-			if (this.LT6v8moQNB == null)
+			if (this.optionsForm == null)
 			{
-				this.LT6v8moQNB = new OptionsForm(this);
-				c1Nr5ActFCFjcVmvVq(this.LT6v8moQNB, ptbwwsOIoUG28GdGar(this));
-				this.LT6v8moQNB.CultureChanged += this.ApplyCulture;
-				this.LT6v8moQNB.AppThemeChanged += this.ApplyTheme;
-				this.LT6v8moQNB.CheckUpdatesClicked += this.OnCheckForUpdatesClick;
+				this.optionsForm = new OptionsForm(this);
+				c1Nr5ActFCFjcVmvVq(this.optionsForm, ptbwwsOIoUG28GdGar(this));
+				this.optionsForm.CultureChanged += this.ApplyCulture;
+				this.optionsForm.AppThemeChanged += this.ApplyTheme;
+				this.optionsForm.CheckUpdatesClicked += this.OnCheckForUpdatesClick;
 
 				DvsMain.Log.Trace(" Executing Qx.modify");
-				Qx3vAG71o8.DoAction (Defs.ACT.ModifyOptionsForm, this.LT6v8moQNB, null, null);
+				appExtender.DoAction (Defs.ACT.ModifyOptionsForm, this.optionsForm, null, null);
 
-				this.locMgr.Add(this.LT6v8moQNB);
+				this.locMgr.Add(this.optionsForm);
 			}
-			return this.LT6v8moQNB;
+			return this.optionsForm;
 		}
 
 		/// <summary>
@@ -208,26 +208,26 @@ namespace FreeVideoToApp
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private TagsForm GetTagsForm()
 		{
-			if (this.n == null)
+			if (this.tagsForm == null)
 			{
-				this.n = new TagsForm();
-				c1Nr5ActFCFjcVmvVq(this.n, ptbwwsOIoUG28GdGar(this));
-				this.locMgr.Add(this.n);
-				this.WSkvnsSOoj = new PropsProvider (new RegistryPropsReader(this.appRegKey));
+				this.tagsForm = new TagsForm();
+				c1Nr5ActFCFjcVmvVq(this.tagsForm, ptbwwsOIoUG28GdGar(this));
+				this.locMgr.Add(this.tagsForm);
+				this.tagsProps = new PropsProvider (new RegistryPropsReader(this.appRegKey));
 			}
-			return this.n;
+			return this.tagsForm;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private NameFormatForm GetNameForm()
 		{
-			if (this.nB9vVxEskO == null)
+			if (this.nameForm == null)
 			{
-				this.nB9vVxEskO = new NameFormatForm(GetString(StringResources.TM.ComposeName_Caption), this.appRegKey, false);
-				c1Nr5ActFCFjcVmvVq(this.nB9vVxEskO, ptbwwsOIoUG28GdGar(this));
-				this.locMgr.Add(this.nB9vVxEskO);
+				this.nameForm = new NameFormatForm(GetString(StringResources.TM.ComposeName_Caption), this.appRegKey, false);
+				c1Nr5ActFCFjcVmvVq(this.nameForm, ptbwwsOIoUG28GdGar(this));
+				this.locMgr.Add(this.nameForm);
 			}
-			return this.nB9vVxEskO;
+			return this.nameForm;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -236,11 +236,11 @@ namespace FreeVideoToApp
 				base.OnSystemThemeChanged(visualStylesEnabled);
 				this.cmbProfile.AdjustTheme();
 				this.UpdateThemeLayout(true);
-                this.EOZvlhxy13 = !this.visualStylesEnabled;
+                this.classicTheme = !this.visualStylesEnabled;
                 
-                if (this.r.Initialized)
+                if (this.layoutAdjuster.Initialized)
                 {
-                    this.r.Adjust (themeLoader.IsBorderless, true);
+                    this.layoutAdjuster.Adjust (themeLoader.IsBorderless, true);
                 }
                 this.SetTheme (false);
                 this.UpdateThemeLayout(true);
@@ -269,16 +269,16 @@ namespace FreeVideoToApp
 
 			if (state.IsTotal)
 			{
-				this.dcivFAVUYP.SetTotalProgress((int)state.Value);
+				this.progressDlg.SetTotalProgress((int)state.Value);
 			}
 			else
 			{
-				this.dcivFAVUYP.SetProgress((int)state.Value);
+				this.progressDlg.SetProgress((int)state.Value);
 			}
 
 			if (e.ProgressPercentage == 100)
 			{
-				SNpTRHEcJUwvZeEcUw(this.dcivFAVUYP);
+				SNpTRHEcJUwvZeEcUw(this.progressDlg);
 			}
 		}
 
@@ -297,15 +297,15 @@ namespace FreeVideoToApp
 			if (DvsMain.Log.IsTraceEnabled)
 				DvsMain.Log.Trace("converter_ItemProcessed");
 
-			Qx3vAG71o8.DoAction (Defs.ACT.OnItemComplete, null, this.dCOv3pJxvm[e.Index], e.State as BasicErrorInfo != null);
+			appExtender.DoAction (Defs.ACT.OnItemComplete, null, this.conversionItems[e.Index], e.State as BasicErrorInfo != null);
 
 			BasicErrorInfo basicErrorInfo = e.State as BasicErrorInfo;
 			if (basicErrorInfo != null)
 			{
-				this.dcivFAVUYP.RemoveLastProcessString();
-				this.dcivFAVUYP.RemoveLastProcessString();
+				this.progressDlg.RemoveLastProcessString();
+				this.progressDlg.RemoveLastProcessString();
 
-				StringBuilder stringBuilder = new StringBuilder(this.dCOv3pJxvm[e.Index].FileName);
+				StringBuilder stringBuilder = new StringBuilder(this.conversionItems[e.Index].FileName);
 				MediaConvertionException ex = basicErrorInfo.Exc as MediaConvertionException;
 				if (ex != null)
 				{
@@ -316,8 +316,8 @@ namespace FreeVideoToApp
 					}
 				}
 
-				this.dcivFAVUYP.AddProcessString(new ProcessingString(stringBuilder.ToString(), this.dcivFAVUYP.GetColor(ProgressColorKind.Error)));
-				this.dcivFAVUYP.AddProcessString(new ProcessingString(ProcessingString.StringKind.InProgress));
+				this.progressDlg.AddProcessString(new ProcessingString(stringBuilder.ToString(), this.progressDlg.GetColor(ProgressColorKind.Error)));
+				this.progressDlg.AddProcessString(new ProcessingString(ProcessingString.StringKind.InProgress));
 			}
 
 			if (DvsMain.Log.IsTraceEnabled)

@@ -65,9 +65,9 @@ namespace FreeVideoToApp
 
          addMp4ForiTunes &= extMp3 || PresetInfo.Extension.ToLower() == VideoDefs.GetFormatExt(VideoDefs.Format.M4V);
 
-         dcivFAVUYP = this.GetProgressForm();
-         dcivFAVUYP.SetProgress(1);
-         dcivFAVUYP.SetTotalProgress(1);
+         progressDlg = this.GetProgressForm();
+         progressDlg.SetProgress(1);
+         progressDlg.SetTotalProgress(1);
 
 
          Preset preset = PresetInfo;
@@ -199,11 +199,11 @@ namespace FreeVideoToApp
 
          try
          {
-            dur = vSoviqKOxw.Duration;
+            dur = converter.Duration;
 
             info.Duration = dur;
 
-            info.OriginalFrameRate = vSoviqKOxw.OriginalFrameRate;
+            info.OriginalFrameRate = converter.OriginalFrameRate;
          }
          catch (Exception e)
          {
@@ -255,9 +255,9 @@ namespace FreeVideoToApp
 
          try
          {
-            if (this.MediaTagsReader != null && VideoDefs.IsTaggableFormat(fileName))
+            if (this.tagsReader != null && VideoDefs.IsTaggableFormat(fileName))
             {
-               TagsInfo tags = (this.MediaTagsReader as IMediaTagsReader).Read(fileName);
+               TagsInfo tags = (this.tagsReader as IMediaTagsReader).Read(fileName);
 
                if (tags != null)
                {
@@ -280,23 +280,23 @@ namespace FreeVideoToApp
 
          item.Tag = new ConversionItem(fileName, Path.GetFileNameWithoutExtension(fileName), info, tracks);
 
-         uZ7vHk3r00 = item.Index;
+         lastSelectedIndex = item.Index;
 
          if (Log.IsTraceEnabled)
             Log.Trace("File added to list");
 
-         Qx3vAG71o8.DoAction(Defs.ACT.AddItem, this, null, null);
+         appExtender.DoAction(Defs.ACT.AddItem, this, null, null);
       }
 
       private bool IsiTunes4NetPresent()
       {
-         if (this.xWNvtX52UI == null)
+         if (this.iTunesPresent == null)
          {
-            this.xWNvtX52UI = false;
+            this.iTunesPresent = false;
 
             try
             {
-               this.xWNvtX52UI = iTunesHelper.IsITtunesInstalled;
+               this.iTunesPresent = iTunesHelper.IsITtunesInstalled;
             }
             catch
             {
@@ -304,7 +304,7 @@ namespace FreeVideoToApp
             }
          }
 
-         return (bool)this.xWNvtX52UI;
+         return (bool)this.iTunesPresent;
       }
 
       private string PresetExt()
@@ -327,7 +327,7 @@ namespace FreeVideoToApp
 
          if (idx == -1)
          {
-            idx = AovvGYH0M5.Presets.IndexOf(val);
+            idx = presets.Presets.IndexOf(val);
 
             if (idx == -1)
                return;

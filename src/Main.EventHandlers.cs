@@ -164,7 +164,7 @@ namespace FreeVideoToApp
 				Log.Trace("ApplicationIdle");
 			}
 			
-			Qx3vAG71o8.DoAction(Defs.ACT.CheckButtonsState, null, null, null);
+			appExtender.DoAction(Defs.ACT.CheckButtonsState, null, null, null);
 		}
 
 		/***Drag&Drop***/
@@ -204,7 +204,7 @@ namespace FreeVideoToApp
 			{
 				fileList.EnsureVisible(fileList.Items.Count - 1);
 			}
-			r.Invoke();
+			layoutAdjuster.Invoke();
 			vcUyOkuSV();
 		}
 

@@ -26,7 +26,7 @@ namespace FreeVideoToApp
             {
                 Log.Trace("  AppExtender.DoAction(OnMainAction)");
             }
-            object obj2 = Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItems(false), null);
+            object obj2 = appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItems(false), null);
             if ((obj2 != null) && (bool)obj2)
             {
                 if (Log.IsInfoEnabled)
@@ -44,13 +44,13 @@ namespace FreeVideoToApp
             {
                 GetProgressForm().DisplayMode = ProgressDisplayMode.ProgressDetailed;
             }
-            this.dCOv3pJxvm = GetConversionItems(false);
+            this.conversionItems = GetConversionItems(false);
             StringBuilder st = new StringBuilder();
             if (Log.IsDebugEnabled)
             {
                 Log.Debug("  Conversion items:");
             }
-            foreach (ConversionItem info2 in this.dCOv3pJxvm)
+            foreach (ConversionItem info2 in this.conversionItems)
             {
                 st.Remove(0, st.Length);
                 st.AppendFormat("  infoOut.Filename: \"{0}\"", info2.OutFileName);
@@ -68,11 +68,11 @@ namespace FreeVideoToApp
             {
                 Log.Trace("  OnCreateConversionItems");
             }
-            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnCreateConversionItems, this, dCOv3pJxvm, null);
-            GetProgressForm().DisplayMode = (dCOv3pJxvm.Count > 1) ? ProgressDisplayMode.ProgressDetailed : ProgressDisplayMode.ProgressSimple;
-            PassItemsToProgressForm(dCOv3pJxvm);
+            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnCreateConversionItems, this, conversionItems, null);
+            GetProgressForm().DisplayMode = (conversionItems.Count > 1) ? ProgressDisplayMode.ProgressDetailed : ProgressDisplayMode.ProgressSimple;
+            PassItemsToProgressForm(conversionItems);
             GetProgressForm().ShowProgressForm(GetMainForm());
-            dCOv3pJxvm = null;
+            conversionItems = null;
         }
 
         private void AddList_Click(object e, EventArgs o)
@@ -127,7 +127,7 @@ namespace FreeVideoToApp
                 fileList.Focus();
                 fileList.Items[fileList.Items.Count - 1].Focused = true;
                 fileList.EnsureVisible(fileList.Items.Count - 1);
-                r.DoWork();
+                layoutAdjuster.DoWork();
             }
             Cursor.Current = Cursors.Default;
             UseWaitCursor = false;
@@ -139,15 +139,15 @@ namespace FreeVideoToApp
             {
                 Log.Trace("AddList - Finish");
             }
-            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
+            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
         }
 
         private void UpdateSelectedIndex()
         {
-            uZ7vHk3r00 = -1;
+            lastSelectedIndex = -1;
             if ((fileList.Items.Count != 0) && (fileList.SelectedItems.Count == 1))
             {
-                uZ7vHk3r00 = fileList.SelectedItems[0].Index;
+                lastSelectedIndex = fileList.SelectedItems[0].Index;
             }
             UpdateButtonsState();
         }
@@ -164,7 +164,7 @@ namespace FreeVideoToApp
             int recToSel = fileList.SelectedItems[0].Index;
             for (int i = 0; i < count; i++)
             {
-                if (string.Equals(DGov4fslPt.FileName, fileList.SelectedItems[0].Text))
+                if (string.Equals(player.FileName, fileList.SelectedItems[0].Text))
                 {
                     PlayMenuItem_Click(menuOption2, new EventArgs());
                 }
@@ -186,13 +186,13 @@ namespace FreeVideoToApp
             }
             fileList.Focus();
             fileList.EndUpdate();
-            r.DoWork();
+            layoutAdjuster.DoWork();
             UpdateSelectedIndex();
             if (Log.IsTraceEnabled)
             {
                 Log.Trace("bDelSelect() - Finish");
             }
-            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
+            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
         }
 
         private void FileList_SelectedIndexChanged(object e, EventArgs o)
@@ -200,9 +200,9 @@ namespace FreeVideoToApp
             timer2.Stop();
             timer2.Start();
             fileList.Refresh(false);
-            if (DGov4fslPt.IsOpen)
+            if (player.IsOpen)
             {
-                DGov4fslPt.Close();
+                player.Close();
                 menuOption2.Text = GetPlayMenuItemText();
             }
         }
@@ -222,7 +222,7 @@ namespace FreeVideoToApp
         private void bClearList_Click(object e, EventArgs o)
         {
             fileList.Items.Clear();
-            r.DoWork();
+            layoutAdjuster.DoWork();
             UpdateSelectedIndex();
         }
     }

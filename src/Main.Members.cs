@@ -47,43 +47,43 @@ namespace FreeVideoToApp
     private TextBox txtOutputDir;
     #endregion
 
-    private readonly LayoutAdjuster r = new LayoutAdjuster();
-    private readonly MediaPlayer DGov4fslPt = new MediaPlayer();
-    private readonly IMediaTagsReader MediaTagsReader = new DVDVideoSoft.AVConverter.MediaTagsReader();
-    private IAppExtender Qx3vAG71o8;
-    private PresetCollection AovvGYH0M5;
-    private ResourceManager JBUvX97t2G;
-    private PropsProvider q, WSkvnsSOoj;
-    private IList<Control> rWlvPvvuCD;
-    private DVDVideoSoft.AVConverter.AVConverter vSoviqKOxw;
-    private FormProgress dAWvYRm8eY, dcivFAVUYP;
-    private MediaTagsWriter JQPv59uBT8;
-    private IPresetEditor AUTvLOyYFW;
-    private ToolTip CTSvKjhIye;
-    private OptionsForm LT6v8moQNB;
-    private TagsForm n;
-    private NameFormatForm nB9vVxEskO;
-    private IList<ConversionItem> dCOv3pJxvm;
-    private ToolStripMenuItem u, v, U7DbUx8RpL, T4PbRhPXfY, BkNbVIRAGK, bbqbe2sudd;
-    private bool e9lvjwdiNV, A9wvdEQyH9, HIOvfXIJZ4, EOZvlhxy13;
-    private bool? xWNvtX52UI;
+    private readonly LayoutAdjuster layoutAdjuster = new LayoutAdjuster();
+    private readonly MediaPlayer player = new MediaPlayer();
+    private readonly IMediaTagsReader tagsReader = new DVDVideoSoft.AVConverter.MediaTagsReader();
+    private IAppExtender appExtender;
+    private PresetCollection presets;
+    private ResourceManager categoryResources;
+    private PropsProvider presetEditorProps, tagsProps;
+    private IList<Control> relocatedControls;
+    private DVDVideoSoft.AVConverter.AVConverter converter;
+    private FormProgress progressForm, progressDlg;
+    private MediaTagsWriter tagsWriter;
+    private IPresetEditor presetEditor;
+    private ToolTip presetToolTip;
+    private OptionsForm optionsForm;
+    private TagsForm tagsForm;
+    private NameFormatForm nameForm;
+    private IList<ConversionItem> conversionItems;
+    private ToolStripMenuItem menuRefresh, menuSelectAll, menuEditTags, menuExportList, menuDvdVideoConverter, menuAudioTrack;
+    private bool tempFolderExists, closeWhenComplete, brokenPresetsRenamed, classicTheme;
+    private bool? iTunesPresent;
     private string eWRvQyh8Dd;
-    private int uZ7vHk3r00 = -1, yUdvwku6ul, t9Mvp88eBT;
+    private int lastSelectedIndex = -1, timerElapsed, timerLimit;
 
     public Main()
     {
       InitializeComponent();
-      JBUvX97t2G = new ResourceManager(typeof(Main));
-      Qx3vAG71o8 = new DummyExtender();
-      e9lvjwdiNV = Directory.Exists(Pv7XhCW8R());
-      u = AddContextMenuItem("Refresh", RefreshMenuItem_Click);
-      v = AddContextMenuItem("Select all", SelectAllMenuItem_Click);
-      U7DbUx8RpL = AddContextMenuItem("Edit tags...", EditItemsMenuItem_Click);
-      bbqbe2sudd = AddContextMenuItem("Audio track", NoOp_Click);
-      T4PbRhPXfY = AddContextMenuItem("Export list...", OnMenuExportClickedImpl);
+      categoryResources = new ResourceManager(typeof(Main));
+      appExtender = new DummyExtender();
+      tempFolderExists = Directory.Exists(Pv7XhCW8R());
+      menuRefresh = AddContextMenuItem("Refresh", RefreshMenuItem_Click);
+      menuSelectAll = AddContextMenuItem("Select all", SelectAllMenuItem_Click);
+      menuEditTags = AddContextMenuItem("Edit tags...", EditItemsMenuItem_Click);
+      menuAudioTrack = AddContextMenuItem("Audio track", NoOp_Click);
+      menuExportList = AddContextMenuItem("Export list...", OnMenuExportClickedImpl);
       AddContextMenuItem("Import list...", OnMenuImportClickedImpl);
       AddContextMenuItem("Output file names...", OutputBrowseButton_Click);
-      BkNbVIRAGK = AddContextMenuItem("Free DVD Video Converter", DvdVideoConverterMenuItem_Click);
+      menuDvdVideoConverter = AddContextMenuItem("Free DVD Video Converter", DvdVideoConverterMenuItem_Click);
       AddContextMenuItem("Restart", RestartMenuItem_Click);
     }
 
@@ -103,7 +103,7 @@ namespace FreeVideoToApp
       if (string.IsNullOrEmpty(GetProvider().GetString(Defs.PN.LastOutputFolder)))
         GetProvider().Set(Defs.PN.LastOutputFolder, appPersonalProfileDir);
       txtOutputDir.Text = GetProvider().GetString(Defs.PN.LastOutputFolder);
-      r.Init(this);
+      layoutAdjuster.Init(this);
       Application.Idle += new EventHandler(OnApplicationIdleImpl);
       AddSelectedIndexChangedHandler(fileList, new EventHandler(FileList_SelectedIndexChanged));
       AddLeaveHandler(txtOutputDir, new EventHandler(CheckOutputName));
@@ -217,7 +217,7 @@ namespace FreeVideoToApp
 
     private void dwjfqswTr()
     {
-      r.DoWork();
+      layoutAdjuster.DoWork();
       fileList.Refresh(true);
     }
 

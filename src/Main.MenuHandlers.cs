@@ -40,14 +40,14 @@ namespace FreeVideoToApp
             formatIndex = cmbFormat.SelectedIndex;
             presetIndex = cmbProfile.SelectedIndex;
 
-            q.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), GetConverter().GetCapability());
+            presetEditorProps.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), GetConverter().GetCapability());
 
-            if (!(Qx3vAG71o8 is DummyExtender) && !q.ContainsKey((string)n24Nhxb1V6JZ8PTL3SX(presetEditor)))
+            if (!(appExtender is DummyExtender) && !presetEditorProps.ContainsKey((string)n24Nhxb1V6JZ8PTL3SX(presetEditor)))
             {
-                q.Set((string)n24Nhxb1V6JZ8PTL3SX(presetEditor), Qx3vAG71o8);
+                presetEditorProps.Set((string)n24Nhxb1V6JZ8PTL3SX(presetEditor), appExtender);
             }
 
-            bb(presetEditor, AovvGYH0M5);
+            bb(presetEditor, presets);
 
             if (cmbProfile.SelectedItem != null)
             {
@@ -58,16 +58,16 @@ namespace FreeVideoToApp
                 currentPreset = new Preset();
             }
 
-            if (presetEditor.ShowModal(this, q, currentPreset, out selectedPreset))
+            if (presetEditor.ShowModal(this, presetEditorProps, currentPreset, out selectedPreset))
             {
-                AovvGYH0M5 = (PresetCollection)bc(presetEditor);
-                AovvGYH0M5.Save();
+                presets = (PresetCollection)bc(presetEditor);
+                presets.Save();
 
                 FillPresetComboBox(cmbFormat.SelectedIndex);
 
                 cmbFormat.Items.Clear();
 
-                foreach (string category in AovvGYH0M5.Categories)
+                foreach (string category in presets.Categories)
                 {
                     cmbFormat.Items.Add(category);
                 }
@@ -103,9 +103,9 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Timer_Tick(object e, EventArgs o)
         {
-            yUdvwku6ul += (e as Timer).Interval;
+            timerElapsed += (e as Timer).Interval;
 
-            if (yUdvwku6ul > t9Mvp88eBT)
+            if (timerElapsed > timerLimit)
             {
                 hONnLlbIRWIXy1nKheQ(this);
             }
@@ -144,7 +144,7 @@ namespace FreeVideoToApp
                 DvsMain.Log.Trace("Setup::main::FormClosing::2");
             }
 
-            Qx3vAG71o8.DoAction(Defs.ACT.BeforeConfigurationChanged, this, GetProvider(), null);
+            appExtender.DoAction(Defs.ACT.BeforeConfigurationChanged, this, GetProvider(), null);
 
             if (GetOptionsForm().ShowModal(GetProvider()) == DialogResult.OK)
             {
@@ -156,7 +156,7 @@ namespace FreeVideoToApp
                 DvsMain.Log.Trace("Setup::main::FormClosing::3");
             }
 
-            Qx3vAG71o8.DoAction(Defs.ACT.ConfigurationChanged, this, GetProvider(), null);
+            appExtender.DoAction(Defs.ACT.ConfigurationChanged, this, GetProvider(), null);
 
             if (DvsMain.Log.IsDebugEnabled)
             {
@@ -192,17 +192,17 @@ namespace FreeVideoToApp
             ConversionInfo info;
             ToolStripMenuItem selectedTrackMenuItem;
 
-            u.Enabled = fileList.SelectedItems.Count == 1;
-            U7DbUx8RpL.Enabled = u.Enabled && btnAction2.Enabled;
-            v.Enabled = fileList.Items.Count > 0;
-            T4PbRhPXfY.Enabled = v.Enabled;
+            menuRefresh.Enabled = fileList.SelectedItems.Count == 1;
+            menuEditTags.Enabled = menuRefresh.Enabled && btnAction2.Enabled;
+            menuSelectAll.Enabled = fileList.Items.Count > 0;
+            menuExportList.Enabled = menuSelectAll.Enabled;
 
             singleSelection = fileList.SelectedItems.Count == 1;
 
             menuOption2.Enabled = singleSelection && AudioFormat.IsPlayable(fileList.SelectedItems[0].Text);
-            BkNbVIRAGK.Enabled = menuOption2.Enabled;
+            menuDvdVideoConverter.Enabled = menuOption2.Enabled;
 
-            bbqbe2sudd.DropDownItems.Clear();
+            menuAudioTrack.DropDownItems.Clear();
 
             if (!singleSelection)
             {
@@ -214,7 +214,7 @@ namespace FreeVideoToApp
 
             foreach (TrackSet.BasicTrackInfo track in trackSet.Tracks)
             {
-                trackMenuItem = bbqbe2sudd.DropDownItems.Add(track.Name, null, new EventHandler(AudioStreamsSel_Click));
+                trackMenuItem = menuAudioTrack.DropDownItems.Add(track.Name, null, new EventHandler(AudioStreamsSel_Click));
                 trackMenuItem.Tag = track.InternalIndex;
             }
 
@@ -222,7 +222,7 @@ namespace FreeVideoToApp
 
             if (info.SelectedAudioTrackIds.Length > 0)
             {
-                selectedTrackMenuItem = bbqbe2sudd.DropDownItems[info.SelectedAudioTrackIds[0]] as ToolStripMenuItem;
+                selectedTrackMenuItem = menuAudioTrack.DropDownItems[info.SelectedAudioTrackIds[0]] as ToolStripMenuItem;
 
                 selectedTrackMenuItem.Checked = true;
             }
@@ -292,30 +292,30 @@ namespace FreeVideoToApp
             fileName = fileList.Items[fileList.SelectedIndices[0]].Text;
             isAudio = !VideoDefs.IsVideoFormat(fileName);
 
-            if (isAudio && DGov4fslPt.IsOpen)
+            if (isAudio && player.IsOpen)
             {
-                DGov4fslPt.Close();
+                player.Close();
 
                 JIexlbbro9yIyWYvepc(menuOption2, I3WbFjbl7JcYie9jRpf());
 
                 return;
             }
 
-            if (DGov4fslPt.IsOpen)
+            if (player.IsOpen)
             {
-                DGov4fslPt.Close();
+                player.Close();
             }
 
-            DGov4fslPt.Open(fileName);
+            player.Open(fileName);
 
-            if (!DGov4fslPt.IsOpen)
+            if (!player.IsOpen)
             {
                 JIexlbbro9yIyWYvepc(menuOption2, I3WbFjbl7JcYie9jRpf());
 
                 return;
             }
 
-            DGov4fslPt.Play(false);
+            player.Play(false);
 
             if (isAudio)
             {

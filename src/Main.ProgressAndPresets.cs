@@ -29,10 +29,10 @@ namespace FreeVideoToApp
                 Invoke(new EventHandler<EventArgs<int>>(OnStartProcessingItem), new object[] { sender, itemIndex });
                 return;
             }
-            dcivFAVUYP.RemoveLastProcessString();
-            dcivFAVUYP.SetProgress(1);
-            dcivFAVUYP.AddProcessString(new ProcessingString(dCOv3pJxvm[itemIndex.Value].FileName, dcivFAVUYP.GetColor(ProgressColorKind.Current)));
-            dcivFAVUYP.AddProcessString(new ProcessingString(ProcessingString.StringKind.InProgress));
+            progressDlg.RemoveLastProcessString();
+            progressDlg.SetProgress(1);
+            progressDlg.AddProcessString(new ProcessingString(conversionItems[itemIndex.Value].FileName, progressDlg.GetColor(ProgressColorKind.Current)));
+            progressDlg.AddProcessString(new ProcessingString(ProcessingString.StringKind.InProgress));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -43,7 +43,7 @@ namespace FreeVideoToApp
                 Log.Trace("Conversion finished");
             }
 
-            dcivFAVUYP.RemoveLastProcessString();
+            progressDlg.RemoveLastProcessString();
             this.Text = GetAppTitleWithVersion();
             ChangeProgressState(UIProgressState.NoProgress);
 
@@ -102,17 +102,17 @@ namespace FreeVideoToApp
                 Log.Trace("Raising OnAllItemsComplete");
             }
 
-            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnAllItemsComplete, null, new Point(PresetInfo.VideoWidth, PresetInfo.VideoHeight), null);
+            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnAllItemsComplete, null, new Point(PresetInfo.VideoWidth, PresetInfo.VideoHeight), null);
 
             if (Log.IsTraceEnabled)
             {
                 Log.Trace("Raising PostConvert");
             }
 
-            Qx3vAG71o8.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.PostConvert, this, Pv7XhCW8R(), warningsCount);
+            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.PostConvert, this, Pv7XhCW8R(), warningsCount);
 
-            object completed = Qx3vAG71o8.Get(DVDVideoSoft.AppFxApi.Defs.PN.Completed);
-            A9wvdEQyH9 = A9wvdEQyH9 & (completed != null && (bool)completed);
+            object completed = appExtender.Get(DVDVideoSoft.AppFxApi.Defs.PN.Completed);
+            closeWhenComplete = closeWhenComplete & (completed != null && (bool)completed);
 
             if (GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.ShutDown, DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.Off) != DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.On)
             {
@@ -133,7 +133,7 @@ namespace FreeVideoToApp
 
                 GetProgressForm().DisplayMode = ProgressDisplayMode.Completed;
 
-                if (A9wvdEQyH9)
+                if (closeWhenComplete)
                 {
                     GetProgressForm().HideAndClear();
 
@@ -172,8 +172,8 @@ namespace FreeVideoToApp
                 Invoke(new VoidIntDelegate(this.StartProgressTimer), progress);
                 return;
             }
-            yUdvwku6ul = 0;
-            t9Mvp88eBT = progress;
+            timerElapsed = 0;
+            timerLimit = progress;
             timer1.Enabled = true;
         }
 
@@ -184,9 +184,9 @@ namespace FreeVideoToApp
 
             cmbFormat.Items.Clear();
 
-            foreach(string categName in AovvGYH0M5.Categories)
+            foreach(string categName in presets.Categories)
             {
-                string localizedCategName = (string)JBUvX97t2G.GetObject(categName);
+                string localizedCategName = (string)categoryResources.GetObject(categName);
 
                 cmbFormat.Items.Add(string.IsNullOrEmpty(localizedCategName) ? categName : localizedCategName);
             }
@@ -198,7 +198,7 @@ namespace FreeVideoToApp
 
             if (selIndex >= cmbFormat.Items.Count || selIndex == -1)
             {
-                cmbFormat.SelectedIndex = GetCategoryIndex(AovvGYH0M5.DefaultCategory);
+                cmbFormat.SelectedIndex = GetCategoryIndex(presets.DefaultCategory);
                 return;
             }
 
@@ -208,7 +208,7 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FillPresetComboBox(int category)
         {
-            if (category >= AovvGYH0M5.Categories.Count)
+            if (category >= presets.Categories.Count)
             {
                 category = 0;
             }
@@ -220,10 +220,10 @@ namespace FreeVideoToApp
 
             int selIndex = cmbProfile.SelectedIndex;
 
-            string categFilter = AovvGYH0M5.Categories[category];
+            string categFilter = presets.Categories[category];
             IList<Preset> list = new List<Preset>();
 
-            foreach(Preset preset in AovvGYH0M5.Presets)
+            foreach(Preset preset in presets.Presets)
             {
                 if (preset.Category == categFilter)
                 {
@@ -260,7 +260,7 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private int GetCategoryIndex(string defCateg)
         {
-            string localizedDefCateg = (string)JBUvX97t2G.GetObject(defCateg);
+            string localizedDefCateg = (string)categoryResources.GetObject(defCateg);
 
             if (!string.IsNullOrEmpty(localizedDefCateg))
             {

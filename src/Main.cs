@@ -15,12 +15,12 @@ namespace FreeVideoToApp
     private void FillCategories()
     {
       string cultureName;
-      EOZvlhxy13 = NativeMethods.IsThemeActive() == 0;
+      classicTheme = NativeMethods.IsThemeActive() == 0;
       cmbFormat.DropDown -= new EventHandler(ah);
       cmbFormat.Items.Clear();
-      foreach (string str in AovvGYH0M5.Categories)
+      foreach (string str in presets.Categories)
       {
-        cultureName = (string) JBUvX97t2G.GetString(str);
+        cultureName = (string) categoryResources.GetString(str);
         cmbFormat.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
       }
       cmbFormat.DropDown += new EventHandler(ah);
@@ -32,19 +32,19 @@ namespace FreeVideoToApp
     {
       string themeValue = (string) null;
       if (adjust)
-        this.r.Adjust(this.themeLoader.IsBorderless, adjust);
+        this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless, adjust);
       if (this.themeLoader.Loaded)
         themeValue = this.themeLoader.GetProperty(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1802));
       this.lblTitle.Visible = string.IsNullOrEmpty(themeValue) || !FormattingFunctions.IsFalseValue(themeValue);
       this.lblInfo.Visible = this.lblTitle.Visible;
       if (adjust)
-        this.r.AdjustOnDpiChange();
+        this.layoutAdjuster.AdjustOnDpiChange();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected override bool LoadPresets()
     {
-      this.AovvGYH0M5 = new PresetCollection();
+      this.presets = new PresetCollection();
       string resFileName = this.GetProfileXmlFileName();
       string profilesFileName = this.appRoamingPath + resFileName;
       string appProfilesFileName = this.propman[Defs.PN.AppPath.ToString()] + resFileName;
@@ -64,13 +64,13 @@ namespace FreeVideoToApp
       }
       try
       {
-        this.AovvGYH0M5.Load(profilesFileName);
+        this.presets.Load(profilesFileName);
       }
       catch (Exception)
       {
-        if (!this.HIOvfXIJZ4)
+        if (!this.brokenPresetsRenamed)
         {
-          this.HIOvfXIJZ4 = true;
+          this.brokenPresetsRenamed = true;
           text = Path.GetDirectoryName(profilesFileName) + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1914) + Path.GetFileNameWithoutExtension(profilesFileName) + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1920) + Path.GetExtension(profilesFileName);
           text = FileUtils.AppendIndexToFileName(text);
           File.Move(profilesFileName, text);
@@ -85,7 +85,7 @@ namespace FreeVideoToApp
     private void UpdateButtonsState()
     {
       this.btnTool2.Enabled = this.fileList.SelectedIndices.Count > 0;
-      if (this.Qx3vAG71o8 is DummyExtender)
+      if (this.appExtender is DummyExtender)
       {
         this.btnAction2.Enabled = this.btnTool2.Enabled;
       }
@@ -93,7 +93,7 @@ namespace FreeVideoToApp
       {
         if (Main.Log.IsTraceEnabled)
           Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1952));
-        this.Qx3vAG71o8.DoAction(Defs.ACT.CheckButtonsState, (Form) null, (object) null, (object) null);
+        this.appExtender.DoAction(Defs.ACT.CheckButtonsState, (Form) null, (object) null, (object) null);
       }
       this.btnTool3.Enabled = this.fileList.Items.Count > 0;
       this.btnTool5.Enabled = this.fileList.Items.Count > 1 && this.fileList.SelectedItems.Count == 1;
@@ -129,7 +129,7 @@ namespace FreeVideoToApp
       this.locMgr.ApplyCultureForAll(culture);
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2102));
-      this.Qx3vAG71o8.DoAction(Defs.ACT.OnFinalCultureChanged, (Form) this, (object) null, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnFinalCultureChanged, (Form) this, (object) null, (object) null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -138,13 +138,13 @@ namespace FreeVideoToApp
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2182) + theme);
       this.themeLoader.Load(theme);
-      if (this.r.Initialized)
-        this.r.Adjust(this.themeLoader.IsBorderless, true);
+      if (this.layoutAdjuster.Initialized)
+        this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless, true);
       this.SetTheme(true);
       this.UpdateThemeLayout(true);
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2254));
-      this.Qx3vAG71o8.DoAction(Defs.ACT.OnAppThemeChanged, (Form) this, (object) this.themeLoader, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnAppThemeChanged, (Form) this, (object) this.themeLoader, (object) null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -159,7 +159,7 @@ namespace FreeVideoToApp
       this.GetConverter().Cancel();
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2326));
-      this.Qx3vAG71o8.DoAction(Defs.ACT.OnProcessingCancelled, (Form) this, (object) null, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnProcessingCancelled, (Form) this, (object) null, (object) null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -193,20 +193,20 @@ namespace FreeVideoToApp
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2432) + culture);
       this.Text = GetAppTitleWithVersion();
-      if (this.r.Initialized)
-        this.r.SetSingleCategoryMode(this.AovvGYH0M5.Categories.Count == 1 && this.AovvGYH0M5.Categories[0] == FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2470));
+      if (this.layoutAdjuster.Initialized)
+        this.layoutAdjuster.SetSingleCategoryMode(this.presets.Categories.Count == 1 && this.presets.Categories[0] == FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2470));
       this.GetProgressForm().SetCaptionBase(Application.ProductName, true);
       this.cmbFormat.DropDown -= new EventHandler(ah);
       this.CategoryComboBoxSelectCategory();
       this.cmbFormat.DropDown += new EventHandler(ah);
-      if (this.r.Initialized)
+      if (this.layoutAdjuster.Initialized)
       {
-        this.r.Adjust(this.themeLoader.IsBorderless);
-        this.r.AdjustOnDpiChange();
+        this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless);
+        this.layoutAdjuster.AdjustOnDpiChange();
       }
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2476));
-      this.Qx3vAG71o8.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
       if (this.fileList.Items.Count > 0)
         this.FileList_SelectedIndexChanged((object) this.fileList, new EventArgs());
     }

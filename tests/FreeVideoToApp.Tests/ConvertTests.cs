@@ -138,7 +138,7 @@ namespace FreeVideoToApp.Tests
                 string source = MakeMedia("tracks.mkv", "-f lavfi -i testsrc=size=320x240:rate=25:duration=2 -f lavfi -i sine=duration=2:sample_rate=44100 -f lavfi -i sine=duration=2:sample_rate=22050 -map 0 -map 1 -map 2 -c:v mpeg4 -c:a aac");
                 string outDir = Prepare(main, "tracks", source);
                 Call(main, "OnContextMenuOpening", main, new CancelEventArgs());
-                ToolStripMenuItem tracks = Get<ToolStripMenuItem>(main, "bbqbe2sudd");
+                ToolStripMenuItem tracks = Get<ToolStripMenuItem>(main, "menuAudioTrack");
                 Assert.Equal(new[] { true, false }, tracks.DropDownItems.Cast<ToolStripMenuItem>().Select(i => i.Checked));
                 tracks.DropDownItems[1].PerformClick();
                 Call(main, "OnContextMenuOpening", main, new CancelEventArgs());

@@ -23,7 +23,7 @@ namespace FreeVideoToApp.Tests
                 string audio = MakeMedia("tone.wav", "-f lavfi -i sine=duration=30"), video = MakeMedia("b.avi");
                 AddFiles(main, audio, video);
                 ToolStripMenuItem play = Get<ToolStripMenuItem>(main, "menuOption2");
-                MediaPlayer player = Get<MediaPlayer>(main, "DGov4fslPt");
+                MediaPlayer player = Get<MediaPlayer>(main, "player");
                 Click(main, "SelectAllMenuItem_Click");
                 Call(main, "OnContextMenuOpening", main, new CancelEventArgs());
                 Assert.False(play.Enabled);
