@@ -119,7 +119,7 @@ namespace FreeVideoToApp
 				AddShownHandler(GetProgressForm(), new EventHandler(this.converter.ClientIsReadyToReceiveNotifications));
 			}
 
-			this.converter.SetTempPath(Pv7XhCW8R());
+			this.converter.SetTempPath(GetTempFolder());
 			return this.converter;
 		}
  
@@ -134,7 +134,7 @@ namespace FreeVideoToApp
 			{
 				this.progressForm = new FormProgress(new FormProgress.StopProgressHandler(this.CancelProcessing), this);
 				this.progressForm.ShowProgressInCaption = false;
-				c1Nr5ActFCFjcVmvVq(this.progressForm, ptbwwsOIoUG28GdGar(this));
+				this.progressForm.Icon = this.Icon;
 				this.locMgr.Add(this.progressForm);
 			}
 			return this.progressForm;
@@ -163,7 +163,7 @@ namespace FreeVideoToApp
 			{
 				this.systemThemeChangedEvent += ((this.presetEditor) as ILocalizable).OnSystemThemeChanged;
 				this.locMgr.Add ((ILocalizable)this.presetEditor);
-				eEvWaEdFSb7gNVsvfe(this.presetEditor, ptbwwsOIoUG28GdGar(this));
+				((Form)this.presetEditor).Icon = this.Icon;
 			}
 			this.presetEditorProps = new PropsProvider (new RegistryPropsReader(this.appRegKey));
 			this.presetToolTip = new ToolTip (this.components);
@@ -176,7 +176,7 @@ namespace FreeVideoToApp
 			if (this.optionsForm == null)
 			{
 				this.optionsForm = new OptionsForm(this);
-				c1Nr5ActFCFjcVmvVq(this.optionsForm, ptbwwsOIoUG28GdGar(this));
+				this.optionsForm.Icon = this.Icon;
 				this.optionsForm.CultureChanged += this.ApplyCulture;
 				this.optionsForm.AppThemeChanged += this.ApplyTheme;
 				this.optionsForm.CheckUpdatesClicked += this.OnCheckForUpdatesClick;
@@ -211,7 +211,7 @@ namespace FreeVideoToApp
 			if (this.tagsForm == null)
 			{
 				this.tagsForm = new TagsForm();
-				c1Nr5ActFCFjcVmvVq(this.tagsForm, ptbwwsOIoUG28GdGar(this));
+				this.tagsForm.Icon = this.Icon;
 				this.locMgr.Add(this.tagsForm);
 				this.tagsProps = new PropsProvider (new RegistryPropsReader(this.appRegKey));
 			}
@@ -224,7 +224,7 @@ namespace FreeVideoToApp
 			if (this.nameForm == null)
 			{
 				this.nameForm = new NameFormatForm(GetString(StringResources.TM.ComposeName_Caption), this.appRegKey, false);
-				c1Nr5ActFCFjcVmvVq(this.nameForm, ptbwwsOIoUG28GdGar(this));
+				this.nameForm.Icon = this.Icon;
 				this.locMgr.Add(this.nameForm);
 			}
 			return this.nameForm;
@@ -262,7 +262,7 @@ namespace FreeVideoToApp
 				return;
 			}
 
-			if (state.IsTotal || LayoutAdjuster.GetItemCount(LayoutAdjuster.GetItems(this.fileList)) == 1)
+			if (state.IsTotal || this.fileList.Items.Count == 1)
 			{
 				DisplayProgress((float)state.Value);
 			}
@@ -278,7 +278,7 @@ namespace FreeVideoToApp
 
 			if (e.ProgressPercentage == 100)
 			{
-				SNpTRHEcJUwvZeEcUw(this.progressDlg);
+				this.progressDlg.Update();
 			}
 		}
 
@@ -312,7 +312,7 @@ namespace FreeVideoToApp
 					VD.DVSConverterError dVSConverterError = (VD.DVSConverterError)ex.Code;
 					if (dVSConverterError == VD.DVSConverterError.INVALID_PRESET)
 					{
-						mC3AkVIY4lLa5c2gqV(stringBuilder, " ({0})", "invalid preset");
+						stringBuilder.AppendFormat(" ({0})", "invalid preset");
 					}
 				}
 

@@ -82,7 +82,7 @@ namespace FreeVideoToApp
 			reader.Close();				
 			if (errors.Length > 0)
 			{
-				ba(String.Concat("Some files were not added:", Environment.NewLine, errors.ToString()), Application.ProductName);
+				ShowMessage(String.Concat("Some files were not added:", Environment.NewLine, errors.ToString()), Application.ProductName);
 			}
 		}	
 
@@ -205,7 +205,7 @@ namespace FreeVideoToApp
 				fileList.EnsureVisible(fileList.Items.Count - 1);
 			}
 			layoutAdjuster.Invoke();
-			vcUyOkuSV();
+			UpdateSelectedIndex();
 		}
 
 		///<see cref="Main.btnUp_ClickImpl"/>
@@ -215,21 +215,21 @@ namespace FreeVideoToApp
 			ListViewItem item;
 			
 			fileList.BeginUpdate();
-			if (ap(fileList).Count != 0 && ap(fileList)[0] < 1)
+			if (GetSelectedIndices(fileList).Count != 0 && GetSelectedIndices(fileList)[0] < 1)
 			{
 				fileList.EndUpdate();
 				fileList.Focus();
 				return;
 			}
 
-			foreach (int i in ap(fileList))
+			foreach (int i in GetSelectedIndices(fileList))
 			{
 				item = fileList.Items[i];
 				fileList.Items.RemoveAt(i);
 				fileList.Items.Insert(i - 1, item);
 				fileList.Focus();
 				fileList.Items[i].Selected = false;
-				ay(fileList.Items[i - 1], true);
+				fileList.Items[i - 1].Focused = true;
 				fileList.Items[i - 1].Selected = true;
 				fileList.Items[i - 1].EnsureVisible();
 			}
@@ -244,8 +244,8 @@ namespace FreeVideoToApp
 			ListViewItem item;
 			
 			fileList.BeginUpdate();
-			count = ap(fileList).Count;
-			if (count != 0 && ap(fileList)[count - 1] > fileList.Items.Count - 2)
+			count = GetSelectedIndices(fileList).Count;
+			if (count != 0 && GetSelectedIndices(fileList)[count - 1] > fileList.Items.Count - 2)
 			{
 				fileList.EndUpdate();
 				fileList.Focus();
@@ -254,13 +254,13 @@ namespace FreeVideoToApp
 
 			for (i = count - 1; i >= 0; i--)
 			{
-				int index = ap(fileList)[i];
+				int index = GetSelectedIndices(fileList)[i];
 				item = fileList.Items[index];
 				fileList.Items.RemoveAt(index);
 				fileList.Items.Insert(index + 1, item);
 				fileList.Focus();
 				fileList.Items[index].Selected = false;
-				ay(fileList.Items[index + 1], true);
+				fileList.Items[index + 1].Focused = true;
 				fileList.Items[index + 1].Selected = true;
 				fileList.Items[index + 1].EnsureVisible();
 			}

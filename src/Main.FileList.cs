@@ -26,8 +26,8 @@ namespace FreeVideoToApp
             {
                 Log.Trace("  AppExtender.DoAction(OnMainAction)");
             }
-            object obj2 = appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItems(false), null);
-            if ((obj2 != null) && (bool)obj2)
+            object handled = appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.OnMainAction, this, GetConversionItems(false), null);
+            if ((handled != null) && (bool)handled)
             {
                 if (Log.IsInfoEnabled)
                 {
@@ -50,11 +50,11 @@ namespace FreeVideoToApp
             {
                 Log.Debug("  Conversion items:");
             }
-            foreach (ConversionItem info2 in this.conversionItems)
+            foreach (ConversionItem item in this.conversionItems)
             {
                 st.Remove(0, st.Length);
-                st.AppendFormat("  infoOut.Filename: \"{0}\"", info2.OutFileName);
-                TrackSet ts = info2.TrackSet as TrackSet;
+                st.AppendFormat("  infoOut.Filename: \"{0}\"", item.OutFileName);
+                TrackSet ts = item.TrackSet as TrackSet;
                 if ((ts != null) && ((ts.Tracks.Count > 1) || (ts.Tracks.Count == 0)))
                 {
                     st.AppendFormat("  -> {0} output files", ts.Tracks.Count);
@@ -109,12 +109,12 @@ namespace FreeVideoToApp
                             Log.Error("Error while trying to add file to convert list: " + ex.Message);
                         }
                     }
-                    catch (Exception exception2)
+                    catch (Exception ex)
                     {
                         builder.AppendFormat("{0}", Path.GetFileName(fileName));
                         if (Log.IsErrorEnabled)
                         {
-                            Log.Error("Error while trying to add \"" + fileName + "\": " + exception2.Message);
+                            Log.Error("Error while trying to add \"" + fileName + "\": " + ex.Message);
                         }
                     }
                 }

@@ -75,7 +75,7 @@ namespace FreeVideoToApp
       InitializeComponent();
       categoryResources = new ResourceManager(typeof(Main));
       appExtender = new DummyExtender();
-      tempFolderExists = Directory.Exists(Pv7XhCW8R());
+      tempFolderExists = Directory.Exists(GetTempFolder());
       menuRefresh = AddContextMenuItem("Refresh", RefreshMenuItem_Click);
       menuSelectAll = AddContextMenuItem("Select all", SelectAllMenuItem_Click);
       menuEditTags = AddContextMenuItem("Edit tags...", EditItemsMenuItem_Click);
@@ -144,7 +144,7 @@ namespace FreeVideoToApp
     private void OnFileListMouseUp(object sender, MouseEventArgs e) { FilesListView_MouseUp(sender, e); }
     private void OnOutputDirKeyDown(object sender, KeyEventArgs e) { tbxPath_KeyDownImpl(sender, e); }
     private void OnTimer1Tick(object sender, EventArgs e) { Timer_Tick(sender, e); }
-    private void OnQuitClick(object sender, EventArgs e) { hONnLlbIRWIXy1nKheQ(this); }
+    private void OnQuitClick(object sender, EventArgs e) { Close(); }
 
     private void OnSelectClick(object sender, EventArgs e)
     {
@@ -166,7 +166,7 @@ namespace FreeVideoToApp
 
     private void OnHelpAboutClick(object sender, EventArgs e)
     {
-      ba(GetAppTitleWithVersion(), Application.ProductName);
+      ShowMessage(GetAppTitleWithVersion(), Application.ProductName);
     }
 
     private void OnHelpContentsClick(object sender, EventArgs e)
@@ -192,7 +192,7 @@ namespace FreeVideoToApp
       AddShownHandler(GetProgressForm(), start);
     }
 
-    private DialogResult ba(string text, string caption)
+    private DialogResult ShowMessage(string text, string caption)
     {
       return MessageBox.Show(this, text, caption);
     }
@@ -200,7 +200,7 @@ namespace FreeVideoToApp
     /// <summary>
     /// Widens the category list to its longest name.
     /// </summary>
-    private void ah(object sender, EventArgs e)
+    private void WidenCategoryDropDown(object sender, EventArgs e)
     {
       int width = cmbFormat.Width;
       foreach (object item in cmbFormat.Items)
@@ -210,23 +210,18 @@ namespace FreeVideoToApp
       cmbFormat.DropDownWidth = width;
     }
 
-    private void vcUyOkuSV()
-    {
-      UpdateSelectedIndex();
-    }
-
-    private void dwjfqswTr()
+    private void RefreshList()
     {
       layoutAdjuster.DoWork();
       fileList.Refresh(true);
     }
 
-    private static string Pv7XhCW8R()
+    private static string GetTempFolder()
     {
       return Path.GetTempPath();
     }
 
-    private static string bf()
+    private static string GetStopMenuItemText()
     {
       return Utils.GetLocalizedString("Stop");
     }
@@ -236,97 +231,44 @@ namespace FreeVideoToApp
       return Utils.GetLocalizedString("Play");
     }
 
-    private static string I3WbFjbl7JcYie9jRpf()
-    {
-      return GetPlayMenuItemText();
-    }
-
-    private static string an()
+    private static string GetAllConvertedText()
     {
       return Utils.GetLocalizedString("All files were converted successfully.");
     }
 
-    private static string IhUUsCwXMNcTma1xlr()
+    private static string GetNotConvertedSuffix()
     {
       return Utils.GetLocalizedString(" file(s) were not converted.");
     }
 
-    private static string VmUkr4pemwlxaxekoi()
+    private static string GetSomeNotConvertedText()
     {
       return Utils.GetLocalizedString("Some files were not converted.");
     }
 
-    private static string LgxtVvK5fhUWT8clYR()
+    private static string GetNoneConvertedText()
     {
       return Utils.GetLocalizedString("No files were converted.");
     }
 
-    internal static List<int> ap(object e)
+    internal static List<int> GetSelectedIndices(ListView list)
     {
       List<int> indices = new List<int>();
-      foreach (int index in ((ListView)e).SelectedIndices)
+      foreach (int index in list.SelectedIndices)
       {
         indices.Add(index);
       }
       indices.Sort();
       return indices;
     }
-    internal static void ay(object e, bool o)
+    internal static bool DiffersIgnoringCase(string value, string other)
     {
-      ((ListViewItem)e).Focused = o;
+      return !string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
     }
-    internal static void bb(object e, object o)
+    internal static void RestartTimer(Timer timer)
     {
-      ((IPresetEditor)e).Presets = (PresetCollection)o;
-    }
-    internal static object bc(object e)
-    {
-      return ((IPresetEditor)e).Presets;
-    }
-    internal static bool bd(string e, string o)
-    {
-      return !string.Equals(e, o, StringComparison.OrdinalIgnoreCase);
-    }
-    internal static void JIexlbbro9yIyWYvepc(object e, object o)
-    {
-      ((ToolStripItem)e).Text = (string)o;
-    }
-    internal static void c1Nr5ActFCFjcVmvVq(object e, object o)
-    {
-      ((Form)e).Icon = (Icon)o;
-    }
-    internal static object ptbwwsOIoUG28GdGar(object e)
-    {
-      return ((Form)e).Icon;
-    }
-    internal static void eEvWaEdFSb7gNVsvfe(object e, object o)
-    {
-      c1Nr5ActFCFjcVmvVq(e, o);
-    }
-    internal static void hONnLlbIRWIXy1nKheQ(object e)
-    {
-      ((Form)e).Close();
-    }
-    internal static void mC3AkVIY4lLa5c2gqV(object e, string o, object arg)
-    {
-      ((StringBuilder)e).AppendFormat(o, arg);
-    }
-    internal static void jZQhZ2bURUgeDqLmIjZ(object e)
-    {
-      ((Timer)e).Stop();
-      ((Timer)e).Start();
-    }
-    internal static void SNpTRHEcJUwvZeEcUw(object e)
-    {
-      ((Control)e).Update();
-    }
-    internal static object QqxiCSbxCAbVjFEU9aG(object e)
-    {
-      return ((IPresetEditor)e).CapabilityKey;
-    }
-    internal static object n24Nhxb1V6JZ8PTL3SX(object e)
-    {
-      return ((IPresetEditor)e).ExtenderKey;
+      timer.Stop();
+      timer.Start();
     }
   }
 }

@@ -40,14 +40,14 @@ namespace FreeVideoToApp
             formatIndex = cmbFormat.SelectedIndex;
             presetIndex = cmbProfile.SelectedIndex;
 
-            presetEditorProps.Set((string)QqxiCSbxCAbVjFEU9aG(presetEditor), GetConverter().GetCapability());
+            presetEditorProps.Set(presetEditor.CapabilityKey, GetConverter().GetCapability());
 
-            if (!(appExtender is DummyExtender) && !presetEditorProps.ContainsKey((string)n24Nhxb1V6JZ8PTL3SX(presetEditor)))
+            if (!(appExtender is DummyExtender) && !presetEditorProps.ContainsKey(presetEditor.ExtenderKey))
             {
-                presetEditorProps.Set((string)n24Nhxb1V6JZ8PTL3SX(presetEditor), appExtender);
+                presetEditorProps.Set(presetEditor.ExtenderKey, appExtender);
             }
 
-            bb(presetEditor, presets);
+            presetEditor.Presets = presets;
 
             if (cmbProfile.SelectedItem != null)
             {
@@ -60,7 +60,7 @@ namespace FreeVideoToApp
 
             if (presetEditor.ShowModal(this, presetEditorProps, currentPreset, out selectedPreset))
             {
-                presets = (PresetCollection)bc(presetEditor);
+                presets = presetEditor.Presets;
                 presets.Save();
 
                 FillPresetComboBox(cmbFormat.SelectedIndex);
@@ -90,8 +90,8 @@ namespace FreeVideoToApp
                     cmbProfile.SelectedIndex = cmbProfile.Items.Count > 0 ? 0 : -1;
                 }
 
-                LayoutAdjuster.RefreshControl(cmbProfile);
-                LayoutAdjuster.RefreshControl(cmbFormat);
+                cmbProfile.Refresh();
+                cmbFormat.Refresh();
             }
 
             if (selectedPreset != null)
@@ -107,7 +107,7 @@ namespace FreeVideoToApp
 
             if (timerElapsed > timerLimit)
             {
-                hONnLlbIRWIXy1nKheQ(this);
+                Close();
             }
         }
 
@@ -123,7 +123,7 @@ namespace FreeVideoToApp
 
             playlistEnabled = propman[iTunesPlaylistEnabled_PN];
 
-            if (!string.IsNullOrEmpty(playlistEnabled) && bd(playlistEnabled, "PlaylistValueA") && bd(playlistEnabled, "PlaylistValueB"))
+            if (!string.IsNullOrEmpty(playlistEnabled) && DiffersIgnoringCase(playlistEnabled, "PlaylistValueA") && DiffersIgnoringCase(playlistEnabled, "PlaylistValueB"))
             {
                 GetProvider().Set(OptionsForm.ITunesInstalled_PN, IsiTunes4NetPresent());
             }
@@ -270,8 +270,8 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RefreshMenuItem_Click(object e, EventArgs o)
         {
-            jZQhZ2bURUgeDqLmIjZ(timer2);
-            dwjfqswTr();
+            RestartTimer(timer2);
+            RefreshList();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -296,7 +296,7 @@ namespace FreeVideoToApp
             {
                 player.Close();
 
-                JIexlbbro9yIyWYvepc(menuOption2, I3WbFjbl7JcYie9jRpf());
+                menuOption2.Text = GetPlayMenuItemText();
 
                 return;
             }
@@ -310,7 +310,7 @@ namespace FreeVideoToApp
 
             if (!player.IsOpen)
             {
-                JIexlbbro9yIyWYvepc(menuOption2, I3WbFjbl7JcYie9jRpf());
+                menuOption2.Text = GetPlayMenuItemText();
 
                 return;
             }
@@ -319,7 +319,7 @@ namespace FreeVideoToApp
 
             if (isAudio)
             {
-                JIexlbbro9yIyWYvepc(menuOption2, bf());
+                menuOption2.Text = GetStopMenuItemText();
             }
         }
 

@@ -75,7 +75,7 @@ namespace FreeVideoToApp
             if (warningsCount > 0)
             {
                 finishSound = Functions.FinishSound.Stopped;
-                completedSb.AppendFormat("Errors: {0}{1}", warningsCount.ToString(), IhUUsCwXMNcTma1xlr());
+                completedSb.AppendFormat("Errors: {0}{1}", warningsCount.ToString(), GetNotConvertedSuffix());
 
                 if (Log.IsErrorEnabled)
                 {
@@ -85,7 +85,7 @@ namespace FreeVideoToApp
             else
             {
                 finishSound = Functions.FinishSound.Success;
-                completedSb.Append(an());
+                completedSb.Append(GetAllConvertedText());
 
                 if (Log.IsInfoEnabled)
                 {
@@ -109,7 +109,7 @@ namespace FreeVideoToApp
                 Log.Trace("Raising PostConvert");
             }
 
-            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.PostConvert, this, Pv7XhCW8R(), warningsCount);
+            appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.PostConvert, this, GetTempFolder(), warningsCount);
 
             object completed = appExtender.Get(DVDVideoSoft.AppFxApi.Defs.PN.Completed);
             closeWhenComplete = closeWhenComplete & (completed != null && (bool)completed);
@@ -124,11 +124,11 @@ namespace FreeVideoToApp
                 }
                 else if (warningsCount < fileList.Items.Count)
                 {
-                    GetProgressForm().AddProcessString((string)VmUkr4pemwlxaxekoi(), FormProgress.CommonIcons.Info, GetProgressForm().GetColor(ProgressColorKind.Current));
+                    GetProgressForm().AddProcessString(GetSomeNotConvertedText(), FormProgress.CommonIcons.Info, GetProgressForm().GetColor(ProgressColorKind.Current));
                 }
                 else
                 {
-                    GetProgressForm().AddProcessString((string)LgxtVvK5fhUWT8clYR(), FormProgress.CommonIcons.Error, GetProgressForm().GetColor(ProgressColorKind.Error));
+                    GetProgressForm().AddProcessString(GetNoneConvertedText(), FormProgress.CommonIcons.Error, GetProgressForm().GetColor(ProgressColorKind.Error));
                 }
 
                 GetProgressForm().DisplayMode = ProgressDisplayMode.Completed;

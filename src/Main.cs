@@ -16,14 +16,14 @@ namespace FreeVideoToApp
     {
       string cultureName;
       classicTheme = NativeMethods.IsThemeActive() == 0;
-      cmbFormat.DropDown -= new EventHandler(ah);
+      cmbFormat.DropDown -= new EventHandler(WidenCategoryDropDown);
       cmbFormat.Items.Clear();
       foreach (string str in presets.Categories)
       {
         cultureName = (string) categoryResources.GetString(str);
         cmbFormat.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
       }
-      cmbFormat.DropDown += new EventHandler(ah);
+      cmbFormat.DropDown += new EventHandler(WidenCategoryDropDown);
       CategoryComboBoxSelectCategory();
     }
 
@@ -34,7 +34,7 @@ namespace FreeVideoToApp
       if (adjust)
         this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless, adjust);
       if (this.themeLoader.Loaded)
-        themeValue = this.themeLoader.GetProperty(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1802));
+        themeValue = this.themeLoader.GetProperty(StringTable.Get(1802));
       this.lblTitle.Visible = string.IsNullOrEmpty(themeValue) || !FormattingFunctions.IsFalseValue(themeValue);
       this.lblInfo.Visible = this.lblTitle.Visible;
       if (adjust)
@@ -58,7 +58,7 @@ namespace FreeVideoToApp
         catch
         {
           if (Main.Log.IsErrorEnabled)
-            Main.Log.Error(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1856) + appProfilesFileName + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1900) + profilesFileName + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1908));
+            Main.Log.Error(StringTable.Get(1856) + appProfilesFileName + StringTable.Get(1900) + profilesFileName + StringTable.Get(1908));
           return false;
         }
       }
@@ -71,7 +71,7 @@ namespace FreeVideoToApp
         if (!this.brokenPresetsRenamed)
         {
           this.brokenPresetsRenamed = true;
-          text = Path.GetDirectoryName(profilesFileName) + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1914) + Path.GetFileNameWithoutExtension(profilesFileName) + FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1920) + Path.GetExtension(profilesFileName);
+          text = Path.GetDirectoryName(profilesFileName) + StringTable.Get(1914) + Path.GetFileNameWithoutExtension(profilesFileName) + StringTable.Get(1920) + Path.GetExtension(profilesFileName);
           text = FileUtils.AppendIndexToFileName(text);
           File.Move(profilesFileName, text);
           return this.LoadPresets();
@@ -92,7 +92,7 @@ namespace FreeVideoToApp
       else
       {
         if (Main.Log.IsTraceEnabled)
-          Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(1952));
+          Main.Log.Trace(StringTable.Get(1952));
         this.appExtender.DoAction(Defs.ACT.CheckButtonsState, (Form) null, (object) null, (object) null);
       }
       this.btnTool3.Enabled = this.fileList.Items.Count > 0;
@@ -117,18 +117,18 @@ namespace FreeVideoToApp
     {
       if (this.GetProvider() == null || string.IsNullOrEmpty(this.GetProvider().GetString(Defs.PN.LastOutputFolder)))
         return this.appPersonalProfileDir;
-      return this.GetProvider().GetString(Defs.PN.LastOutputFolder) + (this.txtOutputDir.Text.EndsWith(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2024)) ? "" : FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2030));
+      return this.GetProvider().GetString(Defs.PN.LastOutputFolder) + (this.txtOutputDir.Text.EndsWith(StringTable.Get(2024)) ? "" : StringTable.Get(2030));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ApplyCulture(string culture)
     {
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2036) + culture);
+        Main.Log.Trace(StringTable.Get(2036) + culture);
       this.locMgr.WriteCurrentCulture();
       this.locMgr.ApplyCultureForAll(culture);
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2102));
+        Main.Log.Trace(StringTable.Get(2102));
       this.appExtender.DoAction(Defs.ACT.OnFinalCultureChanged, (Form) this, (object) null, (object) null);
     }
 
@@ -136,14 +136,14 @@ namespace FreeVideoToApp
     private void ApplyTheme(string theme)
     {
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2182) + theme);
+        Main.Log.Trace(StringTable.Get(2182) + theme);
       this.themeLoader.Load(theme);
       if (this.layoutAdjuster.Initialized)
         this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless, true);
       this.SetTheme(true);
       this.UpdateThemeLayout(true);
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2254));
+        Main.Log.Trace(StringTable.Get(2254));
       this.appExtender.DoAction(Defs.ACT.OnAppThemeChanged, (Form) this, (object) this.themeLoader, (object) null);
     }
 
@@ -158,7 +158,7 @@ namespace FreeVideoToApp
     {
       this.GetConverter().Cancel();
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2326));
+        Main.Log.Trace(StringTable.Get(2326));
       this.appExtender.DoAction(Defs.ACT.OnProcessingCancelled, (Form) this, (object) null, (object) null);
     }
 
@@ -167,7 +167,7 @@ namespace FreeVideoToApp
     {
       bool flag = VideoFunctions.CheckForAVConverter();
       if (!flag)
-        throw new ModuleMissingException(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2406));
+        throw new ModuleMissingException(StringTable.Get(2406));
       return flag;
     }
 
@@ -191,21 +191,21 @@ namespace FreeVideoToApp
     public override void SetCulture(string culture)
     {
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2432) + culture);
+        Main.Log.Trace(StringTable.Get(2432) + culture);
       this.Text = GetAppTitleWithVersion();
       if (this.layoutAdjuster.Initialized)
-        this.layoutAdjuster.SetSingleCategoryMode(this.presets.Categories.Count == 1 && this.presets.Categories[0] == FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2470));
+        this.layoutAdjuster.SetSingleCategoryMode(this.presets.Categories.Count == 1 && this.presets.Categories[0] == StringTable.Get(2470));
       this.GetProgressForm().SetCaptionBase(Application.ProductName, true);
-      this.cmbFormat.DropDown -= new EventHandler(ah);
+      this.cmbFormat.DropDown -= new EventHandler(WidenCategoryDropDown);
       this.CategoryComboBoxSelectCategory();
-      this.cmbFormat.DropDown += new EventHandler(ah);
+      this.cmbFormat.DropDown += new EventHandler(WidenCategoryDropDown);
       if (this.layoutAdjuster.Initialized)
       {
         this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless);
         this.layoutAdjuster.AdjustOnDpiChange();
       }
       if (Main.Log.IsTraceEnabled)
-        Main.Log.Trace(FiCw0NPXRGv10na1b5.tmdmwqdZ2CXhdDl4KL.ck(2476));
+        Main.Log.Trace(StringTable.Get(2476));
       this.appExtender.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
       if (this.fileList.Items.Count > 0)
         this.FileList_SelectedIndexChanged((object) this.fileList, new EventArgs());

@@ -1,13 +1,13 @@
 using System.IO;
 
-namespace FiCw0NPXRGv10na1b5
+namespace FreeVideoToApp
 {
   /// <summary>
   /// The program's string table.
   /// </summary>
-  internal static class tmdmwqdZ2CXhdDl4KL
+  internal static class StringTable
   {
-    internal static string ck(int id)
+    internal static string Get(int id)
     {
       switch (id)
       {
