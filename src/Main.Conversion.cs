@@ -92,13 +92,13 @@ namespace FreeVideoToApp
          }
       }
 
-      private ConversionItem ProduceOutputName(ConversionItem e)
+      private ConversionItem ProduceOutputName(ConversionItem item)
       {
-         string outFile = FileUtils.MakeSafeName(this.NamingTemplate.MakeName(Path.GetFileName(e.FileName), true));
+         string outFile = FileUtils.MakeSafeName(this.NamingTemplate.MakeName(Path.GetFileName(item.FileName), true));
 
-         e.OutFileName = Path.Combine(this.GetOutputFolder(), outFile);
+         item.OutFileName = Path.Combine(this.GetOutputFolder(), outFile);
 
-         return e;
+         return item;
       }
 
       private ConversionItem CheckFileOutputName(int idx, string fileExt, bool isSelection, List<string> addedNames)
@@ -351,7 +351,7 @@ namespace FreeVideoToApp
          }
       }
 
-      private void OpenOutFolder(object o, EventArgs e)
+      private void OpenOutFolder(object sender, EventArgs e)
       {
          string folder = this.GetOutputFolder();
 

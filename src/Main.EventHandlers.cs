@@ -97,7 +97,7 @@ namespace FreeVideoToApp
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void CheckOutputName(object e, EventArgs o)
+		void CheckOutputName(object sender, EventArgs e)
 		{
 			string previousValue = GetProvider().GetString(Defs.PN.LastOutputFolder);
 			try
@@ -150,10 +150,10 @@ namespace FreeVideoToApp
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void CategoryChanged(object e, EventArgs o)
+		void CategoryChanged(object sender, EventArgs e)
 		{
-			FillPresetComboBox((e as ComboBox).SelectedIndex);
-			GetProvider().Set(Defs.PN.LastCategoryIndex, (object)(e as ComboBox).SelectedIndex);
+			FillPresetComboBox((sender as ComboBox).SelectedIndex);
+			GetProvider().Set(Defs.PN.LastCategoryIndex, (object)(sender as ComboBox).SelectedIndex);
 		}
 		///<see cref="Main.OnApplicationIdleImpl"/>
 		[MethodImpl(MethodImplOptions.NoInlining)]

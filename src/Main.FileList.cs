@@ -16,7 +16,7 @@ namespace FreeVideoToApp
 
     public sealed partial class Main : DvsMain
     {
-        private void bConvert_Click(object e, EventArgs o)
+        private void bConvert_Click(object sender, EventArgs e)
         {
             if (Log.IsTraceEnabled)
             {
@@ -75,7 +75,7 @@ namespace FreeVideoToApp
             conversionItems = null;
         }
 
-        private void AddList_Click(object e, EventArgs o)
+        private void AddList_Click(object sender, EventArgs e)
         {
             openFilesDialog.RestoreDirectory = true;
             openFilesDialog.Multiselect = true;
@@ -152,7 +152,7 @@ namespace FreeVideoToApp
             UpdateButtonsState();
         }
 
-        private void bDelSelect_Click(object e, EventArgs o)
+        private void bDelSelect_Click(object sender, EventArgs e)
         {
             fileList.BeginUpdate();
             int count = fileList.SelectedItems.Count;
@@ -195,7 +195,7 @@ namespace FreeVideoToApp
             appExtender.DoAction(DVDVideoSoft.AppFxApi.Defs.ACT.ItemsChanged, this, null, null);
         }
 
-        private void FileList_SelectedIndexChanged(object e, EventArgs o)
+        private void FileList_SelectedIndexChanged(object sender, EventArgs e)
         {
             timer2.Stop();
             timer2.Start();
@@ -207,19 +207,19 @@ namespace FreeVideoToApp
             }
         }
 
-        private void AudioStreamsSel_Click(object e, EventArgs o)
+        private void AudioStreamsSel_Click(object sender, EventArgs e)
         {
             ConversionItem tag = GetSelectedConversionItem();
             if (tag != null)
             {
-                int index = (int)(e as ToolStripMenuItem).Tag;
+                int index = (int)(sender as ToolStripMenuItem).Tag;
                 ConversionInfo info = (ConversionInfo)tag.Info;
                 info.SelectedAudioTrackIds[0] = index;
-                (e as ToolStripMenuItem).Checked = true;
+                (sender as ToolStripMenuItem).Checked = true;
             }
         }
 
-        private void bClearList_Click(object e, EventArgs o)
+        private void bClearList_Click(object sender, EventArgs e)
         {
             fileList.Items.Clear();
             layoutAdjuster.DoWork();

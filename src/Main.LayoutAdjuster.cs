@@ -16,18 +16,18 @@ namespace FreeVideoToApp
       private int savedComboLeft;
       private bool lastThemeState;
 
-      public override void Init(Form e)
+      public override void Init(Form owner)
       {
-        base.Init(e);
+        base.Init(owner);
         mainForm = form as Main;
         initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] = GetWidth(((Main)mainForm).txtOutputDir);
         initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()] = GetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0));
         initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)] = GetLocation(((Main)mainForm).txtOutputDir);
         initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] = GetWidth(((Main)mainForm).cmbProfile);
       }
-      public void ShiftSettingsControl(bool e)
+      public void ShiftSettingsControl(bool borderless)
       {
-        if (e)
+        if (borderless)
         {
           SetLocation(((Main)mainForm).txtOutputDir, new Point(initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].X + 5, initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].Y));
           SetWidth(((Main)mainForm).txtOutputDir, (initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] - 5));
@@ -38,11 +38,11 @@ namespace FreeVideoToApp
           SetWidth(((Main)mainForm).txtOutputDir, (initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] + 4));
         }
       }
-      protected override void AdjustOnThemeChange(bool e)
+      protected override void AdjustOnThemeChange(bool borderless)
       {
-        if (e == lastThemeState)
+        if (borderless == lastThemeState)
         {
-          if (e)
+          if (borderless)
           {
             ((Main)mainForm).fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).fileList).X, GetLocation(((Main)mainForm).fileList).Y, GetWidth(((Main)mainForm).fileList), GetHeight(((Main)mainForm).fileList)));
           }
@@ -55,7 +55,7 @@ namespace FreeVideoToApp
             }
           }
         }
-        lastThemeState = e;
+        lastThemeState = borderless;
       }
       public override void AdjustOnDpiChange()
       {
@@ -65,22 +65,22 @@ namespace FreeVideoToApp
           ((Main)mainForm).cmbProfile.PreciseHeight = 34;
         }
       }
-      public override void Adjust(bool e, bool o)
+      public override void Adjust(bool borderless, bool themeChanged)
       {
-        if (o)
+        if (themeChanged)
         {
           ((Main)mainForm).cmbProfile.OnSystemThemeChanged(((DvsMain)mainForm).visualStylesEnabled);
-          AdjustOnThemeChange(e);
+          AdjustOnThemeChange(borderless);
         }
-        ShiftSettingsControl(e);
+        ShiftSettingsControl(borderless);
         AdjustOnDpiChange();
       }
       public void UpdateListColumn()
       {
         if (GetItemCount(GetItems(((Main)mainForm).fileList)) > 0)
         {
-          Rectangle e = GetItemBounds(GetItem(GetItems(((Main)mainForm).fileList), 0));
-          if (e.Height * GetItemCount(GetItems(((Main)mainForm).fileList)) > GetHeight(((Main)mainForm).fileList))
+          Rectangle bounds = GetItemBounds(GetItem(GetItems(((Main)mainForm).fileList), 0));
+          if (bounds.Height * GetItemCount(GetItems(((Main)mainForm).fileList)) > GetHeight(((Main)mainForm).fileList))
           {
             ((Main)mainForm).fileList.DrawBackgroundImage = false;
             SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()] - 22);
@@ -90,21 +90,21 @@ namespace FreeVideoToApp
         ((Main)mainForm).fileList.DrawBackgroundImage = true;
         SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()]);
       }
-      public void AdjustProfileCombo(bool e)
+      public void AdjustProfileCombo(bool singleCategory)
       {
         if (savedComboLeft == 0)
         {
           savedComboLeft = GetLocation(((Main)mainForm).cmbProfile).X;
         }
-        int o = (savedComboLeft - GetLocation(((Main)mainForm).cmbProfile).X);
+        int shift = (savedComboLeft - GetLocation(((Main)mainForm).cmbProfile).X);
         SetLocation(((Main)mainForm).cmbProfile, new Point(savedComboLeft, GetLocation(((Main)mainForm).cmbProfile).Y));
-        SetSize(((Main)mainForm).cmbProfile, new Size(GetSize(((Main)mainForm).cmbProfile).Width - o,
+        SetSize(((Main)mainForm).cmbProfile, new Size(GetSize(((Main)mainForm).cmbProfile).Width - shift,
             GetSize(((Main)mainForm).cmbProfile).Height));
         if (initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] == 0)
         {
           initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] = GetWidth(((Main)mainForm).cmbProfile);
         }
-        if (e)
+        if (singleCategory)
         {
           SetVisible(((Main)mainForm).lblPreset, false);
           SetVisible(((Main)mainForm).cmbFormat, false);
@@ -112,9 +112,9 @@ namespace FreeVideoToApp
           SetLocation(((Main)mainForm).cmbProfile, new Point(GetLocation(((Main)mainForm).cmbFormat).X, GetLocation(((Main)mainForm).cmbProfile).Y));
         }
       }
-      public void SetSingleCategoryMode(bool e)
+      public void SetSingleCategoryMode(bool singleCategory)
       {
-        AdjustProfileCombo(e);
+        AdjustProfileCombo(singleCategory);
       }
       public void DoWork()
       {

@@ -23,7 +23,7 @@ namespace FreeVideoToApp
     public sealed partial class Main : DvsMain
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void EditPresetsButton_Click(object e, EventArgs o)
+        private void EditPresetsButton_Click(object sender, EventArgs e)
         {
             IPresetEditor presetEditor;
             int formatIndex, presetIndex;
@@ -101,9 +101,9 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Timer_Tick(object e, EventArgs o)
+        private void Timer_Tick(object sender, EventArgs e)
         {
-            timerElapsed += (e as Timer).Interval;
+            timerElapsed += (sender as Timer).Interval;
 
             if (timerElapsed > timerLimit)
             {
@@ -112,7 +112,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OptionsMenuItem_Click(object e, EventArgs o)
+        private void OptionsMenuItem_Click(object sender, EventArgs e)
         {
             string playlistEnabled;
 
@@ -165,14 +165,14 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OutputBrowseButton_Click(object e, EventArgs o)
+        private void OutputBrowseButton_Click(object sender, EventArgs e)
         {
             GetNameForm().Extension = PresetExt();
             GetNameForm().ShowDialog(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void EditItemsMenuItem_Click(object e, EventArgs o)
+        private void EditItemsMenuItem_Click(object sender, EventArgs e)
         {
             IList<ConversionItem> items = GetConversionItems(true);
 
@@ -183,7 +183,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void FilesContextMenu_Opening(object e, CancelEventArgs o)
+        private void FilesContextMenu_Opening(object sender, CancelEventArgs e)
         {
             bool singleSelection;
             ConversionItem item;
@@ -229,7 +229,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DvdVideoConverterMenuItem_Click(object e, EventArgs o)
+        private void DvdVideoConverterMenuItem_Click(object sender, EventArgs e)
         {
             Process process = new Process();
             StringBuilder builder;
@@ -259,7 +259,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SelectAllMenuItem_Click(object e, EventArgs o)
+        private void SelectAllMenuItem_Click(object sender, EventArgs e)
         {
             foreach (ListViewItem listItem in fileList.Items)
             {
@@ -268,14 +268,14 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RefreshMenuItem_Click(object e, EventArgs o)
+        private void RefreshMenuItem_Click(object sender, EventArgs e)
         {
             RestartTimer(timer2);
             RefreshList();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void FilesListView_MouseUp(object e, MouseEventArgs o)
+        private void FilesListView_MouseUp(object sender, MouseEventArgs e)
         {
             if (fileList.SelectedIndices.Count == 0 && fileList.Items.Count > 0)
             {
@@ -284,7 +284,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PlayMenuItem_Click(object e, EventArgs o)
+        private void PlayMenuItem_Click(object sender, EventArgs e)
         {
             string fileName;
             bool isAudio;
@@ -324,13 +324,13 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RestartMenuItem_Click(object e, EventArgs o)
+        private void RestartMenuItem_Click(object sender, EventArgs e)
         {
             Restart(true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void NoOp_Click(object e, EventArgs o)
+        private void NoOp_Click(object sender, EventArgs e)
         {
         }
     }

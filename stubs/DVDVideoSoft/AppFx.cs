@@ -236,9 +236,9 @@ namespace DVDVideoSoft.AppFx
 
         public bool Initialized { get; private set; }
 
-        public virtual void Init(Form e)
+        public virtual void Init(Form owner)
         {
-            form = e;
+            form = owner;
             Initialized = true;
         }
 
