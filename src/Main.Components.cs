@@ -309,8 +309,8 @@ namespace FreeVideoToApp
 				MediaConvertionException ex = basicErrorInfo.Exc as MediaConvertionException;
 				if (ex != null)
 				{
-					VD.DVSConverterError dVSConverterError = (VD.DVSConverterError)ex.Code;
-					if (dVSConverterError == VD.DVSConverterError.INVALID_PRESET)
+					VD.DVSConverterError error = (VD.DVSConverterError)ex.Code;
+					if (error == VD.DVSConverterError.INVALID_PRESET)
 					{
 						stringBuilder.AppendFormat(" ({0})", "invalid preset");
 					}

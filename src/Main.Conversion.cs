@@ -257,7 +257,7 @@ namespace FreeVideoToApp
          {
             if (this.tagsReader != null && VideoDefs.IsTaggableFormat(fileName))
             {
-               TagsInfo tags = (this.tagsReader as IMediaTagsReader).Read(fileName);
+               TagsInfo tags = this.tagsReader.Read(fileName);
 
                if (tags != null)
                {

@@ -153,7 +153,7 @@ namespace FreeVideoToApp
 		void CategoryChanged(object sender, EventArgs e)
 		{
 			FillPresetComboBox((sender as ComboBox).SelectedIndex);
-			GetProvider().Set(Defs.PN.LastCategoryIndex, (object)(sender as ComboBox).SelectedIndex);
+			GetProvider().Set(Defs.PN.LastCategoryIndex, (sender as ComboBox).SelectedIndex);
 		}
 		///<see cref="Main.OnApplicationIdleImpl"/>
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -12,7 +12,7 @@ namespace FreeVideoToApp
   {
     private class LayoutAdjuster : LayoutAdjusterBase
     {
-      private object mainForm;
+      private Main mainForm;
       private int savedComboLeft;
       private bool lastThemeState;
 
@@ -20,22 +20,22 @@ namespace FreeVideoToApp
       {
         base.Init(owner);
         mainForm = form as Main;
-        initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] = GetWidth(((Main)mainForm).txtOutputDir);
-        initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()] = GetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0));
-        initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)] = GetLocation(((Main)mainForm).txtOutputDir);
-        initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] = GetWidth(((Main)mainForm).cmbProfile);
+        initialDimensions[(string)GetName(mainForm.txtOutputDir)] = GetWidth(mainForm.txtOutputDir);
+        initialDimensions[GetColumn(GetColumns(mainForm.fileList), 0).ToString()] = GetColumnWidth(GetColumn(GetColumns(mainForm.fileList), 0));
+        initialLocations[(string)GetName(mainForm.txtOutputDir)] = GetLocation(mainForm.txtOutputDir);
+        initialDimensions[(string)GetName(mainForm.cmbProfile)] = GetWidth(mainForm.cmbProfile);
       }
       public void ShiftSettingsControl(bool borderless)
       {
         if (borderless)
         {
-          SetLocation(((Main)mainForm).txtOutputDir, new Point(initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].X + 5, initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].Y));
-          SetWidth(((Main)mainForm).txtOutputDir, (initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] - 5));
+          SetLocation(mainForm.txtOutputDir, new Point(initialLocations[(string)GetName(mainForm.txtOutputDir)].X + 5, initialLocations[(string)GetName(mainForm.txtOutputDir)].Y));
+          SetWidth(mainForm.txtOutputDir, (initialDimensions[(string)GetName(mainForm.txtOutputDir)] - 5));
         }
         else
         {
-          SetLocation(((Main)mainForm).txtOutputDir, new Point(initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].X, initialLocations[(string)GetName(((Main)mainForm).txtOutputDir)].Y - 4));
-          SetWidth(((Main)mainForm).txtOutputDir, (initialDimensions[(string)GetName(((Main)mainForm).txtOutputDir)] + 4));
+          SetLocation(mainForm.txtOutputDir, new Point(initialLocations[(string)GetName(mainForm.txtOutputDir)].X, initialLocations[(string)GetName(mainForm.txtOutputDir)].Y - 4));
+          SetWidth(mainForm.txtOutputDir, (initialDimensions[(string)GetName(mainForm.txtOutputDir)] + 4));
         }
       }
       protected override void AdjustOnThemeChange(bool borderless)
@@ -44,14 +44,14 @@ namespace FreeVideoToApp
         {
           if (borderless)
           {
-            ((Main)mainForm).fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).fileList).X, GetLocation(((Main)mainForm).fileList).Y, GetWidth(((Main)mainForm).fileList), GetHeight(((Main)mainForm).fileList)));
+            mainForm.fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(mainForm.fileList).X, GetLocation(mainForm.fileList).Y, GetWidth(mainForm.fileList), GetHeight(mainForm.fileList)));
           }
           else
           {
-            ((Main)mainForm).fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(((Main)mainForm).fileList).X - 2, GetLocation(((Main)mainForm).fileList).Y, GetWidth(((Main)mainForm).fileList), GetHeight(((Main)mainForm).fileList)));
+            mainForm.fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(mainForm), GetLocation(mainForm.fileList).X - 2, GetLocation(mainForm.fileList).Y, GetWidth(mainForm.fileList), GetHeight(mainForm.fileList)));
             if (GetBackgroundImage(mainForm) == null)
             {
-              RefreshControl(((Main)mainForm).fileList);
+              RefreshControl(mainForm.fileList);
             }
           }
         }
@@ -59,17 +59,17 @@ namespace FreeVideoToApp
       }
       public override void AdjustOnDpiChange()
       {
-        if (((LocalizableForm)mainForm).dpiX > 96f)
+        if (mainForm.dpiX > 96f)
         {
-          SetHeight(((Main)mainForm).btnAction1, GetTop(((Main)mainForm).cmbFormat) + GetHeight(((Main)mainForm).cmbFormat) - GetTop(((Main)mainForm).btnAction1) + 1);
-          ((Main)mainForm).cmbProfile.PreciseHeight = 34;
+          SetHeight(mainForm.btnAction1, GetTop(mainForm.cmbFormat) + GetHeight(mainForm.cmbFormat) - GetTop(mainForm.btnAction1) + 1);
+          mainForm.cmbProfile.PreciseHeight = 34;
         }
       }
       public override void Adjust(bool borderless, bool themeChanged)
       {
         if (themeChanged)
         {
-          ((Main)mainForm).cmbProfile.OnSystemThemeChanged(((DvsMain)mainForm).visualStylesEnabled);
+          mainForm.cmbProfile.OnSystemThemeChanged(mainForm.visualStylesEnabled);
           AdjustOnThemeChange(borderless);
         }
         ShiftSettingsControl(borderless);
@@ -77,39 +77,39 @@ namespace FreeVideoToApp
       }
       public void UpdateListColumn()
       {
-        if (GetItemCount(GetItems(((Main)mainForm).fileList)) > 0)
+        if (GetItemCount(GetItems(mainForm.fileList)) > 0)
         {
-          Rectangle bounds = GetItemBounds(GetItem(GetItems(((Main)mainForm).fileList), 0));
-          if (bounds.Height * GetItemCount(GetItems(((Main)mainForm).fileList)) > GetHeight(((Main)mainForm).fileList))
+          Rectangle bounds = GetItemBounds(GetItem(GetItems(mainForm.fileList), 0));
+          if (bounds.Height * GetItemCount(GetItems(mainForm.fileList)) > GetHeight(mainForm.fileList))
           {
-            ((Main)mainForm).fileList.DrawBackgroundImage = false;
-            SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()] - 22);
+            mainForm.fileList.DrawBackgroundImage = false;
+            SetColumnWidth(GetColumn(GetColumns(mainForm.fileList), 0), initialDimensions[GetColumn(GetColumns(mainForm.fileList), 0).ToString()] - 22);
             return;
           }
         }
-        ((Main)mainForm).fileList.DrawBackgroundImage = true;
-        SetColumnWidth(GetColumn(GetColumns(((Main)mainForm).fileList), 0), initialDimensions[GetColumn(GetColumns(((Main)mainForm).fileList), 0).ToString()]);
+        mainForm.fileList.DrawBackgroundImage = true;
+        SetColumnWidth(GetColumn(GetColumns(mainForm.fileList), 0), initialDimensions[GetColumn(GetColumns(mainForm.fileList), 0).ToString()]);
       }
       public void AdjustProfileCombo(bool singleCategory)
       {
         if (savedComboLeft == 0)
         {
-          savedComboLeft = GetLocation(((Main)mainForm).cmbProfile).X;
+          savedComboLeft = GetLocation(mainForm.cmbProfile).X;
         }
-        int shift = (savedComboLeft - GetLocation(((Main)mainForm).cmbProfile).X);
-        SetLocation(((Main)mainForm).cmbProfile, new Point(savedComboLeft, GetLocation(((Main)mainForm).cmbProfile).Y));
-        SetSize(((Main)mainForm).cmbProfile, new Size(GetSize(((Main)mainForm).cmbProfile).Width - shift,
-            GetSize(((Main)mainForm).cmbProfile).Height));
-        if (initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] == 0)
+        int shift = (savedComboLeft - GetLocation(mainForm.cmbProfile).X);
+        SetLocation(mainForm.cmbProfile, new Point(savedComboLeft, GetLocation(mainForm.cmbProfile).Y));
+        SetSize(mainForm.cmbProfile, new Size(GetSize(mainForm.cmbProfile).Width - shift,
+            GetSize(mainForm.cmbProfile).Height));
+        if (initialDimensions[(string)GetName(mainForm.cmbProfile)] == 0)
         {
-          initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] = GetWidth(((Main)mainForm).cmbProfile);
+          initialDimensions[(string)GetName(mainForm.cmbProfile)] = GetWidth(mainForm.cmbProfile);
         }
         if (singleCategory)
         {
-          SetVisible(((Main)mainForm).lblPreset, false);
-          SetVisible(((Main)mainForm).cmbFormat, false);
-          SetWidth(((Main)mainForm).cmbProfile, initialDimensions[(string)GetName(((Main)mainForm).cmbProfile)] + (GetLocation(((Main)mainForm).cmbProfile).X - GetLocation(((Main)mainForm).cmbFormat).X));
-          SetLocation(((Main)mainForm).cmbProfile, new Point(GetLocation(((Main)mainForm).cmbFormat).X, GetLocation(((Main)mainForm).cmbProfile).Y));
+          SetVisible(mainForm.lblPreset, false);
+          SetVisible(mainForm.cmbFormat, false);
+          SetWidth(mainForm.cmbProfile, initialDimensions[(string)GetName(mainForm.cmbProfile)] + (GetLocation(mainForm.cmbProfile).X - GetLocation(mainForm.cmbFormat).X));
+          SetLocation(mainForm.cmbProfile, new Point(GetLocation(mainForm.cmbFormat).X, GetLocation(mainForm.cmbProfile).Y));
         }
       }
       public void SetSingleCategoryMode(bool singleCategory)

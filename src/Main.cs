@@ -20,8 +20,8 @@ namespace FreeVideoToApp
       cmbFormat.Items.Clear();
       foreach (string str in presets.Categories)
       {
-        cultureName = (string) categoryResources.GetString(str);
-        cmbFormat.Items.Add((object) (string.IsNullOrEmpty(cultureName) ? str : cultureName));
+        cultureName = categoryResources.GetString(str);
+        cmbFormat.Items.Add(string.IsNullOrEmpty(cultureName) ? str : cultureName);
       }
       cmbFormat.DropDown += new EventHandler(WidenCategoryDropDown);
       CategoryComboBoxSelectCategory();
@@ -30,7 +30,7 @@ namespace FreeVideoToApp
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateThemeLayout(bool adjust)
     {
-      string themeValue = (string) null;
+      string themeValue = null;
       if (adjust)
         this.layoutAdjuster.Adjust(this.themeLoader.IsBorderless, adjust);
       if (this.themeLoader.Loaded)
@@ -93,7 +93,7 @@ namespace FreeVideoToApp
       {
         if (Main.Log.IsTraceEnabled)
           Main.Log.Trace(StringTable.Get(1952));
-        this.appExtender.DoAction(Defs.ACT.CheckButtonsState, (Form) null, (object) null, (object) null);
+        this.appExtender.DoAction(Defs.ACT.CheckButtonsState, null, null, null);
       }
       this.btnTool3.Enabled = this.fileList.Items.Count > 0;
       this.btnTool5.Enabled = this.fileList.Items.Count > 1 && this.fileList.SelectedItems.Count == 1;
@@ -129,7 +129,7 @@ namespace FreeVideoToApp
       this.locMgr.ApplyCultureForAll(culture);
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(StringTable.Get(2102));
-      this.appExtender.DoAction(Defs.ACT.OnFinalCultureChanged, (Form) this, (object) null, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnFinalCultureChanged, this, null, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -144,7 +144,7 @@ namespace FreeVideoToApp
       this.UpdateThemeLayout(true);
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(StringTable.Get(2254));
-      this.appExtender.DoAction(Defs.ACT.OnAppThemeChanged, (Form) this, (object) this.themeLoader, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnAppThemeChanged, this, this.themeLoader, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -159,7 +159,7 @@ namespace FreeVideoToApp
       this.GetConverter().Cancel();
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(StringTable.Get(2326));
-      this.appExtender.DoAction(Defs.ACT.OnProcessingCancelled, (Form) this, (object) null, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnProcessingCancelled, this, null, null);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -206,9 +206,9 @@ namespace FreeVideoToApp
       }
       if (Main.Log.IsTraceEnabled)
         Main.Log.Trace(StringTable.Get(2476));
-      this.appExtender.DoAction(Defs.ACT.OnCultureChanged, (Form) this, (object) this.hasShown, (object) null);
+      this.appExtender.DoAction(Defs.ACT.OnCultureChanged, this, this.hasShown, null);
       if (this.fileList.Items.Count > 0)
-        this.FileList_SelectedIndexChanged((object) this.fileList, new EventArgs());
+        this.FileList_SelectedIndexChanged(this.fileList, new EventArgs());
     }
   }
 }
