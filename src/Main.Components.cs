@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Text;
 using System.Resources;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 using DVDVideoSoft.AppFx;
@@ -26,7 +25,6 @@ namespace FreeVideoToApp
 		/// <summary>
 		/// OnFormClosing event.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnFormClosing(object sender, FormClosingEventArgs e)
 		{
 			if (Log.IsTraceEnabled)
@@ -56,7 +54,6 @@ namespace FreeVideoToApp
 		/// Returns the controls that are repositioned programmatically.
 		/// </summary>
 		/// <returns></returns>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IList<Control> GetRelocatedControls()
 		{
 			//Variable to track if we should allow it to operate its functionality
@@ -102,7 +99,6 @@ namespace FreeVideoToApp
 			return this.relocatedControls;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IAVConverter GetConverter()
 		{
 			if (!this.tempFolderExists)
@@ -127,7 +123,6 @@ namespace FreeVideoToApp
 		/// Creates the progress form on first use.
 		/// </summary>
 		/// <returns></returns>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private FormProgress GetProgressForm()
 		{
 			if (this.progressForm == null)
@@ -140,7 +135,6 @@ namespace FreeVideoToApp
 			return this.progressForm;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IMediaTagsWriter GetTagsWriter()
 		{
 			if (this.tagsWriter == null)
@@ -155,7 +149,6 @@ namespace FreeVideoToApp
 			return this.tagsWriter;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IPresetEditor GetPresetEditor()
 		{
 			this.presetEditor = this.propman.GetCodeObject(PresetEditor_PN) as IPresetEditor;
@@ -170,7 +163,6 @@ namespace FreeVideoToApp
 			return this.presetEditor;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private OptionsForm GetOptionsForm()
 		{
 			if (this.optionsForm == null)
@@ -205,7 +197,6 @@ namespace FreeVideoToApp
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private TagsForm GetTagsForm()
 		{
 			if (this.tagsForm == null)
@@ -218,7 +209,6 @@ namespace FreeVideoToApp
 			return this.tagsForm;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private NameFormatForm GetNameForm()
 		{
 			if (this.nameForm == null)
@@ -230,7 +220,6 @@ namespace FreeVideoToApp
 			return this.nameForm;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void OnSystemThemeChanged(bool visualStylesEnabled)
 		{
 				base.OnSystemThemeChanged(visualStylesEnabled);
@@ -252,7 +241,6 @@ namespace FreeVideoToApp
 		/// <summary>
 		/// Occurs when a converter updates its state. (converter_ProgressChanged)
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void converter_ProgressChanged(object sender, ProgressChangedEventArgs e)
 		{
 			ProgressState state = e.UserState as ProgressState;
@@ -285,7 +273,6 @@ namespace FreeVideoToApp
 		/// <summary>
 		/// Occurs when a converter updates its state. (converter_ItemProcessed)
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void converter_ItemProcessed(object sender, ItemProcessedEventArgs e)
 		{
 			if (InvokeRequired)

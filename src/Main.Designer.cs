@@ -15,7 +15,6 @@ namespace FreeVideoToApp
         /// <summary>
         /// Creates the controls and applies their resources.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();

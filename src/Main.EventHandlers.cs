@@ -5,7 +5,6 @@ using System.Text;
 using System.Diagnostics;
 using System.Resources;
 using Microsoft.Win32;
-using System.Runtime.CompilerServices;
 
 using DVDVideoSoft.AppFx;
 using DVDVideoSoft.Controls;
@@ -18,7 +17,6 @@ namespace FreeVideoToApp
 	public sealed partial class Main : DvsMain
 	{		
 		///<see cref="Main.OnMenuExportClickedImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void OnMenuExportClickedImpl(object sender, EventArgs e)
 		{
 			int ncheck;
@@ -45,7 +43,6 @@ namespace FreeVideoToApp
 		}
 		
 		///<see cref="Main.OnMenuImportClickedImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void OnMenuImportClickedImpl(object sender, EventArgs e)
 		{
 			System.IO.TextReader reader;
@@ -87,7 +84,6 @@ namespace FreeVideoToApp
 		}	
 
 		///<see cref="Main.tbxPath_KeyDownImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void tbxPath_KeyDownImpl(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode != Keys.Tab)
@@ -96,7 +92,6 @@ namespace FreeVideoToApp
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void CheckOutputName(object sender, EventArgs e)
 		{
 			string previousValue = GetProvider().GetString(Defs.PN.LastOutputFolder);
@@ -149,14 +144,12 @@ namespace FreeVideoToApp
 		}
 
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void CategoryChanged(object sender, EventArgs e)
 		{
 			FillPresetComboBox((sender as ComboBox).SelectedIndex);
 			GetProvider().Set(Defs.PN.LastCategoryIndex, (sender as ComboBox).SelectedIndex);
 		}
 		///<see cref="Main.OnApplicationIdleImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void OnApplicationIdleImpl(object sender, EventArgs e)
 		{			
 			if (Log.IsTraceEnabled)
@@ -170,14 +163,12 @@ namespace FreeVideoToApp
 		/***Drag&Drop***/
 		
 		///<see cref="Main.Form_DragEnterImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void Form_DragEnterImpl(object sender, DragEventArgs e)
 		{
 	    	e.Effect = DragDropEffects.Copy;
 		}
 
 		///<see cref="buttonDelete_DragDropImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void buttonDelete_DragDropImpl(object sender, DragEventArgs e)
 		{
 			string[] lista = (string[])e.Data.GetData(DataFormats.FileDrop);
@@ -209,7 +200,6 @@ namespace FreeVideoToApp
 		}
 
 		///<see cref="Main.btnUp_ClickImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void btnUp_ClickImpl(object sender, EventArgs e)
 		{
 			ListViewItem item;
@@ -237,7 +227,6 @@ namespace FreeVideoToApp
 		}
 
 		///<see cref="Main.btnDown_ClickImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void btnDown_ClickImpl(object sender, EventArgs e)
 		{
 			int count, i;
@@ -268,7 +257,6 @@ namespace FreeVideoToApp
 		}
 		
 		///<see cref="Main.formMain_LoadImpl"/>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		void formMain_LoadImpl(object sender, EventArgs e)
 		{		
 		}

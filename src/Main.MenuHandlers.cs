@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
 
@@ -22,7 +21,6 @@ namespace FreeVideoToApp
 {
     public sealed partial class Main : DvsMain
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditPresetsButton_Click(object sender, EventArgs e)
         {
             IPresetEditor presetEditor;
@@ -100,7 +98,6 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void Timer_Tick(object sender, EventArgs e)
         {
             timerElapsed += (sender as Timer).Interval;
@@ -111,7 +108,6 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OptionsMenuItem_Click(object sender, EventArgs e)
         {
             string playlistEnabled;
@@ -164,14 +160,12 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OutputBrowseButton_Click(object sender, EventArgs e)
         {
             GetNameForm().Extension = PresetExt();
             GetNameForm().ShowDialog(this);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditItemsMenuItem_Click(object sender, EventArgs e)
         {
             IList<ConversionItem> items = GetConversionItems(true);
@@ -182,7 +176,6 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FilesContextMenu_Opening(object sender, CancelEventArgs e)
         {
             bool singleSelection;
@@ -228,7 +221,6 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void DvdVideoConverterMenuItem_Click(object sender, EventArgs e)
         {
             Process process = new Process();
@@ -258,7 +250,6 @@ namespace FreeVideoToApp
             FileUtils.OpenDirectory(builder.ToString());
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectAllMenuItem_Click(object sender, EventArgs e)
         {
             foreach (ListViewItem listItem in fileList.Items)
@@ -267,14 +258,12 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void RefreshMenuItem_Click(object sender, EventArgs e)
         {
             RestartTimer(timer2);
             RefreshList();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FilesListView_MouseUp(object sender, MouseEventArgs e)
         {
             if (fileList.SelectedIndices.Count == 0 && fileList.Items.Count > 0)
@@ -283,7 +272,6 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void PlayMenuItem_Click(object sender, EventArgs e)
         {
             string fileName;
@@ -323,13 +311,11 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void RestartMenuItem_Click(object sender, EventArgs e)
         {
             Restart(true);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void NoOp_Click(object sender, EventArgs e)
         {
         }

@@ -7,7 +7,6 @@ using System.Text;
 using System.Reflection;
 using System.Diagnostics;
 using System.Resources;
-using System.Runtime.CompilerServices;
 
 using DVDVideoSoft.PresetEditor;
 using DVDVideoSoft.DialogForms;
@@ -21,7 +20,6 @@ namespace FreeVideoToApp
 {
     public sealed partial class Main : DvsMain
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnStartProcessingItem(object /*VideoConverter*/ sender, EventArgs<int> itemIndex)
         {
             if (InvokeRequired)
@@ -35,7 +33,6 @@ namespace FreeVideoToApp
             progressDlg.AddProcessString(new ProcessingString(ProcessingString.StringKind.InProgress));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessVideoConvertFinished(object sender, RunWorkerCompletedEventArgs e)
         {
             if (Log.IsTraceEnabled)
@@ -164,7 +161,6 @@ namespace FreeVideoToApp
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void StartProgressTimer(int progress)
         {
             if (InvokeRequired)
@@ -177,7 +173,6 @@ namespace FreeVideoToApp
             timer1.Enabled = true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void CategoryComboBoxSelectCategory()
         {
             int selIndex = cmbFormat.SelectedIndex;
@@ -205,7 +200,6 @@ namespace FreeVideoToApp
             cmbFormat.SelectedIndex = selIndex;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FillPresetComboBox(int category)
         {
             if (category >= presets.Categories.Count)
@@ -257,7 +251,6 @@ namespace FreeVideoToApp
             cmbProfile.Refresh();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private int GetCategoryIndex(string defCateg)
         {
             string localizedDefCateg = (string)categoryResources.GetObject(defCateg);
@@ -270,7 +263,6 @@ namespace FreeVideoToApp
             return cmbFormat.Items.IndexOf(defCateg);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateHoverButtonImages()
         {
             try

@@ -4,14 +4,12 @@ using DVDVideoSoft.Utils;
 using DVDVideoSoft.VideoUtils;
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace FreeVideoToApp
 {
   public sealed partial class Main : DvsMain
   {
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void FillCategories()
     {
       string cultureName;
@@ -27,7 +25,6 @@ namespace FreeVideoToApp
       CategoryComboBoxSelectCategory();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateThemeLayout(bool adjust)
     {
       string themeValue = null;
@@ -41,7 +38,6 @@ namespace FreeVideoToApp
         this.layoutAdjuster.AdjustOnDpiChange();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override bool LoadPresets()
     {
       this.presets = new PresetCollection();
@@ -81,7 +77,6 @@ namespace FreeVideoToApp
       return true;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateButtonsState()
     {
       this.btnTool2.Enabled = this.fileList.SelectedIndices.Count > 0;
@@ -112,7 +107,6 @@ namespace FreeVideoToApp
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private string GetOutputFolder()
     {
       if (this.GetProvider() == null || string.IsNullOrEmpty(this.GetProvider().GetString(Defs.PN.LastOutputFolder)))
@@ -120,7 +114,6 @@ namespace FreeVideoToApp
       return this.GetProvider().GetString(Defs.PN.LastOutputFolder) + (this.txtOutputDir.Text.EndsWith(StringTable.Get(2024)) ? "" : StringTable.Get(2030));
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void ApplyCulture(string culture)
     {
       if (Main.Log.IsTraceEnabled)
@@ -132,7 +125,6 @@ namespace FreeVideoToApp
       this.appExtender.DoAction(Defs.ACT.OnFinalCultureChanged, this, null, null);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void ApplyTheme(string theme)
     {
       if (Main.Log.IsTraceEnabled)
@@ -147,13 +139,11 @@ namespace FreeVideoToApp
       this.appExtender.DoAction(Defs.ACT.OnAppThemeChanged, this, this.themeLoader, null);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnCheckForUpdatesClick(object sender, EventArgs e)
     {
       this.CheckForUpdates(false);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void CancelProcessing()
     {
       this.GetConverter().Cancel();
@@ -162,7 +152,6 @@ namespace FreeVideoToApp
       this.appExtender.DoAction(Defs.ACT.OnProcessingCancelled, this, null, null);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected override bool CheckForPrerequisites()
     {
       bool flag = VideoFunctions.CheckForAVConverter();
@@ -171,7 +160,6 @@ namespace FreeVideoToApp
       return flag;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public override void BeforeSetCulture()
     {
       this.SuspendLayout();
@@ -179,7 +167,6 @@ namespace FreeVideoToApp
         control.Visible = false;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public override void AfterSetCulture()
     {
       foreach (Control control in this.GetRelocatedControls())
@@ -187,7 +174,6 @@ namespace FreeVideoToApp
       this.ResumeLayout();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public override void SetCulture(string culture)
     {
       if (Main.Log.IsTraceEnabled)
