@@ -162,14 +162,14 @@ namespace FreeVideoToApp
 
 		/***Drag&Drop***/
 		
-		///<see cref="Main.Form_DragEnterImpl"/>
-		void Form_DragEnterImpl(object sender, DragEventArgs e)
+		///<see cref="Main.FileList_DragEnterImpl"/>
+		void FileList_DragEnterImpl(object sender, DragEventArgs e)
 		{
 	    	e.Effect = DragDropEffects.Copy;
 		}
 
-		///<see cref="buttonDelete_DragDropImpl"/>
-		void buttonDelete_DragDropImpl(object sender, DragEventArgs e)
+		///<see cref="FileList_DragDropImpl"/>
+		void FileList_DragDropImpl(object sender, DragEventArgs e)
 		{
 			string[] lista = (string[])e.Data.GetData(DataFormats.FileDrop);
 			
@@ -195,7 +195,7 @@ namespace FreeVideoToApp
 			{
 				fileList.EnsureVisible(fileList.Items.Count - 1);
 			}
-			layoutAdjuster.Invoke();
+			layoutAdjuster.UpdateListColumn();
 			UpdateSelectedIndex();
 		}
 

@@ -127,7 +127,7 @@ namespace FreeVideoToApp
                 fileList.Focus();
                 fileList.Items[fileList.Items.Count - 1].Focused = true;
                 fileList.EnsureVisible(fileList.Items.Count - 1);
-                layoutAdjuster.DoWork();
+                layoutAdjuster.UpdateListColumn();
             }
             Cursor.Current = Cursors.Default;
             UseWaitCursor = false;
@@ -186,7 +186,7 @@ namespace FreeVideoToApp
             }
             fileList.Focus();
             fileList.EndUpdate();
-            layoutAdjuster.DoWork();
+            layoutAdjuster.UpdateListColumn();
             UpdateSelectedIndex();
             if (Log.IsTraceEnabled)
             {
@@ -222,7 +222,7 @@ namespace FreeVideoToApp
         private void bClearList_Click(object sender, EventArgs e)
         {
             fileList.Items.Clear();
-            layoutAdjuster.DoWork();
+            layoutAdjuster.UpdateListColumn();
             UpdateSelectedIndex();
         }
     }

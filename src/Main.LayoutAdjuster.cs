@@ -116,14 +116,6 @@ namespace FreeVideoToApp
       {
         AdjustProfileCombo(singleCategory);
       }
-      public void DoWork()
-      {
-        UpdateListColumn();
-      }
-      public void Invoke()
-      {
-        UpdateListColumn();
-      }
 
       internal static object GetName(object e)
       {

@@ -82,7 +82,7 @@ namespace FreeVideoToApp
       menuAudioTrack = AddContextMenuItem("Audio track", NoOp_Click);
       menuExportList = AddContextMenuItem("Export list...", OnMenuExportClickedImpl);
       AddContextMenuItem("Import list...", OnMenuImportClickedImpl);
-      AddContextMenuItem("Output file names...", OutputBrowseButton_Click);
+      AddContextMenuItem("Output file names...", OutputNamesMenuItem_Click);
       menuDvdVideoConverter = AddContextMenuItem("Free DVD Video Converter", DvdVideoConverterMenuItem_Click);
       AddContextMenuItem("Restart", RestartMenuItem_Click);
     }
@@ -139,8 +139,8 @@ namespace FreeVideoToApp
     private void OnAction2Click(object sender, EventArgs e) { EditItemsMenuItem_Click(sender, e); }
     private void OnAction1Click(object sender, EventArgs e) { EditPresetsButton_Click(sender, e); }
     private void OnFormatSelectedIndexChanged(object sender, EventArgs e) { CategoryChanged(sender, e); }
-    private void OnFileListDragEnter(object sender, DragEventArgs e) { Form_DragEnterImpl(sender, e); }
-    private void OnFileListDragDrop(object sender, DragEventArgs e) { buttonDelete_DragDropImpl(sender, e); }
+    private void OnFileListDragEnter(object sender, DragEventArgs e) { FileList_DragEnterImpl(sender, e); }
+    private void OnFileListDragDrop(object sender, DragEventArgs e) { FileList_DragDropImpl(sender, e); }
     private void OnFileListMouseUp(object sender, MouseEventArgs e) { FilesListView_MouseUp(sender, e); }
     private void OnOutputDirKeyDown(object sender, KeyEventArgs e) { tbxPath_KeyDownImpl(sender, e); }
     private void OnTimer1Tick(object sender, EventArgs e) { Timer_Tick(sender, e); }
@@ -212,7 +212,7 @@ namespace FreeVideoToApp
 
     private void RefreshList()
     {
-      layoutAdjuster.DoWork();
+      layoutAdjuster.UpdateListColumn();
       fileList.Refresh(true);
     }
 

@@ -160,7 +160,7 @@ namespace FreeVideoToApp
             }
         }
 
-        private void OutputBrowseButton_Click(object sender, EventArgs e)
+        private void OutputNamesMenuItem_Click(object sender, EventArgs e)
         {
             GetNameForm().Extension = PresetExt();
             GetNameForm().ShowDialog(this);

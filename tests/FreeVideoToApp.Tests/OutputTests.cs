@@ -71,7 +71,7 @@ namespace FreeVideoToApp.Tests
                 Assert.Equal(new[] { "b.m4v", "b (2).m4v", "b (2) (1).m4v" }, items.Select(i => Path.GetFileName(i.OutFileName)));
 
                 Accept<NameFormatForm>(form => form.Controls["txtPattern"].Text = "{Name}-phone");
-                Click(main, "OutputBrowseButton_Click");
+                Click(main, "OutputNamesMenuItem_Click");
                 main.Close();
                 Main next = Start();
                 AddFiles(next, sources[0]);
