@@ -58,17 +58,17 @@ namespace FreeVideoToApp
 		{
 			//Variable to track if we should allow it to operate its functionality
 			//where it repositions the various controls programmatically
-			bool RelocateControls = true;
+			bool relocateControls = true;
 
 			//See if the setting in the application options exists
 			object val = appExtender.Get(Defs.PN.IsRelocatingControlsEnabled);
 
 			//if it does see what the value is
 			if (val != null)
-				RelocateControls = (bool)val;
+				relocateControls = (bool)val;
 
 			//if the feature is not enabled simply return an empty list
-			if (!RelocateControls)
+			if (!relocateControls)
 			{
 				//This means the controls will not be moved
 				return new List<Control>();
@@ -173,7 +173,7 @@ namespace FreeVideoToApp
 				this.optionsForm.AppThemeChanged += this.ApplyTheme;
 				this.optionsForm.CheckUpdatesClicked += this.OnCheckForUpdatesClick;
 
-				DvsMain.Log.Trace(" Executing Qx.modify");
+				DvsMain.Log.Trace(" Executing AppExtender.ModifyOptionsForm");
 				appExtender.DoAction (Defs.ACT.ModifyOptionsForm, this.optionsForm, null, null);
 
 				this.locMgr.Add(this.optionsForm);

@@ -50,18 +50,18 @@ namespace FreeVideoToApp
             // suppress
          }
 
-         bool chekced = false;
+         bool playlistEnabled = false;
 
          try
          {
-            chekced = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
+            playlistEnabled = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
          }
          catch
          {
             // suppress
          }
 
-         addMp4ForiTunes &= chekced;
+         addMp4ForiTunes &= playlistEnabled;
 
          addMp4ForiTunes &= extMp3 || PresetInfo.Extension.ToLower() == VideoDefs.GetFormatExt(VideoDefs.Format.M4V);
 

@@ -19,7 +19,7 @@ namespace FreeVideoToApp
 		///<see cref="Main.OnMenuExportClickedImpl"/>
 		void OnMenuExportClickedImpl(object sender, EventArgs e)
 		{
-			int ncheck;
+			int count;
 			string line;
 			StringBuilder text;
 			System.IO.StreamWriter writer;
@@ -29,9 +29,9 @@ namespace FreeVideoToApp
 				return;
 			}
 		
-			ncheck = fileList.Items.Count;
+			count = fileList.Items.Count;
 			text = new StringBuilder();
-			for (int i = 0; i < ncheck; i++)
+			for (int i = 0; i < count; i++)
 			{
 				line = String.Concat(fileList.Items[i].Text, Environment.NewLine);
 				text.Append(line);
@@ -171,9 +171,9 @@ namespace FreeVideoToApp
 		///<see cref="FileList_DragDropImpl"/>
 		void FileList_DragDropImpl(object sender, DragEventArgs e)
 		{
-			string[] lista = (string[])e.Data.GetData(DataFormats.FileDrop);
+			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
 			
-			foreach(string item in lista)
+			foreach(string item in files)
 			{
 				if (openFilesDialog.Filter.Contains(Path.GetExtension(item).ToLower()))
 				{

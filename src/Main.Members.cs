@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
 using System.IO;
 using System.Resources;
-using System.Text;
 using System.Windows.Forms;
 using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
@@ -18,7 +16,7 @@ using DVDVideoSoft.VideoUtils;
 namespace FreeVideoToApp
 {
   /// <summary>
-  /// The window's fields, constructor, designer handlers and the members the other parts call.
+  /// The window's fields, constructor, designer handlers and small helpers.
   /// </summary>
   public sealed partial class Main : DvsMain
   {

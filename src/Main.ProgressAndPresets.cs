@@ -53,11 +53,11 @@ namespace FreeVideoToApp
 
             showOfferScreen = true;
 
-            #region Проверка результатов
+            #region Checking the results
 
             int warningsCount = 0;
 
-            //Формируем отчет о результатах конвертации
+            //Building the conversion report
 
             foreach(BasicErrorInfo eti in GetConverter().ErrorInfos)
             {
@@ -113,7 +113,7 @@ namespace FreeVideoToApp
 
             if (GetProvider().Get(DVDVideoSoft.AppFxApi.Defs.PN.ShutDown, DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.Off) != DVDVideoSoft.AppFxApi.Defs.PC_ONOFF.On)
             {
-                //Показываем отчет
+                //Showing the report
 
                 if (warningsCount == 0)
                 {
