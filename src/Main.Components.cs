@@ -88,9 +88,9 @@ namespace FreeVideoToApp
 					if (addedControls != null)
 					{
 						//add them to the list of controls
-						foreach (Control con in addedControls)
+						foreach (Control control in addedControls)
 						{
-							this.relocatedControls.Add(con);
+							this.relocatedControls.Add(control);
 						}
 					}
 				}

@@ -219,7 +219,7 @@ namespace FreeVideoToApp
          }
          else
          {
-            TimeSpan duration = new TimeSpan((long)(dur * Math.Pow(10, 7)));
+            TimeSpan duration = new TimeSpan((long)(dur * TimeSpan.TicksPerSecond));
 
             durationText = duration.ToString().Substring(0, 8);
          }

@@ -59,9 +59,9 @@ namespace FreeVideoToApp
 
             //Building the conversion report
 
-            foreach(BasicErrorInfo eti in GetConverter().ErrorInfos)
+            foreach(BasicErrorInfo errorInfo in GetConverter().ErrorInfos)
             {
-                if (eti == null)
+                if (errorInfo == null)
                     continue;
                 ++warningsCount;
             }

@@ -12,14 +12,14 @@ namespace FreeVideoToApp
   {
     private void FillCategories()
     {
-      string cultureName;
+      string localizedName;
       classicTheme = NativeMethods.IsThemeActive() == 0;
       cmbFormat.DropDown -= new EventHandler(WidenCategoryDropDown);
       cmbFormat.Items.Clear();
-      foreach (string str in presets.Categories)
+      foreach (string category in presets.Categories)
       {
-        cultureName = categoryResources.GetString(str);
-        cmbFormat.Items.Add(string.IsNullOrEmpty(cultureName) ? str : cultureName);
+        localizedName = categoryResources.GetString(category);
+        cmbFormat.Items.Add(string.IsNullOrEmpty(localizedName) ? category : localizedName);
       }
       cmbFormat.DropDown += new EventHandler(WidenCategoryDropDown);
       CategoryComboBoxSelectCategory();
@@ -94,15 +94,15 @@ namespace FreeVideoToApp
       this.btnTool5.Enabled = this.fileList.Items.Count > 1 && this.fileList.SelectedItems.Count == 1;
       this.btnTool4.Enabled = this.btnTool5.Enabled;
       this.btnTool5.Enabled = this.fileList.SelectedIndices.Count != 0 && this.fileList.Items.Count > 1;
-      foreach (int num in this.fileList.SelectedIndices)
+      foreach (int index in this.fileList.SelectedIndices)
       {
-        if (num == this.fileList.Items.Count - 1)
+        if (index == this.fileList.Items.Count - 1)
           this.btnTool5.Enabled = false;
       }
       this.btnTool4.Enabled = this.fileList.SelectedIndices.Count != 0 && this.fileList.Items.Count > 1;
-      foreach (int num in this.fileList.SelectedIndices)
+      foreach (int index in this.fileList.SelectedIndices)
       {
-        if (num == 0)
+        if (index == 0)
           this.btnTool4.Enabled = false;
       }
     }
@@ -154,10 +154,9 @@ namespace FreeVideoToApp
 
     protected override bool CheckForPrerequisites()
     {
-      bool flag = VideoFunctions.CheckForAVConverter();
-      if (!flag)
+      if (!VideoFunctions.CheckForAVConverter())
         throw new ModuleMissingException(StringTable.Get(2406));
-      return flag;
+      return true;
     }
 
     public override void BeforeSetCulture()
