@@ -65,6 +65,8 @@ namespace FreeVideoToApp.Tests
         {
             Registry.CurrentUser.DeleteSubKeyTree(RegKey, false);
             if (File.Exists(UserPresets)) File.Delete(UserPresets);
+            // Mono's file dialog opens in the folder it remembers (~/.mono/mwf_config), which may be gone: point it at the media folder
+            typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig")?.GetMethod("SetValue", Any)?.Invoke(null, new object[] { "FileDialog", "LastFolder", Media });
         }
 
         public static Main Start()
